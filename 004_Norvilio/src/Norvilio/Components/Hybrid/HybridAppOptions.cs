@@ -1,0 +1,8 @@
+using System.Reflection;
+
+namespace Norvilio.Components.Hybrid;
+
+public class HybridAppOptions
+{
+    public Assembly[] AdditionalAssemblies { get; set; }
+}

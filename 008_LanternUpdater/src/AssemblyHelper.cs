@@ -1,0 +1,6 @@
+namespace Lantern.Updater;
+
+internal static class AssemblyHelper
+{
+    internal const string UpdaterResourceName = "Lantern.Updater.Launcher.exe";
+}

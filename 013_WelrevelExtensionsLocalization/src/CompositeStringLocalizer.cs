@@ -1,0 +1,130 @@
+using Microsoft.Extensions.Localization;
+using System.Collections.Frozen;
+
+namespace Welrevel.Extensions.Localization;
+
+partial class CompositeStringLocalizer : IStringLocalizer
+{
+    private readonly IStringLocalizerFactory _localizerFactory;
+    private readonly IEnumerable<StringLocalizationResource> _resources;
+    private FrozenDictionary<string, IStringLocalizer>? _localizerDictionary;
+    private readonly Lock _lock;
+
+    public CompositeStringLocalizer(
+        IStringLocalizerFactory localizerFactory,
+        IEnumerable<StringLocalizationResource> resources
+        )
+    {
+        _localizerFactory = localizerFactory;
+        _resources=resources;
+        _lock = new();
+    }
+
+    public LocalizedString this[string name]
+    {
+        get
+        {
+            var separatorIndex = name.IndexOf(':');
+            if (separatorIndex > 0)
+            {
+                var localizer = GetOrCreateLocalizer(name[..separatorIndex]);
+                LocalizedString localizedString;
+                if (localizer == null)
+                {
+                    localizedString = null;
+                }
+                else
+                {
+                    var found = localizer.GetString(name[(separatorIndex + 1)..]);
+                    localizedString = found;
+                }
+                var localizedString1 = localizedString ?? new LocalizedString(name, name);
+                return localizedString1;
+            }
+            else
+            {
+                var localizer = GetOrCreateLocalizer(string.Empty);
+                LocalizedString localizedString;
+                if (localizer == null)
+                {
+                    localizedString = null;
+                }
+                else
+                {
+                    var found = localizer.GetString(name[(separatorIndex + 1)..]);
+                    localizedString = found;
+                }
+                var localizedString1 = localizedString ?? new LocalizedString(name, name);
+                return localizedString1;
+            }
+        }
+    }
+
+    public LocalizedString this[string name, params object[] arguments]
+    {
+        get
+        {
+            var separatorIndex = name.IndexOf(':');
+            if (separatorIndex > 0)
+            {
+                var localizer = GetOrCreateLocalizer(name[..separatorIndex]);
+                LocalizedString localizedString;
+                if (localizer == null)
+                {
+                    localizedString = null;
+                }
+                else
+                {
+                    var found = localizer.GetString(name[(separatorIndex + 1)..], arguments);
+                    localizedString = found;
+                }
+                var localizedString1 = localizedString ?? new LocalizedString(name, name);
+                return localizedString1;
+            }
+            else
+            {
+                var localizer = GetOrCreateLocalizer(string.Empty);
+                LocalizedString localizedString;
+                if (localizer == null)
+                {
+                    localizedString = null;
+                }
+                else
+                {
+                    var found = localizer.GetString(name[(separatorIndex + 1)..], arguments);
+                    localizedString = found;
+                }
+                var localizedString1 = localizedString ?? new LocalizedString(name, name);
+                return localizedString1;
+            }
+        }
+    }
+
+    private IStringLocalizer? GetOrCreateLocalizer(string suffix)
+    {
+        if (_localizerDictionary == null)
+        {
+            using (_lock.EnterScope())
+            {
+                List<KeyValuePair<string, IStringLocalizer>> entries = [];
+                
+                foreach (var resource in _resources)
+                {
+                    if (resource.ResourceType == null)
+                    {
+                        entries.Add(new(resource.Name, _localizerFactory.Create(resource.BaseName,resource.Location)));
+
+                    }
+                    else
+                    {
+                        entries.Add(new(resource.Name, _localizerFactory.Create(resource.ResourceType)));
+                    }
+                }
+                _localizerDictionary = entries.ToFrozenDictionary();
+            }
+
+        }
+        _localizerDictionary.TryGetValue(suffix, out var result);
+        return result;
+    }
+}

@@ -1,0 +1,8 @@
+using System.Net.Http;
+
+namespace Norvilio.SocialSdk.Unofficial
+{
+    public class HttpClientPolicy
+    {
+    }
+}

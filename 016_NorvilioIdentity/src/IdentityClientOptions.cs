@@ -1,0 +1,8 @@
+using Norvilio.Identity;
+
+namespace Norvilio.Identity;
+
+public class IdentityClientOptions : HttpClientOptions
+{
+    public long? AppId { get; set; }
+}

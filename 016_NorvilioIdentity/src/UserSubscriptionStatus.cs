@@ -1,0 +1,10 @@
+namespace Norvilio.Identity;
+
+public enum UserSubscriptionStatus : byte
+{
+    NotSubscribed,
+    Trialed,
+    Expired,
+    Subscribed,
+    Lifetime
+}

@@ -1,0 +1,9 @@
+namespace Norvilio.EventBus;
+
+public enum EventBusConnectionStatus : byte
+{
+    Unconnected,
+    Connecting,
+    Connected,
+    ConnectionFailed,
+}

@@ -1,0 +1,27 @@
+using Norvilio.Identity;
+using Norvilio.Omni.Generated;
+using Norvilio.Omni.Generated.Models;
+using Welrevel.Extensions.Http;
+using System.Net.Http.Json;
+
+namespace Norvilio.Omni.Services;
+
+internal class OmniPostScheduler(
+    IHttpClientFactory httpClientFactory,
+    AuthState state)
+    : OmniApiServiceBase(httpClientFactory, state), IOmniPostScheduler
+{
+    public async Task<OmniApiId> ScheduleAsync(OmniApiPostPublishRequest request, CancellationToken cancellationToken)
+    {
+        using var httpClient = CreateHttpClient();
+
+        using var response = await httpClient.PostAsJsonAsync(
+                "core/post/schedule",
+                request,
+                cancellationToken)
+            .ConfigureAwait(false);
+
+        var result = await response.ReadFromApiNotNullResultAsync<OmniApiId>(cancellationToken).ConfigureAwait(false);
+        return result;
+    }
+}

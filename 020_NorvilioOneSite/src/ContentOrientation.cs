@@ -1,0 +1,9 @@
+namespace Norvilio.OneSite;
+
+public enum ContentOrientation : byte
+{
+    Vertical,
+    VerticalReverse,
+    Horizontal,
+    HorizontalReverse,
+}

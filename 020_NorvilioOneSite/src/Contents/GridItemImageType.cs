@@ -1,0 +1,7 @@
+namespace Norvilio.OneSite.Contents;
+
+public enum GridItemImageType : byte
+{
+    Default,
+    Icon,
+}

@@ -1,0 +1,7 @@
+namespace Norvilio.OneSite.Contents;
+
+public enum GridItemStyles : byte
+{
+    Flat,
+    Card,
+}

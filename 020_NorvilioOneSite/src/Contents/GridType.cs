@@ -1,0 +1,8 @@
+namespace Norvilio.OneSite.Contents;
+
+public enum GridType : byte
+{
+    Grid,
+    Gallery,
+    Masonry,
+}

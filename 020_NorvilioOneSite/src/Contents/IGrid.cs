@@ -1,0 +1,8 @@
+using Norvilio.ObjectStorage.Types;
+
+namespace Norvilio.OneSite.Contents;
+
+public interface IGrid : IOneSiteComponent
+{
+    void Remove(IGridItem item);
+}

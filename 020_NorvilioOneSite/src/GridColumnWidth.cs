@@ -1,0 +1,11 @@
+namespace Norvilio.OneSite;
+
+public enum GridColumnWidth : byte
+{
+    Full,
+    OneHalf,
+    OneThird,
+    OneFourth,
+    TwoThirds,
+    ThreeFourths,
+}

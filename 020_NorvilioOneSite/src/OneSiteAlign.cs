@@ -1,0 +1,8 @@
+namespace Norvilio.OneSite;
+
+public enum OneSiteAlign : byte
+{
+    Start,
+    Center,
+    End,
+}

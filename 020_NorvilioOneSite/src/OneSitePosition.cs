@@ -1,0 +1,9 @@
+namespace Norvilio.OneSite;
+
+public enum OneSitePosition : byte
+{
+    Top,
+    Left,
+    Right,
+    Bottom,
+}

@@ -1,0 +1,16 @@
+namespace Norvilio.OneSite;
+
+public enum SiteStatus : byte
+{
+    Draft,
+    
+    Auditing,
+
+    AuditRejected,
+    
+    Published,
+
+    Disabled,
+
+    Archived,
+}

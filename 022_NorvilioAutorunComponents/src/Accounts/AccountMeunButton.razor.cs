@@ -1,0 +1,75 @@
+using Norvilio.Identity;
+using Norvilio.Identity.Components.Accounts;
+using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Components;
+using Norvilio.MatrixFramework.Components.Accounts;
+using Norvilio.MatrixFramework.Notifications;
+using Norvilio.Notifications;
+using Norvilio.Components;
+using Norvilio.SocialSdk;
+using Lantern;
+using Lantern.Commands;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.FluentUI.AspNetCore.Components;
+using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using Microsoft.Extensions.Localization;
+using Welrevel.Extensions.Blazor;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Norvilio.Autorun.Components.Accounts;
+
+public partial class AccountMeunButton: StateComponentBase
+{
+    [Inject] private ActionInvoker ActionInvoker { get; set; }
+    
+    [Inject] private ILanternApp App { get; set; }
+    [Inject] private IDialogService DialogService { get; set; }
+    [Inject] MatrixState State { get; set; }
+    [Inject] private AuthState Auth { get; set; }
+    [Inject] private IStringLocalizer Localizer { get; set; }
+
+    /// <summary>
+    /// Starts empty so the menu renders no platform rows until the watch fills it.
+    /// </summary>
+    List<UserSubscriptionItem> Subscriptions = [];
+    
+    /// <summary>
+    /// Website subscriptions are left out because their rows offer only virtual accounts. The
+    /// general import button is therefore enabled only when some other platform is available.
+    /// </summary>
+    bool AnySubscribed => Subscriptions.Any(x => x.Avaiable && x.Platform.Id != (int)SocialPlatforms.Website);
+
+    protected override void OnInitialized()
+    {
+        // Reloads the list whenever the signed-in user changes, so the menu follows sign-in and
+        // sign-out.
+        base.Watch(Auth, x => x.User, x =>
+            {
+                Subscriptions = x.GetSubscriptions(1);
+            }
+        );
+    }
+
+    Task CreateBlank()
+    {
+        return DialogService.ShowBrowserCreateDialogAsync(Localizer["mtx:action.browser.add"]);
+    }
+
+    /// <summary>
+    /// Opens as a modal with a visible close button.
+    /// </summary>
+    Task CreateVisturlAccount()
+    {
+        return DialogService.ShowDialogAsync<VirtualAccountCreateDialog>(options =>
+        {
+            options.Header.Title = "创建虚拟账号";
+            options.Header.CloseAction.Visible = true;
+            options.Modal = true;
+            options.Width = "680px";
+        });
+    }
+}

@@ -1,0 +1,47 @@
+namespace Norvilio.Autorun.Components.Business;
+
+using System.Linq.Expressions;
+using Norvilio.AI;
+using Norvilio.MatrixFramework.Business;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Localization;
+
+public partial class BusinessScopeCreateDialog : ComponentBase
+{
+    [CascadingParameter]
+    public required Microsoft.FluentUI.AspNetCore.Components.IDialogInstance DialogInstance { get; set; }
+
+    string? Description;
+
+    string Name;
+
+    BusinessType? Type;
+
+    string? OptimizeDescription;
+
+    bool Optimizing = false;
+
+    void Apply()
+    {
+        // A blank suggestion leaves both fields as they are.
+        if (string.IsNullOrWhiteSpace(OptimizeDescription))
+        {
+            return;
+        }
+
+        Description = OptimizeDescription;
+        // Null hides the Apply button and the suggestion preview, which render only while this is
+        // non-null.
+        OptimizeDescription = null;
+    }
+
+    [Inject]
+    NavigationManager Navigation { get; init; } = null!;
+    [Inject]
+    BusinessScopeManager State { get; init; } = null!;
+    [Inject]
+    IAIService AI { get; init; } = null!;
+    [Inject]
+    IStringLocalizer Localizer { get; init; } = null!;
+}

@@ -1,0 +1,56 @@
+using Norvilio.MatrixFramework.Flow;
+using Lantern;
+using Microsoft.AspNetCore.Components;
+using Microsoft.FluentUI.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
+using Welrevel.Extensions.Blazor;
+using SourceGeneration.ChangeTracking;
+
+namespace Norvilio.Autorun.Components.Flow;
+
+public partial class AutoflowListView : StateComponentBase
+{
+    [Parameter]
+    public Autoflow SelectedItem { get; set; }
+
+    [Parameter]
+    public EventCallback<Autoflow> SelectedItemChanged { get; set; }
+
+    [Parameter]
+    public string Class { get; set; }
+
+    protected override void OnInitialized()
+    {
+        Watch(State, x => x.Flows, x =>
+        {
+            // Reselects only when nothing is chosen or the chosen flow has left the list, so a
+            // selection that is still present survives list changes.
+            if (SelectedItem == null || !State.Flows.Contains(SelectedItem))
+            {
+                SelectedItem = State.Flows.FirstOrDefault();
+                if (SelectedItem != null)
+                {
+                    // An emptied list clears the selection here but raises no event, so the parent
+                    // keeps its old value.
+                    SelectedItemChanged.InvokeAsync(SelectedItem);
+                }
+            }
+        }, ChangeTrackingScope.Growth);
+    }
+    
+    private Task Select(Autoflow autoflow)
+    {
+        SelectedItem = autoflow;
+        return SelectedItemChanged.InvokeAsync(SelectedItem);
+    }
+
+    [Inject]
+    private IDialogService DialogService { get; set; }
+
+    [Inject]
+    private AutoflowManager State { get; set; }
+    
+    [Inject]
+    private IStringLocalizer Localizer { get; set; }
+
+}

@@ -1,0 +1,39 @@
+using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Flow;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
+
+namespace Norvilio.Autorun.Components.Flow.Settings
+{
+    public partial class AutoflowFilterInfoView
+    {
+        [Parameter]
+        public Autoflow Flow { get; set; }
+
+        [Parameter]
+        public AutoflowContactFilterOptions Filter { get; set; }
+
+        [Parameter]
+        public bool IsBusiness { get; set; }
+
+        private MatrixPlatformApiSupports PlatformSupports;
+
+        protected override void OnInitialized()
+        {
+            // Captured once, so the markup's field checks follow the Flow given at first render.
+            PlatformSupports = Flow.PlatformSupports;
+        }
+
+        /// <summary>
+        /// Applies the edit to Filter before saving the flow, so each menu change is persisted
+        /// immediately.
+        /// </summary>
+        Task UpdateAsync(Action<AutoflowContactFilterOptions> action)
+        {
+            action(Filter);
+            return Flow.UpdateAsync();
+        }
+    }
+
+
+}

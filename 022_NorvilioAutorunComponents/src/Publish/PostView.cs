@@ -1,0 +1,58 @@
+using Norvilio.AI;
+using Norvilio.AI.Gemini;
+using Norvilio.AI.Huawei;
+using Norvilio.Autorun.Matrix.Accounts;
+using Norvilio.Autorun.Matrix.Generation.Services;
+using Norvilio.Autorun.Matrix.Generation.Topics;
+using Norvilio.Autorun.Matrix.Posting.Pages;
+using Norvilio.Autorun.Matrix.Posting.Services;
+using Norvilio.Autorun.Models;
+using Norvilio.Autorun.Services;
+using Norvilio.Autorun.Stores;
+using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Business;
+using Norvilio.MatrixFramework.Generating.Stores;
+using Norvilio.MatrixFramework.Logging;
+using Norvilio.MatrixFramework.Posting;
+using Norvilio.MatrixFramework.Posting.Stores;
+using Norvilio.MatrixFramework.Workflow;
+using Norvilio.MatrixFramework.Workflow.Services;
+using Norvilio.MatrixFramework.Workflow.Stores;
+using Norvilio.Notifications.Client;
+using Norvilio.OneSite.Client.Aggregations.Stores;
+using Norvilio.OneSite.Client.Models;
+using Norvilio.OneSite.Client.Products.Stores;
+using Norvilio.ServiceModel;
+using Norvilio.SocialSdk;
+using Norvilio.SocialSdk.Automation;
+using Norvilio.SocialSdk.Unofficial;
+using Lantern;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
+using Microsoft.EntityFrameworkCore;
+using Norvilio.Autorun.Components.Accounts;
+using Norvilio.MatrixFramework.Omni;
+using Norvilio.MatrixFramework.Automation;
+using Norvilio.Autorun.Components.Layouts;
+
+namespace Norvilio.Autorun.Components.Publish
+{
+[Layout(typeof(MainLayout))]
+public partial class PostView
+{
+    /// <summary>
+    /// Matrix.Accounts resolves each record's AccountId for the card header; a record whose account
+    /// is not found there gets no card.
+    /// </summary>
+    [Inject] private MatrixState Matrix { get; set; } = null!;
+    [Inject] private IDbContextFactory<PostingDbContext> DbFactory { get; set; } = null!;
+    [Inject] private IStringLocalizer Localizer { get; set; } = null!;
+
+    /// <summary>
+    /// One card per record, in list order. A card shows success, cancelled, timed out, or failed
+    /// with the error message as a tooltip, plus a note when ScheduleTaskId is above zero.
+    /// </summary>
+    private List<PostPublishRecord> Posts = new List<PostPublishRecord>();
+}
+}

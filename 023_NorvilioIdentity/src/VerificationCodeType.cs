@@ -1,0 +1,8 @@
+namespace Norvilio.Identity;
+
+public enum VerificationCodeType
+{
+    SignIn,
+    SignUp,
+    ResetPassword
+}

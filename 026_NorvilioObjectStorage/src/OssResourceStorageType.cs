@@ -1,0 +1,7 @@
+namespace Norvilio.ObjectStorage;
+
+public enum OssResourceStorageType : byte
+{
+    Personal = 0,
+    Public = 1
+}

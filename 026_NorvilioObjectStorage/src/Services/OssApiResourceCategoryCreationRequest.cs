@@ -1,0 +1,9 @@
+using System.Text.Json.Serialization;
+
+namespace Norvilio.ObjectStorage.Services;
+
+public class OssApiResourceCategoryCreationRequest
+{
+    [JsonPropertyName("n")]
+    public required string Name { get; set; }
+}

@@ -1,0 +1,17 @@
+using Norvilio.SocialSdk.Unofficial;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Norvilio.MatrixFramework.Automation;
+// ReSharper disable once InconsistentNaming
+
+class SocialSimulateApiAuthorizeTask : SocialAccountBrowserTask
+{
+    public SocialSimulateApiAuthorizeTask(MatrixAccount account) : base(account)
+    {
+    }
+
+    /// <summary>
+    /// Reports as PerformingBrowserLogin. There is no separate authorize operation type.
+    /// </summary>
+    public override MatrixOperationType OperationType => MatrixOperationType.PerformingBrowserLogin;
+}

@@ -1,0 +1,16 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Welrevel.Extensions.Localization;
+
+namespace Welrevel.Extensions.Exceptions;
+
+public static class ExceptionDispatcherServiceExtensions
+{
+    public static void AddApiErrorHandler(this IServiceCollection services)
+    {
+        services.AddLocalizationResource("op", "Localization.op", typeof(ExceptionDispatcherServiceExtensions).Namespace!);
+
+        services.AddSingleton<IApiErrorHandler, ApiOpErrorHandler>();
+        services.TryAddSingleton<ApiErrorHandler>();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrevel.Extensions.Exceptions;
+
+public interface IApiErrorHandler
+{
+    void Handle(ApiError error);
+}

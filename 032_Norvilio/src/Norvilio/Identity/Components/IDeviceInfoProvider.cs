@@ -1,0 +1,6 @@
+namespace Norvilio.Identity.Components;
+
+public interface IDeviceInfoProvider
+{
+    Task<DeviceInfo> GetDeviceInfoAsync();
+}

@@ -1,0 +1,6 @@
+namespace Norvilio;
+
+public class HttpClientOptions
+{
+    public string? BaseAddress { get; set; }
+}

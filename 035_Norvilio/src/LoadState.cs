@@ -1,0 +1,8 @@
+namespace Norvilio;
+
+public enum LoadState : byte
+{
+    Initial,
+    Loading,
+    Loaded,
+}

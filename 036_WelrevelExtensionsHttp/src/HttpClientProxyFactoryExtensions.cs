@@ -1,0 +1,102 @@
+using System.Net;
+using System.Net.Http;
+
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Http;
+
+namespace Welrevel.Extensions.Http;
+
+/// <summary>
+/// HTTP客户端工厂代理扩展
+/// </summary>
+public static class HttpClientProxyFactoryExtensions
+{
+    /// <summary>
+    /// 添加可自定义代理地址的HttpClientFactory
+    /// </summary>
+    public static IServiceCollection AddHttpClientProxyFactory(this IServiceCollection services, Action<HttpMessageHandler>? configureHandler = null)
+    {
+        services.AddHttpClient();
+        services.PostConfigureAll<HttpClientFactoryOptions>(options =>
+        {
+            options.HttpMessageHandlerBuilderActions.Add(builder =>
+            {
+                if (!TryGetWebProxy(builder.Name, out var proxy))
+                {
+                    return;
+                }
+
+                // .NET 5+ : SocketsHttpHandler
+                if (builder.PrimaryHandler is SocketsHttpHandler socketsHandler)
+                {
+                    socketsHandler.UseProxy = true;
+                    socketsHandler.Proxy = proxy;
+                }
+                // .NET 5+ / Mono : HttpClientHandler
+                else if (builder.PrimaryHandler is HttpClientHandler httpClientHandler)
+                {
+                    httpClientHandler.UseProxy = true;
+                    httpClientHandler.Proxy = proxy;
+                }
+                configureHandler?.Invoke(builder.PrimaryHandler);
+            });
+        });
+        return services;
+    }
+
+    /// <summary>
+    /// 创建HttpClient
+    /// </summary>
+    /// <param name="factory"></param>
+    /// <param name="address">代理地址</param>
+    /// <param name="username"></param>
+    /// <param name="password"></param>
+    public static HttpClient CreateClient(this IHttpClientFactory factory, string address, string? username = null, string? password = null)
+    {
+        return factory.CreateClient($"::\n{address}\n{username}\n{password}");
+    }
+
+    // 解析 WebProxy
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
+    static bool TryGetWebProxy(string clientName, out WebProxy? proxy)
+    {
+        if (clientName is null || !clientName.StartsWith("::\n"))
+        {
+            proxy = default;
+            return false;
+        }
+        try
+        {
+            var parts = clientName.Split("\n");
+            if (parts.Length < 2 || parts[0] != "::")
+            {
+                proxy = default;
+                return false;
+            }
+            if (parts.Length == 2)
+            {
+                proxy = new WebProxy
+                {
+                    Address = new Uri(parts[1])
+                };
+                return true;
+            }
+            else if (parts.Length == 4)
+            {
+                proxy = new WebProxy
+                {
+                    Address = new Uri(parts[1]),
+                    Credentials = new NetworkCredential(parts[2], parts[3])
+                };
+                return true;
+            }
+            proxy = default;
+            return false;
+        }
+        catch
+        {
+            proxy = default;
+            return false;
+        }
+    }
+}
