@@ -16,3 +16,25 @@ public readonly struct Result<TError>: IResult<TError>
 
     public static Result<TError> Err(TError error) => new(false, error);
 }
+
+public readonly struct Result<TValue, TError> : IResult<TError>
+{
+    public bool IsOk { get; }
+    public TValue Value { get; }
+    public TError Error { get; }
+
+    private Result(bool isOk, TValue value, TError error)
+    {
+        IsOk = isOk;
+        Value = value;
+        Error = error;
+    }
+
+    public static implicit operator Result<TValue, TError>(TValue value) => Ok(value);
+
+    public static implicit operator Result<TValue, TError>(TError error) => Err(error);
+
+    public static Result<TValue, TError> Ok(TValue value) => new(true, value, default!);
+
+    public static Result<TValue, TError> Err(TError error) => new(false, default!, error);
+}

@@ -100,6 +100,18 @@ partial class CompositeStringLocalizer : IStringLocalizer
         }
     }
 
+    public IEnumerable<LocalizedString> GetAllStrings(bool includeParentCultures)
+    {
+        GetOrCreateLocalizer(string.Empty);
+        foreach (var (name, localizer) in _localizerDictionary!)
+        {
+            foreach (var item in localizer.GetAllStrings(includeParentCultures))
+            {
+                yield return name.Length == 0 ? item : new LocalizedString($"{name}:{item.Name}", item.Value, item.ResourceNotFound, item.SearchedLocation);
+            }
+        }
+    }
+
     private IStringLocalizer? GetOrCreateLocalizer(string suffix)
     {
         if (_localizerDictionary == null)
