@@ -1,0 +1,32 @@
+namespace Norvilio.MatrixFramework;
+
+/// <summary>
+/// A proxy an environment goes out through. http and socks5 go straight to the browser; other
+/// protocols go through the proxy core (xray), which listens on <see cref="LocalPort"/>.
+/// </summary>
+public class MatrixProxy
+{
+    public Guid Id { get; set; }
+
+    public string? Name { get; set; }
+
+    /// <summary>http, https, socks5, or a protocol of the proxy core (vmess, vless, trojan, shadowsocks).</summary>
+    public string Protocol { get; set; } = "http";
+
+    public string Host { get; set; } = string.Empty;
+
+    public int Port { get; set; }
+
+    public string? Username { get; set; }
+
+    public string? Password { get; set; }
+
+    /// <summary>Local socks port of the proxy core for this proxy; 0 when it needs none.</summary>
+    public int LocalPort { get; set; }
+
+    public long CreatedAt { get; set; }
+
+    public string ToAddressString() => $"{Protocol}://{Host}:{Port}";
+
+    public string ToDisplayString() => string.IsNullOrWhiteSpace(Name) ? $"{Host}:{Port}" : Name;
+}

@@ -1,0 +1,7 @@
+namespace Norvilio.MatrixFramework;
+
+public enum MatrixTagType
+{
+    Account,
+    Browser,
+}
