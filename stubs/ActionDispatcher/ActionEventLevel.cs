@@ -1,0 +1,10 @@
+// Stands in for SourceGeneration.ActionDispatcher's ActionEventLevel: how serious an ActionEventMessage is.
+namespace SourceGeneration.ActionDispatcher;
+
+public enum ActionEventLevel
+{
+    Information,
+    Success,
+    Warning,
+    Error,
+}
