@@ -8,6 +8,9 @@ namespace Norvilio;
 
 public static class IActionNotifierExtensions
 {
+    public static void NotifyError(this IActionDispatcher notifier, string title, string? message = null)
+        => notifier.Notify(new ActionEventMessage(ActionEventLevel.Error, title, message));
+
     public static void NotifyError(this IActionDispatcher notifier, ISocialAccount account, string title, string? message = null, Exception? exception = null)
         => notifier.Notify(new SocialEventMessage(account, ActionEventLevel.Error, title, message, exception));
 
