@@ -4,13 +4,9 @@ using Microsoft.Extensions.Localization;
 namespace Norvilio.ObjectStorage.Components;
 
 /// <summary>
-/// Execute has no body. The class only carries the injected localizer.
+/// The class only carries the injected localizer; _Imports.razor holds the usings.
 /// </summary>
-public class _Imports
+public partial class _Imports
 {
-    protected void Execute()
-    {
-    }
-
     [Inject] IStringLocalizer Localizer { get; set; } = null!;
 }

@@ -8,8 +8,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Welrevel.Extensions.Blazor;
 using Size20 = Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 

@@ -7,8 +7,4 @@ public partial class _Imports
 {
     [Inject]
     private IStringLocalizer Localizer { get; set; } = null!;
-
-    protected void Execute()
-    {
-    }
 }

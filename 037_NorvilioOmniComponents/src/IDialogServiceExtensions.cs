@@ -8,18 +8,17 @@ public static class IDialogServiceExtensions
 {
     public static async Task<string?> QuickReplyAsync(this IDialogService dialogService, string title)
     {
-        var dialog = await dialogService.ShowDialogAsync<QuickReplyDialog>(new DialogParameters()
+        var result = await dialogService.ShowDialogAsync<QuickReplyDialog>(dialog =>
         {
-            Title = title,
-            Width = "960px"
+            dialog.Header.Title = title;
+            dialog.Width = "960px";
         });
-        var result = await dialog.Result;
         if (result.Cancelled)
         {
             return null;
         }
         // Returns null both on cancel and when the result is not a string.
-        return result.Data as string;
+        return result.Value as string;
     }
 
     public static async Task<string?> TranslateAsync(this IDialogService dialogService, string title, string text, string? lang = null)
@@ -29,22 +28,19 @@ public static class IDialogServiceExtensions
             Text = text,
             Lang = lang
         };
-        // The cast to object selects the overload that passes the request to the dialog as its
-        // data.
-        var dialog = await dialogService.ShowDialogAsync<TranslateDialog>((object)request, new DialogParameters()
+        // The request reaches the dialog as its Content parameter.
+        var result = await dialogService.ShowDialogAsync<TranslateDialog>(dialog =>
         {
-            Title = title,
-            Modal = true,
-            ShowDismiss = true,
-            Width = "640px",
-            PreventScroll = false,
-            PreventDismissOnOverlayClick = true
+            dialog.Header.Title = title;
+            dialog.Modal = true;
+            dialog.Header.CloseAction.Visible = true;
+            dialog.Width = "640px";
+            dialog.Parameters.Add("Content", request);
         });
-        var result = await dialog.Result;
         if (result.Cancelled)
         {
             return null;
         }
-        return result.Data as string;
+        return result.Value as string;
     }
 }

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size32;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size32;
 using Microsoft.JSInterop;
 using SourceGeneration.ActionDispatcher;
 

@@ -1,7 +1,7 @@
 using Norvilio.Identity;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.JSInterop;
 using SourceGeneration.ActionDispatcher;
 

@@ -15,7 +15,7 @@ using Norvilio.SocialSdk.Web.Dy.Protocol;
 using Lantern;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.JSInterop;
 using Norvilio.MatrixFramework.Components.Tags;
 using Norvilio.MatrixFramework.Components.Browser;
@@ -128,7 +128,7 @@ public partial class Account : StateComponentBase
         }
         // Only 新建优先 sorts newest first; every other SortProperty value sorts by CreatedAt
         // ascending.
-        if (SelectedSort == SortProperty.新建优先)
+        if (SelectedSort == SortProperty.CreatedAtDesc)
         {
             FilterItems = query.OrderByDescending(x => x.CreatedAt).ToList();
         }

@@ -219,7 +219,7 @@ public partial class TextTemplateDetailDialog : ComponentBase, IDisposable
         builder.AddAttribute(66, "class", "flex items-center w-full gap-3");
 
         builder.OpenComponent<FluentSelect<CultureInfo, string>>(67);
-        builder.AddComponentParameter(68, "Appearance", (ListAppearance?)ListAppearance.Underline);
+        builder.AddComponentParameter(68, "Appearance", (ListAppearance?)ListAppearance.Outline);
         builder.AddComponentParameter(69, "Height", "400px");
         builder.AddComponentParameter(70, "OptionValue", (Func<CultureInfo, string>)(c => c.Name));
         builder.AddComponentParameter(71, "Value", Lang);

@@ -63,7 +63,7 @@ public partial class TextTemplateImportDialog : ComponentBase
             new RenderFragment((__builder2) =>
             {
                 __builder2.OpenComponent<FluentButton>(14);
-                __builder2.AddComponentParameter(15, "Appearance", new ButtonAppearance?(ButtonAppearance.Accent));
+                __builder2.AddComponentParameter(15, "Appearance", new ButtonAppearance?(ButtonAppearance.Primary));
                 __builder2.AddComponentParameter(16, "Class", "w-20");
                 // Enabled only once Text holds a non-whitespace character, so an empty, null or
                 // blank-only box cannot be confirmed.

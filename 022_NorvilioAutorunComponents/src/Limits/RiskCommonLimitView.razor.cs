@@ -1,4 +1,4 @@
-using Norvilio.Components.SocialPlatformIcons;
+using static Norvilio.Components.SocialPlatformIcons;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Pool;
 using Microsoft.AspNetCore.Components;

@@ -8,8 +8,8 @@ using Norvilio.MatrixFramework.Posting.Schedule;
 using Norvilio.MatrixFramework.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.Extensions.Localization;
 using Welrevel.Extensions.Blazor;
 

@@ -14,7 +14,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular;
 using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
 using Microsoft.JSInterop;
 
 namespace Norvilio.Autorun.Components.Tracking;
@@ -302,7 +302,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
                 builder.AddComponentParameter(46, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => SetPin(false)));
                 builder.AddComponentParameter(47, "StopPropagation", true);
                 builder.AddComponentParameter(48, "BackgroundColor", "transparent");
-                builder.AddComponentParameter(49, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Neutral));
+                builder.AddComponentParameter(49, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Default));
                 builder.AddComponentParameter(50, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16.PinOff());
                 builder.AddAttribute(51, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
                 {
@@ -316,7 +316,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
                 builder.AddComponentParameter(54, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => SetPin(true)));
                 builder.AddComponentParameter(55, "StopPropagation", true);
                 builder.AddComponentParameter(56, "BackgroundColor", "transparent");
-                builder.AddComponentParameter(57, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Neutral));
+                builder.AddComponentParameter(57, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Default));
                 builder.AddComponentParameter(58, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16.Pin());
                 builder.AddAttribute(59, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
                 {
@@ -329,7 +329,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
             builder.AddComponentParameter(62, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => SetState(WindowState.FullScreen)));
             builder.AddComponentParameter(63, "StopPropagation", true);
             builder.AddComponentParameter(64, "BackgroundColor", "transparent");
-            builder.AddComponentParameter(65, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Neutral));
+            builder.AddComponentParameter(65, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Default));
             builder.AddComponentParameter(66, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16.FullScreenMaximize());
             builder.AddAttribute(67, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
             {
@@ -343,7 +343,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
             builder.AddComponentParameter(70, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => SetState(WindowState.Normal)));
             builder.AddComponentParameter(71, "StopPropagation", true);
             builder.AddComponentParameter(72, "BackgroundColor", "transparent");
-            builder.AddComponentParameter(73, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Neutral));
+            builder.AddComponentParameter(73, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Default));
             builder.AddComponentParameter(74, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16.FullScreenMinimize());
             builder.AddAttribute(75, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
             {
@@ -358,7 +358,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
             builder.AddComponentParameter(78, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => SetState(WindowState.Min)));
             builder.AddComponentParameter(79, "StopPropagation", true);
             builder.AddComponentParameter(80, "BackgroundColor", "transparent");
-            builder.AddComponentParameter(81, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Neutral));
+            builder.AddComponentParameter(81, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Default));
             builder.AddComponentParameter(82, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16.ChevronDown());
             builder.AddAttribute(83, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
             {
@@ -372,7 +372,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
             builder.AddComponentParameter(86, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => SetState(WindowState.Normal)));
             builder.AddComponentParameter(87, "StopPropagation", true);
             builder.AddComponentParameter(88, "BackgroundColor", "transparent");
-            builder.AddComponentParameter(89, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Neutral));
+            builder.AddComponentParameter(89, "Appearance", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ButtonAppearance?>(Microsoft.FluentUI.AspNetCore.Components.ButtonAppearance.Default));
             builder.AddComponentParameter(90, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16.ChevronDoubleUp());
             builder.AddAttribute(91, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
             {

@@ -5,10 +5,10 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size20;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
 
 namespace Norvilio.OneSite.Components.Designer.Shared {
     public partial class ColorPicker : ComponentBase {

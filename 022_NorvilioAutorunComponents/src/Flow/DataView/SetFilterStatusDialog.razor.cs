@@ -4,7 +4,7 @@ using MX=Norvilio.MatrixFramework;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.AspNetCore.Components;
 using Norvilio.MatrixFramework;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 
 namespace Norvilio.Autorun.Components.Flow.DataView
 {

@@ -96,7 +96,7 @@ partial class SearchTermCreateDialog
             __builder2.AddAttribute(20, "class", "flex w-full items-center justify-between");
             __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentSelect<System.Globalization.CultureInfo, System.String>>(21);
             __builder2.AddComponentParameter(22, "Appearance", 
-                           ListAppearance.Filled
+                           ListAppearance.FilledDarker
             );
             __builder2.AddComponentParameter(23, "Height", "400px");
             __builder2.AddComponentParameter(24, "Placeholder", "选择语言");
@@ -133,7 +133,7 @@ partial class SearchTermCreateDialog
             __builder2.AddAttribute(36, "class", "flex flex-row gap-3");
             __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentButton>(37);
             __builder2.AddComponentParameter(38, "Appearance", 
-                           ButtonAppearance.Accent
+                           ButtonAppearance.Primary
             );
             __builder2.AddComponentParameter(39, "Class", "w-20");
             // Only null, empty or whitespace-only text disables confirm. No language is required,
@@ -157,7 +157,7 @@ partial class SearchTermCreateDialog
             __builder2.AddMarkupContent(45, "\r\n\r\n                ");
             __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentButton>(46);
             __builder2.AddComponentParameter(47, "Appearance", 
-                           ButtonAppearance.Neutral
+                           ButtonAppearance.Default
             );
             __builder2.AddComponentParameter(48, "Class", "w-20");
             // Does the same as Cancel: it closes without returning a result.

@@ -2,8 +2,8 @@ using Norvilio.MatrixFramework.Flow;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size12;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size12;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
 using Microsoft.JSInterop;
 using Welrevel.Extensions.Blazor;
 

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using SourceGeneration.ActionDispatcher;
@@ -43,7 +43,7 @@ public partial class SignUpForm : ComponentBase
     {
         Dispatcher.Notify(new OpenWindowAction(AuthState.Brand.GetTermsUrl(), Loc["label.terms"], false)
         {
-            Action = UrlAction.OpenAppInWindow,
+            Action = UrlAction.TermsPrivacy,
             
         });
     }
@@ -52,7 +52,7 @@ public partial class SignUpForm : ComponentBase
     {
         Dispatcher.Notify(new OpenWindowAction(AuthState.Brand.GetPrivacyUrl(), Loc["label.privacy"], false)
         {
-            Action = UrlAction.OpenAppInWindow
+            Action = UrlAction.TermsPrivacy
         });
     }
 
