@@ -89,6 +89,16 @@ public partial class AccountDetail : StateComponentBase
         await DialogService.ConfirmDeleteAsync(Localizer["mtx:action.browser.delete"], Localizer.GetString("mtx:action.browser.delete.help--name", Account.ToDisplayName()), Localizer["action.delete"], OnDeleteConfirmedAsync);
     }
 
+    /// <summary>
+    /// Deletes the account and goes back to the account list, where it no longer shows.
+    /// </summary>
+    private async Task OnDeleteConfirmedAsync()
+    {
+        if (Account != null)
+            await Account.DeleteAsync();
+        Back();
+    }
+
     private Task Open()
     {
         // The Open button is only rendered when Browser is set, but Browser may have become null

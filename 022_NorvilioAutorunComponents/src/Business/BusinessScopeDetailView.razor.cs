@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Norvilio.Autorun.Components;
 using Norvilio.Autorun.Components.Layouts;
-using Norvilio.Components.FluentUI;
 using Norvilio.MatrixFramework.Business;
 using Welrevel.GeoNames;
 using System.Globalization;

@@ -1,8 +1,5 @@
 using Norvilio.Autorun.Components.View;
 using Norvilio.Components;
-using Norvilio.Components.Flow.DataView;
-using Norvilio.Components.Icons;
-using Norvilio.Components.View;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Flow;
 using Norvilio.MatrixFramework.Flow.Stores;

@@ -1,4 +1,3 @@
-using Norvilio.Components.Loading;
 using Norvilio.Identity.Client;
 using Norvilio.MatrixFramework.Flow;
 using Microsoft.AspNetCore.Components;
