@@ -1,0 +1,38 @@
+// Stand-in for the maker's server (ServerAddress): sign-in, user and brand info, the event bus hub,
+// notifications and avatar assets, with state kept in memory. Billing always answers unpaid.
+using Microsoft.AspNetCore.Authentication;
+using StandIn.Server;
+
+var app = ServerApp.Create(args);
+app.Run();
+
+namespace StandIn.Server
+{
+    public static class ServerApp
+    {
+        public const string DefaultUrl = "http://127.0.0.1:5080";
+
+        public static WebApplication Create(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+                builder.WebHost.UseUrls(DefaultUrl);
+            builder.Services.AddSingleton<Store>();
+            builder.Services.AddSingleton<Images>();
+            builder.Services.AddAuthentication(TokenAuthHandler.SchemeName)
+                .AddScheme<AuthenticationSchemeOptions, TokenAuthHandler>(TokenAuthHandler.SchemeName, null);
+            builder.Services.AddAuthorization();
+            builder.Services.AddSignalR();
+
+            var app = builder.Build();
+            app.UseAuthentication();
+            app.UseAuthorization();
+            var api = app.MapGroup("/api/v1");
+            IdentityEndpoints.Map(api);
+            NotificationEndpoints.Map(api);
+            AssetEndpoints.Map(api);
+            api.MapHub<EventBusHub>("/connect").RequireAuthorization();
+            return app;
+        }
+    }
+}
