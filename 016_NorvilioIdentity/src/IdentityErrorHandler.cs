@@ -2,7 +2,6 @@ using System;
 using Norvilio.Identity;
 using Microsoft.Extensions.Localization;
 using Welrevel.Extensions.Exceptions;
-using ErrorCode = Welrevel.Extensions.Exceptions.ErrorCode;
 
 namespace Norvilio.Identity;
 
@@ -18,11 +17,11 @@ public class IdentityErrorHandler : IApiErrorHandler
 
     public void Handle(ApiError error)
     {
-        if (error.ErrorCode == ErrorCode.Identity)
+        if (error.ErrorCode == (int)ApiErrorCode.AuthError)
         {
             HandleErrorCode((AuthErrorCode)error.SubCode);
         }
-        else if (error.ErrorCode == ErrorCode.Recharge)
+        else if (error.ErrorCode == (int)ApiErrorCode.RechargeError)
         {
             HandleErrorCode((RechargeErrorCode)error.SubCode);
         }
@@ -32,11 +31,11 @@ public class IdentityErrorHandler : IApiErrorHandler
     {
         if (ex is ApiException apiEx)
         {
-            if (apiEx.ErrorCode == ErrorCode.Identity)
+            if (apiEx.ErrorCode == (int)ApiErrorCode.AuthError)
             {
                 HandleErrorCode((AuthErrorCode)apiEx.SubCode);
             }
-            else if (apiEx.ErrorCode == ErrorCode.Recharge)
+            else if (apiEx.ErrorCode == (int)ApiErrorCode.RechargeError)
             {
                 HandleErrorCode((RechargeErrorCode)apiEx.SubCode);
             }
@@ -47,40 +46,39 @@ public class IdentityErrorHandler : IApiErrorHandler
     {
         switch (errorCode)
         {
-            case AuthErrorCode.UsernameWrong:
+            case AuthErrorCode.UserNameMissing:
                 throw new InvalidOperationException(_localizer[$"auth:error.username.miss"]);
-            case AuthErrorCode.UsernameExists:
+            case AuthErrorCode.UserNameExists:
                 throw new InvalidOperationException(_localizer[$"auth:error.username.exists"]);
-            case AuthErrorCode.UsernameInvalid:
+            case AuthErrorCode.UserNameInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.username.invalid"]);
-            case AuthErrorCode.PasswordMiss:
+            case AuthErrorCode.PasswordMissing:
                 throw new InvalidOperationException(_localizer[$"auth:error.password.miss"]);
-            case AuthErrorCode.PasswordTooShort:
+            case AuthErrorCode.PasswordInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.password.invalid"]);
             case AuthErrorCode.AccountLockout:
                 throw new InvalidOperationException(_localizer[$"auth:error.account.lockout"]);
-            case AuthErrorCode.PasswordError:
-            case AuthErrorCode.WrongPassword:
+            case AuthErrorCode.UserNameOrPasswordWrong:
                 throw new InvalidOperationException(_localizer[$"auth:error.password.wrong"]);
-            case AuthErrorCode.VCodeMiss:
+            case AuthErrorCode.VerificationCodeMissing:
                 throw new InvalidOperationException(_localizer[$"auth:error.vcode.miss"]);
-            case AuthErrorCode.VCodeWrong:
+            case AuthErrorCode.VerificationCodeInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.vcode.invalid"]);
-            case AuthErrorCode.WrongVCode:
+            case AuthErrorCode.VerificationCodeWrong:
                 throw new InvalidOperationException(_localizer[$"auth:error.vcode.wrong"]);
-            case AuthErrorCode.InvalidMailboxFormat:
+            case AuthErrorCode.EmailAddressInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.email.invaild"]);
-            case AuthErrorCode.DuplicateMailbox:
+            case AuthErrorCode.EmailAddressExists:
                 throw new InvalidOperationException(_localizer[$"auth:error.email.exists"]);
-            case AuthErrorCode.InvalidCellphoneFormat:
+            case AuthErrorCode.PhoneNumberInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.phone.invaild"]);
-            case AuthErrorCode.DuplicateCellphone:
+            case AuthErrorCode.PhoneNumberExists:
                 throw new InvalidOperationException(_localizer[$"auth:error.phone.exists"]);
-            case AuthErrorCode.InvalidClient:
+            case AuthErrorCode.ClientIdInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.client.invalid"]);
-            case AuthErrorCode.DeviceNotExists:
+            case AuthErrorCode.DeviceIdInvalid:
                 throw new InvalidOperationException(_localizer[$"auth:error.device.invalid"]);
-            case AuthErrorCode.DeviceRestriction:
+            case AuthErrorCode.DeviceBindingRestriction:
                 throw new InvalidOperationException(_localizer[$"auth:error.device.restriction"]);
         }
     }
@@ -90,12 +88,12 @@ public class IdentityErrorHandler : IApiErrorHandler
     {
         switch (errorCode)
         {
-            case RechargeErrorCode.InvalidCode:
-            case RechargeErrorCode.NotFound:
+            case RechargeErrorCode.RechageCodeInvalid:
+            case RechargeErrorCode.RechageCodeNotExists:
                 throw new InvalidOperationException(_localizer[$"auth:error.recharge.invalid"]);
-            case RechargeErrorCode.Used:
+            case RechargeErrorCode.RechageCodeBeenUsed:
                 throw new InvalidOperationException(_localizer[$"auth:error.recharge.used"]);
-            case RechargeErrorCode.Expired:
+            case RechargeErrorCode.RechageCodeExpired:
                 throw new InvalidOperationException(_localizer[$"auth:error.recharge.expired"]);
         }
     }

@@ -41,7 +41,7 @@ public partial class AccountMeunButton: StateComponentBase
     /// Website subscriptions are left out because their rows offer only virtual accounts. The
     /// general import button is therefore enabled only when some other platform is available.
     /// </summary>
-    bool AnySubscribed => Subscriptions.Any(x => x.Avaiable && x.Platform.Id != (int)SocialPlatforms.Website);
+    bool AnySubscribed => Subscriptions.Any(x => x.Avaiable && x.Platform.Id != SocialPlatformId.Website);
 
     protected override void OnInitialized()
     {

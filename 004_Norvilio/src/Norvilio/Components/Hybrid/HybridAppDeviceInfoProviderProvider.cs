@@ -10,8 +10,9 @@ namespace Norvilio.Components.Hybrid;
 
 class HybridAppDeviceInfoProviderProvider : IDeviceInfoProvider
 {
-    static readonly string? MachineCode = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography")
-        ?.GetValue("MachineGuid")?.ToString()?.ToLower();
+    static readonly string? MachineCode = (OperatingSystem.IsWindows()
+        ? Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography")?.GetValue("MachineGuid")?.ToString()
+        : File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName)?.ToLower();
 
     static readonly DeviceInfo Device = CreateDeviceInfo();
     private static DeviceInfo CreateDeviceInfo()

@@ -1,0 +1,100 @@
+namespace Norvilio.SocialSdk;
+
+/// <summary>
+/// Platform ids; as <see cref="long"/> they are the module ids of the user's subscriptions.
+/// </summary>
+public enum SocialPlatformId
+{
+    Unknown = 0,
+    General = 1,
+    TikTok = 2,
+    Facebook = 3,
+    Instagram = 4,
+    X = 5,
+    Threads = 6,
+    Website = 7,
+    Virtual = 1048576,
+}
+
+/// <summary>
+/// The platform catalogue: one instance per platform.
+/// </summary>
+public sealed class SocialPlatform
+{
+    private SocialPlatform(SocialPlatformId id, string name)
+    {
+        Id = id;
+        Name = name;
+    }
+
+    public SocialPlatformId Id { get; }
+
+    public string Name { get; }
+
+    public static readonly SocialPlatform General = new(SocialPlatformId.General, "通用");
+    public static readonly SocialPlatform TikTok = new(SocialPlatformId.TikTok, "TikTok");
+    public static readonly SocialPlatform Facebook = new(SocialPlatformId.Facebook, "Facebook");
+    public static readonly SocialPlatform Instagram = new(SocialPlatformId.Instagram, "Instagram");
+    public static readonly SocialPlatform X = new(SocialPlatformId.X, "X");
+    public static readonly SocialPlatform Threads = new(SocialPlatformId.Threads, "Threads");
+    public static readonly SocialPlatform Website = new(SocialPlatformId.Website, "网站");
+    public static readonly SocialPlatform Demo = new(SocialPlatformId.Virtual, "演示");
+
+    /// <summary>The platforms of the matrix app (app id 1).</summary>
+    public static readonly IReadOnlyList<SocialPlatform> MatrixAll = [General, TikTok, Facebook, Instagram, X, Threads, Website];
+
+    /// <summary>The platforms reached through their official APIs (the other apps).</summary>
+    public static readonly IReadOnlyList<SocialPlatform> OfficialApiAll = [General, TikTok, Facebook, Instagram, X, Threads];
+
+    private static readonly Dictionary<SocialPlatformId, SocialPlatform> ById =
+        MatrixAll.Append(Demo).ToDictionary(x => x.Id);
+
+    /// <summary>The catalogue entry of the id; an id outside the catalogue gets an entry named after it.</summary>
+    public static SocialPlatform GetPlatform(SocialPlatformId id)
+        => ById.TryGetValue(id, out var platform) ? platform : new SocialPlatform(id, id.ToString());
+
+    public override string ToString() => Name;
+}
+
+public enum SocialOfficialApiPlatformId
+{
+    TikTok = 1,
+    TikTokBusiness,
+    Facebook,
+    Instagram,
+    Threads,
+    YouTube,
+    X,
+    TelegramBot,
+    OfficialWebsite,
+    XiaoHongShu,
+}
+
+/// <summary>
+/// The platforms reached through their official APIs (Omni accounts).
+/// </summary>
+public sealed class SocialOfficialApiPlatform
+{
+    private SocialOfficialApiPlatform(SocialOfficialApiPlatformId id, string name)
+    {
+        Id = id;
+        Name = name;
+    }
+
+    public SocialOfficialApiPlatformId Id { get; }
+
+    public string Name { get; }
+
+    public static readonly SocialOfficialApiPlatform TikTok = new(SocialOfficialApiPlatformId.TikTok, "TikTok");
+    public static readonly SocialOfficialApiPlatform TikTokBusiness = new(SocialOfficialApiPlatformId.TikTokBusiness, "TikTok Business");
+    public static readonly SocialOfficialApiPlatform Facebook = new(SocialOfficialApiPlatformId.Facebook, "Facebook");
+    public static readonly SocialOfficialApiPlatform Instagram = new(SocialOfficialApiPlatformId.Instagram, "Instagram");
+    public static readonly SocialOfficialApiPlatform Threads = new(SocialOfficialApiPlatformId.Threads, "Threads");
+    public static readonly SocialOfficialApiPlatform YouTube = new(SocialOfficialApiPlatformId.YouTube, "YouTube");
+    public static readonly SocialOfficialApiPlatform X = new(SocialOfficialApiPlatformId.X, "X");
+    public static readonly SocialOfficialApiPlatform TelegramBot = new(SocialOfficialApiPlatformId.TelegramBot, "Telegram Bot");
+
+    public static readonly SocialOfficialApiPlatform[] All = [TikTok, TikTokBusiness, Facebook, Instagram, Threads, YouTube, X, TelegramBot];
+
+    public override string ToString() => Name;
+}
