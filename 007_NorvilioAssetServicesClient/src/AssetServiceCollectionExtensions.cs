@@ -1,4 +1,3 @@
-using Norvilio.Client;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Welrevel.Extensions.Http;
