@@ -3,8 +3,7 @@ using System.Text.Json.Serialization;
 namespace Norvilio.EventBus;
 
 /// <summary>
-/// An event pushed by the server on the event bus. The concrete type is picked by the "$type"
-/// discriminator registered with AddEventBusMessageType.
+/// 事件总线推送的消息，具体类型由 <see cref="EventBusMessageType"/> 注册的鉴别值决定
 /// </summary>
 [JsonPolymorphic]
 public interface IEvent
