@@ -148,6 +148,78 @@ public class AuthState : IChangeTrackingObject<AuthState>, ICascadingChangeTrack
 
     public event Action? OnSignedIn;
     public event Action? OnSignedOut;
+
+    public Task SendVerificationCodeAsync(string userName, VerificationCodeType type, CancellationToken cancellationToken = default)
+    {
+        return _authClient.SendVerificationCodeAsync(userName, type, cancellationToken);
+    }
+
+    /// <summary>
+    /// Signs up, then signs in with the new user name and password.
+    /// </summary>
+    public async Task SignUpAsync(AuthSignUpRequest request, CancellationToken cancellationToken = default)
+    {
+        await _authClient.SignUpAsync(request, cancellationToken).ConfigureAwait(false);
+        await SignInAsync(new AuthTokenRequest
+        {
+            GrantType = AuthGrantTypes.Password,
+            UserName = request.UserName,
+            Password = request.Password,
+        }, request.ReturnUrl, cancellationToken).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Signs in with a password or a verification code; the app id and the <see cref="Device"/> go with it.
+    /// </summary>
+    public async Task SignInAsync(AuthTokenRequest request, string? returnUrl = null, CancellationToken cancellationToken = default)
+    {
+        _logger.LogInformation("Signing in");
+        request.AppId ??= AppId;
+        request.DeviceId ??= Device?.Id;
+        request.DeviceInfo ??= Device?.Name;
+        var credentials = await _authClient.GetAccessTokenAsync(request, cancellationToken).ConfigureAwait(false);
+        await SignInAsync(credentials, returnUrl, cancellationToken).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Signs in again with the stored <see cref="Credentials"/> (their refresh token).
+    /// </summary>
+    public async Task<bool> RestoreAsync(CancellationToken cancellationToken = default)
+    {
+        if (Credentials?.RefreshToken is null)
+        {
+            return false;
+        }
+        try
+        {
+            var credentials = await _authClient.RefreshAccessTokenAsync(Credentials, cancellationToken).ConfigureAwait(false);
+            await SignInAsync(credentials, null, cancellationToken).ConfigureAwait(false);
+            return true;
+        }
+        catch (Exception ex) when (ex is not OperationCanceledException)
+        {
+            _logger.LogWarning(ex, "Failed to restore the sign-in");
+            return false;
+        }
+    }
+
+    private async Task SignInAsync(AuthCredentials credentials, string? returnUrl, CancellationToken cancellationToken)
+    {
+        AccessToken = credentials.AccessToken;
+        var info = await _authClient.GetUserBrandInfoAsync(cancellationToken).ConfigureAwait(false);
+        if (ParseJwtPayload(credentials.AccessToken!) is { AppId: > 0 } jwt)
+        {
+            AppId = jwt.AppId;
+        }
+        Credentials = credentials;
+        User = info.User;
+        Brand = info.Brand;
+        IsAuthenticated = true;
+        AcceptChanges();
+        _logger.LogInformation("Signed in");
+        NotifySignedIn(returnUrl);
+    }
+
     public Task SignOutAsync()
     {
         _logger.LogInformation("Siging out");
@@ -160,6 +232,7 @@ public class AuthState : IChangeTrackingObject<AuthState>, ICascadingChangeTrack
             }
         }).ConfigureAwait(false);
         AccessToken = null;
+        Credentials = new AuthCredentials { UserName = Credentials?.UserName };
         IsAuthenticated = false;
         AcceptChanges();
         NotifySignedOut();

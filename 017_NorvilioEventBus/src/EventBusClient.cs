@@ -104,12 +104,82 @@ public sealed partial class EventBusClient : IAsyncDisposable
             return Task.CompletedTask;
         };
 
+        _hub.Closed += ex =>
+        {
+            Exception = ex;
+            Status = ex is null ? EventBusConnectionStatus.Unconnected : EventBusConnectionStatus.ConnectionFailed;
+            OnConnected?.Invoke(false);
+            AcceptChanges();
+            return Task.CompletedTask;
+        };
+
         _hub.On<IEvent>("Received", action =>
         {
             _dispatcher.Notify(action);
             Received?.Invoke(action);
             return Task.CompletedTask;
         });
+
+        _retryDelay = TimeSpan.FromSeconds(options.RetryDelaySeconds);
+        // Connected while signed in.
+        state.OnSignedIn += () => _ = StartAsync();
+        state.OnSignedOut += () => _ = StopAsync();
+        if (state.IsAuthenticated)
+        {
+            _ = StartAsync();
+        }
+    }
+
+    readonly TimeSpan _retryDelay;
+    CancellationTokenSource? _starting;
+
+    /// <summary>
+    /// Connects, trying again every RetryDelaySeconds until it succeeds or <see cref="StopAsync"/> is called.
+    /// </summary>
+    public async Task StartAsync()
+    {
+        if (_starting is not null || _hub.State != HubConnectionState.Disconnected)
+            return;
+        using var starting = _starting = new CancellationTokenSource();
+        try
+        {
+            while (true)
+            {
+                Status = EventBusConnectionStatus.Connecting;
+                AcceptChanges();
+                try
+                {
+                    await _hub.StartAsync(starting.Token).ConfigureAwait(false);
+                    Exception = null;
+                    Status = EventBusConnectionStatus.Connected;
+                    OnConnected?.Invoke(true);
+                    AcceptChanges();
+                    return;
+                }
+                catch (Exception ex) when (!starting.IsCancellationRequested)
+                {
+                    Exception = ex;
+                    Status = EventBusConnectionStatus.ConnectionFailed;
+                    AcceptChanges();
+                }
+                await Task.Delay(_retryDelay, starting.Token).ConfigureAwait(false);
+            }
+        }
+        catch (OperationCanceledException) when (starting.IsCancellationRequested)
+        {
+        }
+        finally
+        {
+            _starting = null;
+        }
+    }
+
+    public async Task StopAsync()
+    {
+        _starting?.Cancel();
+        await _hub.StopAsync().ConfigureAwait(false);
+        Status = EventBusConnectionStatus.Unconnected;
+        AcceptChanges();
     }
 
     public event Action<IEvent>? Received;

@@ -246,7 +246,7 @@ public sealed partial class Store(ILogger<Store> logger, IHubContext<EventBusHub
             _notifications.Add(notification);
         }
         await hub.Clients.User(userId.ToString()).SendAsync("Received",
-            new JsonObject { ["$type"] = NotificationEventType, ["t"] = title, ["b"] = body });
+            new JsonObject { ["$type"] = NotificationEventType, ["i"] = notification.Id, ["t"] = title, ["b"] = body, ["at"] = notification.CreatedAt });
     }
 
     public List<Notification> GetNotifications(Guid userId)

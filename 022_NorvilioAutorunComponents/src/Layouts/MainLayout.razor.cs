@@ -346,7 +346,7 @@ namespace Norvilio.Autorun.Components.Layouts
             // Reconnecting and Closed render mutually exclusive blocks that share the id
             // "state-disconnected". The tooltip only exists under Closed. Any other status renders
             // no indicator.
-            if (EventBus.Status == EventBusConnectionStatus.Reconnecting)
+            if (EventBus.Status == EventBusConnectionStatus.Connecting)
             {
                 builder.OpenElement(33, "div");
                 builder.AddAttribute(34, "id", "state-disconnected");
@@ -363,7 +363,7 @@ namespace Norvilio.Autorun.Components.Layouts
                 builder.CloseComponent();
                 builder.CloseElement();
             }
-            else if (EventBus.Status == EventBusConnectionStatus.Closed)
+            else if (EventBus.Status == EventBusConnectionStatus.ConnectionFailed)
             {
                 builder.OpenElement(45, "div");
                 builder.AddAttribute(46, "id", "state-disconnected");
