@@ -51,7 +51,7 @@ public static class IdentityClientServiceCollectionExtensions
                 });
         }
 
-        services.AddLocalizationResource("auth", "Localization.auth", "Norvilio.Identity");
+        services.AddLocalizationResource("auth", "Localization.auth", typeof(AuthState).Assembly.GetName().Name!);
 
         services.AddEventBusIdentityUserMessage();
 

@@ -8,7 +8,7 @@ public static class ExceptionDispatcherServiceExtensions
 {
     public static void AddApiErrorHandler(this IServiceCollection services)
     {
-        services.AddLocalizationResource("op", "Localization.op", typeof(ExceptionDispatcherServiceExtensions).Namespace!);
+        services.AddLocalizationResource("op", "Localization.op", typeof(ExceptionDispatcherServiceExtensions).Assembly.GetName().Name!);
 
         services.AddSingleton<IApiErrorHandler, ApiOpErrorHandler>();
         services.TryAddSingleton<ApiErrorHandler>();

@@ -1,11 +1,10 @@
 using System.Text.Json;
 using Norvilio.Components.Actions;
-using Norvilio.Identity.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using SourceGeneration.ActionDispatcher;
@@ -54,6 +53,38 @@ public partial class SignUpForm : ComponentBase
         {
             Action = UrlAction.OpenAppInWindow
         });
+    }
+
+    private async Task Submit()
+    {
+        Loading = true;
+        Error = null;
+        try
+        {
+            Model.ReturnUrl = ReturnUrl;
+            await AuthState.SignUpAsync(Model);
+        }
+        catch (Exception ex) when (ex is InvalidOperationException or Welrevel.Extensions.Exceptions.ApiException or HttpRequestException)
+        {
+            Error = ex.Message;
+        }
+        finally
+        {
+            Loading = false;
+        }
+    }
+
+    private async Task SendCode()
+    {
+        Error = null;
+        try
+        {
+            await AuthState.SendVerificationCodeAsync(Model.UserName, VerificationCodeType.SignUp);
+        }
+        catch (Exception ex) when (ex is InvalidOperationException or Welrevel.Extensions.Exceptions.ApiException or HttpRequestException)
+        {
+            Error = ex.Message;
+        }
     }
 
     private void OnUserNameChanged(string username)
