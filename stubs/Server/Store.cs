@@ -94,7 +94,7 @@ public sealed partial class Store(ILogger<Store> logger, IHubContext<EventBusHub
     }
 
     /// <summary>Makes a 6-digit code for the user name and the purpose (VerificationCodeType) and writes it to the log.</summary>
-    public void SendCode(string? userName, int type)
+    public string SendCode(string? userName, int type)
     {
         userName = CheckUserName(userName);
         var exists = _users.ContainsKey(userName);
@@ -106,6 +106,7 @@ public sealed partial class Store(ILogger<Store> logger, IHubContext<EventBusHub
         var code = RandomNumberGenerator.GetInt32(0, 1_000_000).ToString("D6");
         _codes[(userName, type)] = (code, DateTimeOffset.UtcNow.AddMinutes(10));
         logger.LogWarning("Verification code for {UserName} (type {Type}): {Code}", userName, type, code);
+        return code;
     }
 
     void UseCode(string userName, int type, string? code)
