@@ -85,6 +85,23 @@ public static class UserInfoExtensions
         return list.AsReadOnly();
     }
 
+    public static IReadOnlyList<SocialPlatform> GetSubscribedPlatforms(this UserInfo userInfo)
+    {
+        return GetSubscribedPlatforms(userInfo, ServiceCapabilities.MatrixSocialSimulate);
+    }
+
+    /// <summary>
+    /// Whether any platform is available: a lifetime or unexpired subscription, or (<paramref name="includeTrial"/>) a running trial.
+    /// </summary>
+    public static bool HasAvailableSubscription(this UserInfo userInfo, bool includeTrial = true)
+    {
+        var ts = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+        return userInfo.IsInternalUser ||
+            (includeTrial && userInfo.TrialEndedAt > ts) ||
+            userInfo.Subscriptions.Any(x => x.ExpiredAt == 0 || x.ExpiredAt > ts);
+    }
+
     public static bool HasAvailableSubscription(this UserInfo userInfo, SocialPlatformId platformId)
     {
         if (platformId == SocialPlatformId.General)
