@@ -42,7 +42,7 @@ public sealed class TokenAuthHandler(IOptionsMonitor<AuthenticationSchemeOptions
     {
         Response.StatusCode = 401;
         return Response.WriteAsJsonAsync(new ApiErrorBody(ApiErrorException.Auth,
-            _expired ? AuthError.TicketExpired : AuthError.TicketInvalid, "unauthorized"));
+            _expired ? AuthError.TicketExpired : AuthError.TicketInvalid, AuthError.Describe(_expired ? AuthError.TicketExpired : AuthError.TicketInvalid)));
     }
 }
 

@@ -15,7 +15,7 @@ public sealed class ApiErrorException(int code, int subCode, string? description
     public const int Auth = 100;
     public int Code { get; } = code;
     public int SubCode { get; } = subCode;
-    public string? Description { get; } = description;
+    public string? Description { get; } = description ?? AuthError.Describe(subCode);
 }
 
 /// <summary>The sub codes of Norvilio.Identity.AuthErrorCode that this server answers.</summary>
@@ -25,6 +25,15 @@ public static class AuthError
         PasswordInvalid = 9, UserNameOrPasswordWrong = 10, VerificationCodeMissing = 11, VerificationCodeWrong = 13,
         EmailAddressInvalid = 14, EmailAddressExists = 15, PhoneNumberInvalid = 16, PhoneNumberExists = 17,
         DeviceIdInvalid = 19, TicketExpired = 21, TicketInvalid = 22;
+
+    public static string? Describe(int subCode) => subCode switch
+    {
+        NotSupportGrant => "不支持的登录方式",
+        AccountNotExists => "账号不存在",
+        TicketExpired => "登录已过期",
+        TicketInvalid => "登录已失效",
+        _ => null,
+    };
 }
 
 public sealed class User
