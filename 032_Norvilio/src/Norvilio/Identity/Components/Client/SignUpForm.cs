@@ -42,7 +42,7 @@ public partial class SignUpForm : ComponentBase
     {
         Dispatcher.Notify(new OpenWindowAction(AuthState.Brand.GetTermsUrl(), Loc["label.terms"], false)
         {
-            Action = UrlAction.OpenAppInWindow,
+            Action = UrlAction.TermsPrivacy,
             
         });
     }
@@ -51,7 +51,7 @@ public partial class SignUpForm : ComponentBase
     {
         Dispatcher.Notify(new OpenWindowAction(AuthState.Brand.GetPrivacyUrl(), Loc["label.privacy"], false)
         {
-            Action = UrlAction.OpenAppInWindow
+            Action = UrlAction.TermsPrivacy
         });
     }
 
