@@ -16,7 +16,6 @@ public partial class AuthView : ComponentBase
     }
 
     [Parameter]
-    [SupplyParameterFromQuery]
     public string? ReturnUrl { get; set; }
 
     [Inject] private AuthState AuthState { get; set; } = default!;
