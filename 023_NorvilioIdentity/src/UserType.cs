@@ -14,6 +14,8 @@ public enum UserType
     Demo = 3,
     [Description("测试")]
     Tester = 4,
+    [Description("专家")]
+    Expert = 5,
 
     #region AspNet.Identity role
     [Description("管理")]
