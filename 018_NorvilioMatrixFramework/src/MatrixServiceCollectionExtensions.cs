@@ -1,0 +1,27 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Norvilio.MatrixFramework.Stores;
+
+namespace Norvilio.MatrixFramework;
+
+public static class MatrixServiceCollectionExtensions
+{
+    public static IServiceCollection AddMatrix(this IServiceCollection services, Action<MatrixOptions> configure)
+    {
+        var options = new MatrixOptions();
+        configure(options);
+        services.AddSingleton(options);
+        services.AddSingleton<MatrixState>();
+        return services;
+    }
+
+    /// <summary>
+    /// The matrix database: <c>{systemDataFolder}/{name}.db</c>.
+    /// </summary>
+    public static IServiceCollection AddMatrixDbContext(this IServiceCollection services, string systemDataFolder, string name = "autorun")
+    {
+        Directory.CreateDirectory(systemDataFolder);
+        var path = Path.Combine(systemDataFolder, $"{name}.db");
+        return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
+    }
+}
