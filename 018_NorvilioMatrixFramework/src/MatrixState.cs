@@ -198,6 +198,14 @@ public partial class MatrixState
         return SaveAsync(account, cancellationToken);
     }
 
+    public async Task UpdateAsync(IEnumerable<MatrixAccount> accounts, Action<MatrixAccount> update, CancellationToken cancellationToken = default)
+    {
+        var items = accounts.ToList();
+        items.ForEach(update);
+        await WriteAsync(db => db.Accounts.UpdateRange(items), cancellationToken).ConfigureAwait(false);
+        AcceptChanges();
+    }
+
     public Task UpdateAsync(MatrixBrowser browser, Action<MatrixBrowser> update, CancellationToken cancellationToken = default)
     {
         update(browser);

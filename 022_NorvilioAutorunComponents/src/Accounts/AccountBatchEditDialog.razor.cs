@@ -25,6 +25,23 @@ public partial class AccountBatchEditDialog : ComponentBase
 
     private bool Saving;
 
+    /// <summary>
+    /// Sets the chosen weight level and tags on every selected account; what was not chosen stays.
+    /// </summary>
+    private async Task Confirm()
+    {
+        Saving = true;
+        await State.UpdateAsync(SelectedItems, account =>
+        {
+            if (WeightLevel.HasValue)
+                account.WeightLevel = WeightLevel.Value;
+            if (Tags.Count > 0)
+                account.TagIds = Tags.Select(x => x.Id).ToList();
+        });
+        Saving = false;
+        await DialogInstance.CloseAsync();
+    }
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<FluentDialogBody>(0);

@@ -24,6 +24,8 @@ public partial class ToggleButton : ComponentBase
     [Inject]
     IStringLocalizer Localizer { get; set; }
 
+    private Task Click() => CheckedChanged.InvokeAsync(!Checked);
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "button");
