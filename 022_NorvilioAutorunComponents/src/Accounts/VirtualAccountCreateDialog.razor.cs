@@ -1,9 +1,6 @@
 using Norvilio.MatrixFramework;
-using Norvilio.MatrixFramework.Automation;
-using Norvilio.MatrixFramework.Omni;
 using Norvilio.ObjectStorage;
 using Norvilio.SocialSdk;
-using Norvilio.SocialSdk.Automation.Automation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -28,6 +25,21 @@ public partial class VirtualAccountCreateDialog:ComponentBase
     
     [Inject] private MatrixState State { get; set; } = null!;
     [Inject] private IStringLocalizer Localizer { get; set; } = null!;
+
+    private async Task Create()
+    {
+        Running = true;
+        try
+        {
+            await State.CreateVirtualAccountsAsync(10);
+        }
+        finally
+        {
+            Running = false;
+        }
+        if (DialogInstance is not null)
+            await DialogInstance.CloseAsync();
+    }
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {

@@ -18,6 +18,7 @@ public class MatrixStateTests : IDisposable
             {
                 o.UserDataDirectory = Path.Combine(folder, "userdata");
                 o.ScreenshotDirectory = Path.Combine(folder, "screenshots");
+                o.AvatarDirectory = Path.Combine(folder, "avatars");
             })
             .AddMatrixDbContext(folder, "autorun")
             .BuildServiceProvider();
@@ -77,5 +78,22 @@ public class MatrixStateTests : IDisposable
         await state.DeleteTagAsync(first);
 
         Assert.All((await LoadAsync(_folder)).Accounts, x => Assert.DoesNotContain(first.Id, x.TagIds));
+    }
+
+    [Fact]
+    public async Task VirtualAccountsAreSignedInDemoAccountsWithTheirOwnEnvironmentAndAvatar()
+    {
+        var state = await LoadAsync(_folder);
+
+        await state.CreateVirtualAccountsAsync(10);
+
+        Assert.Equal(10, state.Accounts.Count);
+        Assert.Equal(10, state.Browsers.Count);
+        Assert.All(state.Accounts, x =>
+        {
+            Assert.Equal(SocialPlatformId.Virtual, x.Platform.Id);
+            Assert.Equal(SocialLoginStatus.LoggedIn, x.LoginStatus);
+            Assert.True(File.Exists(Path.Combine(_folder, "avatars", $"{x.Id}.svg")));
+        });
     }
 }
