@@ -96,4 +96,22 @@ public class MatrixStateTests : IDisposable
             Assert.True(File.Exists(Path.Combine(_folder, "avatars", $"{x.Id}.svg")));
         });
     }
+
+    [Fact]
+    public async Task AnExportedEnvironmentImportsAsANewOneWithItsAccountsAndProfile()
+    {
+        var state = await LoadAsync(_folder);
+        await state.AddAccountsAsync([new MatrixAccount { Platform = SocialPlatform.TikTok, Username = "a", Password = "p" }]);
+        var browser = state.Browsers[0];
+        Directory.CreateDirectory(Path.Combine(browser.UserDataFolder, "Default"));
+        await File.WriteAllTextAsync(Path.Combine(browser.UserDataFolder, "Default", "Cookies"), "c");
+
+        var imported = await state.ImportBrowserAsync(await state.ExportBrowserAsync(browser));
+
+        Assert.NotEqual(browser.Id, imported.Id);
+        Assert.Equal("c", await File.ReadAllTextAsync(Path.Combine(imported.UserDataFolder, "Default", "Cookies")));
+        var account = Assert.Single(imported.LinkedAccounts);
+        Assert.Equal(("a", "p", SocialPlatformId.TikTok), (account.Username, account.Password, account.Platform.Id));
+        Assert.Equal(2, (await LoadAsync(_folder)).Accounts.Count);
+    }
 }
