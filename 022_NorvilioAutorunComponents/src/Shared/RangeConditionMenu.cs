@@ -11,7 +11,7 @@ namespace Norvilio.Autorun.Components.Shared
     using global::Microsoft.Extensions.Localization;
     using global::Norvilio.MatrixFramework.Flow;
     using global::Microsoft.FluentUI.AspNetCore.Components;
-    using global::Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+    using static global::Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
 
     public partial class RangeConditionMenu : global::Microsoft.AspNetCore.Components.ComponentBase
     {

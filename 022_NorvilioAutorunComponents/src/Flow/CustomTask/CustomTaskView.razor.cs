@@ -15,7 +15,7 @@ using Welrevel.Extensions.Blazor;
 
 namespace Norvilio.Autorun.Components.Flow.CustomTask;
 
-public partial class CustomTaskView
+public partial class CustomTaskView : ComponentBase
 {
     private FluentDataGrid<CustomTaskItem> DataGrid;
 

@@ -9,7 +9,7 @@ using Welrevel.Extensions.Blazor;
 
 namespace Norvilio.Autorun.Components.Flow.Settings;
 
-public partial class SearchTermCreateDialog
+public partial class SearchTermCreateDialog : ComponentBase
 {
     /// <summary>
     /// Passed to the dialog as its Content. Both members are required, so whoever opens the dialog
