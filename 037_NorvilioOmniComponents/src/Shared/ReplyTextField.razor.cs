@@ -34,16 +34,16 @@ public class ReplyTextField : ComponentBase
         var translateAnchor = "tr-" + id;
         var quickReplyAnchor = "qr-" + id;
 
-        builder.OpenComponent<FluentTextField>(0);
+        builder.OpenComponent<FluentTextInput>(0);
         builder.AddComponentParameter(1, "Class", "w-full");
         builder.AddComponentParameter(2, "AutoComplete", "off");
         builder.AddComponentParameter(3, "Immediate", true);
-        builder.AddComponentParameter(4, "Maxlength", Maxlength);
-        builder.AddComponentParameter(5, "Appearance", FluentInputAppearance.Outline);
+        builder.AddComponentParameter(4, "MaxLength", Maxlength);
+        builder.AddComponentParameter(5, "Appearance", TextInputAppearance.Outline);
         builder.AddComponentParameter(6, "Placeholder", Placeholder);
         builder.AddComponentParameter(7, "Value", Value);
         builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<string?>(this, ValueChanged));
-        builder.AddComponentParameter(9, "ChildContent", (RenderFragment)(content =>
+        builder.AddComponentParameter(9, "EndTemplate", (RenderFragment)(content =>
         {
             content.OpenElement(10, "div");
             content.AddAttribute(11, "class", "flex gap-3 items-center h-full");
