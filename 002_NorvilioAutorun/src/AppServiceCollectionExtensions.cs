@@ -15,7 +15,7 @@ namespace Norvilio.Autorun
 {
     internal static class AppServiceCollectionExtensions
     {
-        public static readonly string AppIcon = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"wwwroot\favicon.ico");
+        public static readonly string AppIcon = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wwwroot", "favicon.ico");
 
         static AppServiceCollectionExtensions()
         {

@@ -114,7 +114,7 @@ internal class Program
 
 		app.Services.AddFaceRecognitionClient(options =>
 		{
-			options.BaseAddress = "http://203.0.113.10:8001/api/v3/";
+			options.BaseAddress = configuration.FaceRecognitionAddress;
 		});
 
 		app.Services.AddSocailAutomationServices();

@@ -134,7 +134,7 @@ namespace Lantern.Blazor
                     {
                         headers.TryGetValue("Content-Type", out var contentType);
                         e.Response = WebView.Environment.CreateWebResourceResponse(
-                            content, 200, "OK", $"Content-Type: {contentType}");
+                            content, statusCode, statusMessage, $"Content-Type: {contentType}");
                     }
                 }
             };
