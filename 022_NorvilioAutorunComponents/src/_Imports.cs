@@ -45,17 +45,9 @@ global using Welrevel.GeoNames.Models;
 
 global using Norvilio.Components;
 
-global using LanternUI.Lantern.Core;
-global using LanternUI.Lantern.Extensions;
-global using LanternUI.Lantern.Models;
-global using LanternUI.Lantern.Systems.Animation;
-global using LanternUI.Lantern.Systems.Dispatcher;
-global using LanternUI.Lantern.Systems.Dispatcher.Extensions;
-global using LanternUI.Lantern.Systems.Events;
 
 global using Microsoft.AspNetCore.Components.Extensions;
 
-global using Lantern = LanternUI.Lantern.Core.Lz;
 
 //ActionDispatcher
 global using SourceGeneration.ChangeTracking;
