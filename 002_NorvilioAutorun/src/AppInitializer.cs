@@ -1,3 +1,4 @@
+using Norvilio.Identity;
 using Microsoft.Extensions.Hosting;
 using System.Threading;
 using System.Threading.Tasks;
@@ -5,12 +6,12 @@ using System.Threading.Tasks;
 namespace Norvilio.Autorun;
 
 /// <summary>
-/// Started by the Lantern app when it is built, before the main window opens; the areas' start-up
-/// work (databases, sign-in, states) is added here as they land.
+/// Started by the Lantern app when it is built, before the main window opens: restores the sign-in
+/// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
-internal class AppInitializer : IHostedService
+internal class AppInitializer(AuthState authState) : IHostedService
 {
-    public Task StartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+    public Task StartAsync(CancellationToken cancellationToken) => authState.RestoreAsync(cancellationToken);
 
     public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
 }
