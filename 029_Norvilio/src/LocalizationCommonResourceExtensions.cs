@@ -11,6 +11,6 @@ public static class LocalizationCommonResourceExtensions
     /// <param name="builder">The service collection.</param>
     public static IServiceCollection AddLocalizationCommonResource(this IServiceCollection builder)
     {
-        return builder.AddLocalizationResource(string.Empty, "common", "Norvilio.Localization");
+        return builder.AddLocalizationResource(string.Empty, "common", typeof(LocalizationCommonResourceExtensions).Assembly.GetName().Name!);
     }
 }

@@ -1,7 +1,9 @@
 using Avalonia.Controls;
 using Avalonia.Threading;
 using Lantern;
+using Microsoft.Extensions.DependencyInjection;
 using Norvilio.Components;
+using Norvilio.Identity;
 
 namespace Norvilio.Autorun.Tests.Shell;
 
@@ -15,7 +17,9 @@ public class ShellTests
     {
         Environment.SetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS", "--headless");
         var configuration = HybridConfiguration.GetConfiguration("autorun", [$"--SystemDataFolder={Directory.CreateTempSubdirectory().FullName}"]);
-        var app = AppServiceCollectionExtensions.UseHybridApp(LanternAppBuilder.CreateDefault([]), configuration).Build(ShutdownMode.OnMainWindowClose);
+        var builder = AppServiceCollectionExtensions.UseHybridApp(LanternAppBuilder.CreateDefault([]), configuration);
+        builder.Services.AddLogging().AddIdentityClient(auth => auth.BaseAddress = configuration.ServerAddress);
+        var app = builder.Build(ShutdownMode.OnMainWindowClose);
         var run = new Thread(app.Run);
         run.Start();
 

@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Welrevel.Extensions.Localization;
+using SourceGeneration.ActionDispatcher;
 
 namespace Norvilio.Components.Hybrid;
 
@@ -12,7 +13,7 @@ public static class HybridServiceCollectionExtensions
 {
     /// <summary>
     /// Registers what the hybrid app's components need: localization (for UseStaticStringLocalizer), FluentUI,
-    /// authorization with a settable state, the device info and the configuration.
+    /// the action dispatcher, authorization with a settable state, the device info and the configuration.
     /// </summary>
     public static IServiceCollection AddHybridServices(this IServiceCollection services, HybridConfiguration configuration)
     {
@@ -20,6 +21,7 @@ public static class HybridServiceCollectionExtensions
         services.AddCompositeLocalization();
         services.AddLocalizationCommonResource();
         services.AddFluentUIComponents();
+        services.AddActionDispatcher();
         services.AddAuthorizationCore();
         services.AddCascadingAuthenticationState();
         services.TryAddSingleton<AuthenticationStateProvider, SetableAuthenticationStateProvider>();
