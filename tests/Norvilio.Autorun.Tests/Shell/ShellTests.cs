@@ -22,19 +22,31 @@ public class ShellTests
         var app = builder.Build(ShutdownMode.OnMainWindowClose);
         var run = new Thread(app.Run);
         run.Start();
-
-        var text = "";
-        for (var i = 0; i < 120 && !text.Contains("window-control-bar"); i++)
+        Func<string, Task<string>> script = js => ((BrowserWindow)app.MainWindow).WebView.ExecuteScriptAsync(js);
+        try
         {
-            await Task.Delay(500);
-            var window = app.MainWindow as BrowserWindow;
-            var webView = window is null ? null : await Dispatcher.UIThread.InvokeAsync(() => window.WebView);
-            // A script sent while the page navigates fails; the next round asks again.
-            try { text = await webView!.ExecuteScriptAsync("document.querySelector('app').innerHTML"); } catch { }
+            // The first page, then a click on its maximize button, which the window follows.
+            Assert.Contains("window-control-bar", await WaitForAsync(() => script("document.querySelector('app').innerHTML"), r => r.Contains("window-control-bar")));
+            await script("document.querySelectorAll('.window-control-bar fluent-button')[1].click()");
+            Assert.Equal(WindowState.Maximized, await WaitForAsync(
+                () => Task.FromResult(Dispatcher.UIThread.Invoke(() => app.MainWindow.WindowState)), s => s == WindowState.Maximized));
         }
-        Assert.Contains("window-control-bar", text);
-
-        Dispatcher.UIThread.Invoke(() => app.MainWindow.Close());
+        finally
+        {
+            Dispatcher.UIThread.Invoke(() => app.MainWindow?.Close());
+        }
         Assert.True(run.Join(TimeSpan.FromSeconds(30)));
+    }
+
+    private static async Task<T> WaitForAsync<T>(Func<Task<T>> read, Func<T, bool> done)
+    {
+        var value = default(T);
+        for (var i = 0; i < 120; i++)
+        {
+            // Before the WebView exists, or while the page navigates, a read fails: the next round reads again.
+            try { if (done(value = await read())) break; } catch { }
+            await Task.Delay(500);
+        }
+        return value!;
     }
 }
