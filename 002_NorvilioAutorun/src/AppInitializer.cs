@@ -1,0 +1,17 @@
+using Norvilio.Identity;
+using Microsoft.Extensions.Hosting;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Norvilio.Autorun;
+
+/// <summary>
+/// Started by the Lantern app when it is built, before the main window opens: restores the sign-in
+/// from the stored credentials. The other areas' start-up work is added here as they land.
+/// </summary>
+internal class AppInitializer(AuthState authState) : IHostedService
+{
+    public Task StartAsync(CancellationToken cancellationToken) => authState.RestoreAsync(cancellationToken);
+
+    public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+}
