@@ -15,6 +15,10 @@ public static class MatrixServiceCollectionExtensions
         return services;
     }
 
+    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services;
+
+    public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder) => services;
+
     /// <summary>
     /// The matrix database: <c>{systemDataFolder}/{name}.db</c>.
     /// </summary>
