@@ -93,7 +93,8 @@ public partial class MatrixAccount
     /// </summary>
     public async Task TryUpdateCookieAsync(CancellationToken cancellationToken = default)
     {
-        var cookies = Browser is null ? null : await Browser.GetCookiesAsync(cancellationToken).ConfigureAwait(false);
+        var url = MatrixBrowser.GetHomeUrl(Platform);
+        var cookies = Browser is null || url is null ? null : await Browser.GetCookiesAsync(url, cancellationToken).ConfigureAwait(false);
         if (cookies is null)
             return;
 

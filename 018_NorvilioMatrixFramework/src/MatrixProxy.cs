@@ -1,8 +1,8 @@
 namespace Norvilio.MatrixFramework;
 
 /// <summary>
-/// A proxy an environment goes out through. http and socks5 go straight to the browser; other
-/// protocols go through the proxy core (xray), which listens on <see cref="LocalPort"/>.
+/// A proxy an environment goes out through. One with credentials goes through the proxy core
+/// (MatrixProxyCore), which listens for it on <see cref="LocalPort"/>.
 /// </summary>
 public class MatrixProxy
 {
@@ -10,7 +10,7 @@ public class MatrixProxy
 
     public string? Name { get; set; }
 
-    /// <summary>http, https, socks5, or a protocol of the proxy core (vmess, vless, trojan, shadowsocks).</summary>
+    /// <summary>http, https or socks5.</summary>
     public string Protocol { get; set; } = "http";
 
     public string Host { get; set; } = string.Empty;
@@ -21,7 +21,7 @@ public class MatrixProxy
 
     public string? Password { get; set; }
 
-    /// <summary>Local socks port of the proxy core for this proxy; 0 when it needs none.</summary>
+    /// <summary>Local socks port of the proxy core for this proxy; 0 when it has no credentials.</summary>
     public int LocalPort { get; set; }
 
     public long CreatedAt { get; set; }

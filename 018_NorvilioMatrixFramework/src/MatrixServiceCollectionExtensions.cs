@@ -12,6 +12,7 @@ public static class MatrixServiceCollectionExtensions
         configure(options);
         services.AddSingleton(options);
         services.AddSingleton<MatrixState>();
+        services.AddSingleton<EnvironmentState>();
         return services;
     }
 

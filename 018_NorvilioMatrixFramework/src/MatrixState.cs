@@ -23,6 +23,7 @@ public partial class MatrixState
     {
         Options = options;
         Services = services;
+        ProxyCore = new MatrixProxyCore(options);
         _dbFactory = dbFactory;
         _logger = logger;
     }
@@ -30,6 +31,8 @@ public partial class MatrixState
     public MatrixOptions Options { get; }
 
     public IServiceProvider Services { get; }
+
+    public MatrixProxyCore ProxyCore { get; }
 
     public partial LoadState LoadState { get; set; }
 
@@ -75,6 +78,7 @@ public partial class MatrixState
         Proxies = [.. proxies];
         Browsers = [.. browsers.OrderBy(x => x.CreatedAt)];
         Accounts = [.. accounts.OrderBy(x => x.CreatedAt)];
+        ProxyCore.Apply(Proxies);
         LoadState = LoadState.Loaded;
         AcceptChanges();
     }
@@ -277,8 +281,11 @@ public partial class MatrixState
         if (proxy.Id == Guid.Empty)
             proxy.Id = Guid.NewGuid();
         proxy.CreatedAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        if (!string.IsNullOrEmpty(proxy.Username))
+            proxy.LocalPort = MatrixProxyCore.GetFreePort();
         await WriteAsync(db => db.Proxies.Add(proxy)).ConfigureAwait(false);
         Proxies.Add(proxy);
+        ProxyCore.Apply(Proxies);
         AcceptChanges();
     }
 
@@ -296,6 +303,7 @@ public partial class MatrixState
             db.Browsers.UpdateRange(browsers);
         }).ConfigureAwait(false);
         Proxies.Remove(proxy);
+        ProxyCore.Apply(Proxies);
         AcceptChanges();
     }
 

@@ -77,6 +77,7 @@ public class BrowserWindow : Window, IBrowserWindow
             Options.IsWebSecurityDisabled ? "--disable-web-security" : null,
             Options.IsMuted ? "--mute-audio" : null,
             Options.IsGpuDisabled ? "--disable-gpu" : null,
+            Options.ProxyServer is null ? null : $"--proxy-server={Options.ProxyServer}",
             Options.Width > 0 && Options.Height > 0 ? $"--window-size={Options.Width},{Options.Height}" : null];
         var environment = await CoreWebView2Environment.CreateAsync(null, Options.IsInPrivateMode ? null : Options.UserDataFolder,
             new CoreWebView2EnvironmentOptions { AdditionalBrowserArguments = string.Join(' ', arguments.Where(a => a is not null)) });

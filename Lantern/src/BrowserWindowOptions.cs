@@ -22,6 +22,8 @@ public class BrowserWindowOptions
     public bool IsExclusiveUserDataFolderAccess { get; set; }
     public bool IsInPrivateMode { get; set; }
     public List<string>? InjectScripts { get; set; }
+    /// <summary>The proxy the WebView goes out through (scheme://host:port); null for direct.</summary>
+    public string? ProxyServer { get; set; }
 
     public bool IsScriptEnabled { get; set; } = true;
     public bool IsWebMessageEnabled { get; set; } = true;

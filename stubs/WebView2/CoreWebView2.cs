@@ -11,6 +11,12 @@ public enum CoreWebView2WebResourceContext
     All,
 }
 
+public enum CoreWebView2CapturePreviewImageFormat
+{
+    Png,
+    Jpeg,
+}
+
 public class CoreWebView2Settings
 {
     public bool IsScriptEnabled { get; set; } = true;
@@ -48,6 +54,8 @@ public class CoreWebView2
     public CoreWebView2Environment Environment { get; }
 
     public CoreWebView2Settings Settings { get; } = new();
+
+    public CoreWebView2CookieManager CookieManager => new(Page);
 
     public event EventHandler<CoreWebView2WebMessageReceivedEventArgs>? WebMessageReceived;
 
@@ -147,6 +155,13 @@ public class CoreWebView2
     /// <summary>Runs the script in the page and returns its result as JSON.</summary>
     public async Task<string> ExecuteScriptAsync(string javaScript)
         => (await Page.EvaluateExpressionAsync<System.Text.Json.JsonElement?>(javaScript))?.GetRawText() ?? "null";
+
+    /// <summary>Writes a picture of the page as it shows now to <paramref name="imageStream"/>.</summary>
+    public async Task CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat imageFormat, Stream imageStream)
+        => await imageStream.WriteAsync(await Page.ScreenshotDataAsync(new ScreenshotOptions
+        {
+            Type = imageFormat == CoreWebView2CapturePreviewImageFormat.Png ? ScreenshotType.Png : ScreenshotType.Jpeg,
+        }));
 }
 
 public class CoreWebView2WebMessageReceivedEventArgs : EventArgs

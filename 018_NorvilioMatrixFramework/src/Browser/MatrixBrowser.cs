@@ -58,7 +58,7 @@ public partial class MatrixBrowser
     /// The environment's cookies: read from its window when open, else its accounts' caches.
     /// </summary>
     public async Task<List<MatrixCookie>> GetAllCookiesAsync(CancellationToken cancellationToken = default)
-        => await GetCookiesAsync(cancellationToken).ConfigureAwait(false)
+        => await GetCookiesAsync(null, cancellationToken).ConfigureAwait(false)
            ?? LinkedAccounts.SelectMany(x => x.CookiesCache ?? []).DistinctBy(x => (x.Name, x.Domain, x.Path)).ToList();
 
     /// <summary>

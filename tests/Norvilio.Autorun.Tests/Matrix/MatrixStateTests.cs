@@ -19,6 +19,7 @@ public class MatrixStateTests : IDisposable
                 o.UserDataDirectory = Path.Combine(folder, "userdata");
                 o.ScreenshotDirectory = Path.Combine(folder, "screenshots");
                 o.AvatarDirectory = Path.Combine(folder, "avatars");
+                o.XrayConfigurePath = Path.Combine(folder, "xray-config.json");
             })
             .AddMatrixDbContext(folder, "autorun")
             .BuildServiceProvider();
@@ -113,5 +114,23 @@ public class MatrixStateTests : IDisposable
         var account = Assert.Single(imported.LinkedAccounts);
         Assert.Equal(("a", "p", SocialPlatformId.TikTok), (account.Username, account.Password, account.Platform.Id));
         Assert.Equal(2, (await LoadAsync(_folder)).Accounts.Count);
+    }
+
+    [Fact]
+    public async Task AProxyWithCredentialsIsRoutedThroughTheProxyCoreAndADeletedOneLeavesItsEnvironmentsDirect()
+    {
+        var state = await LoadAsync(_folder);
+        await state.AddProxyAsync(new MatrixProxy { Protocol = "socks5", Host = "10.0.0.2", Port = 1080, Username = "u", Password = "p" });
+        var proxy = state.Proxies[0];
+        var browser = await state.AddBrowserAsync();
+        await state.UpdateAsync(browser, x => x.ProxyId = proxy.Id);
+
+        var config = System.Text.Json.JsonDocument.Parse(await File.ReadAllTextAsync(Path.Combine(_folder, "xray-config.json"))).RootElement;
+        Assert.Equal(proxy.LocalPort, config.GetProperty("inbounds")[0].GetProperty("port").GetInt32());
+        Assert.Equal("u", config.GetProperty("outbounds")[0].GetProperty("settings").GetProperty("servers")[0].GetProperty("users")[0].GetProperty("user").GetString());
+
+        await state.DeleteProxyAsync(proxy);
+
+        Assert.Null((await LoadAsync(_folder)).Browsers.Single().ProxyId);
     }
 }
