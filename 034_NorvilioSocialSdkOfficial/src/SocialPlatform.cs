@@ -17,6 +17,16 @@ public enum SocialPlatformId
 }
 
 /// <summary>
+/// What the automation (the simulated browser) can do on a platform.
+/// </summary>
+[Flags]
+public enum SocialAutomationSupports
+{
+    None = 0,
+    Login = 1,
+}
+
+/// <summary>
 /// The platform catalogue: one instance per platform.
 /// </summary>
 public sealed class SocialPlatform
@@ -31,12 +41,14 @@ public sealed class SocialPlatform
 
     public string Name { get; }
 
+    public SocialAutomationSupports AutomationSupports { get; private init; }
+
     public static readonly SocialPlatform General = new(SocialPlatformId.General, "通用");
-    public static readonly SocialPlatform TikTok = new(SocialPlatformId.TikTok, "TikTok");
-    public static readonly SocialPlatform Facebook = new(SocialPlatformId.Facebook, "Facebook");
-    public static readonly SocialPlatform Instagram = new(SocialPlatformId.Instagram, "Instagram");
-    public static readonly SocialPlatform X = new(SocialPlatformId.X, "X");
-    public static readonly SocialPlatform Threads = new(SocialPlatformId.Threads, "Threads");
+    public static readonly SocialPlatform TikTok = new(SocialPlatformId.TikTok, "TikTok") { AutomationSupports = SocialAutomationSupports.Login };
+    public static readonly SocialPlatform Facebook = new(SocialPlatformId.Facebook, "Facebook") { AutomationSupports = SocialAutomationSupports.Login };
+    public static readonly SocialPlatform Instagram = new(SocialPlatformId.Instagram, "Instagram") { AutomationSupports = SocialAutomationSupports.Login };
+    public static readonly SocialPlatform X = new(SocialPlatformId.X, "X") { AutomationSupports = SocialAutomationSupports.Login };
+    public static readonly SocialPlatform Threads = new(SocialPlatformId.Threads, "Threads") { AutomationSupports = SocialAutomationSupports.Login };
     public static readonly SocialPlatform Website = new(SocialPlatformId.Website, "网站");
     public static readonly SocialPlatform Demo = new(SocialPlatformId.Virtual, "演示");
 

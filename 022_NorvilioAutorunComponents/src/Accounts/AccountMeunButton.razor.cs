@@ -1,9 +1,7 @@
 using Norvilio.Identity;
-using Norvilio.Identity.Components.Accounts;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Components;
 using Norvilio.MatrixFramework.Components.Accounts;
-using Norvilio.MatrixFramework.Notifications;
 using Norvilio.Notifications;
 using Norvilio.Components;
 using Norvilio.SocialSdk;
@@ -16,6 +14,7 @@ using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
 using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.Extensions.Localization;
 using Welrevel.Extensions.Blazor;
+using SourceGeneration.ActionDispatcher;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -58,6 +57,33 @@ public partial class AccountMeunButton: StateComponentBase
     {
         return DialogService.ShowBrowserCreateDialogAsync(Localizer["mtx:action.browser.add"]);
     }
+
+    /// <summary>
+    /// Adds an account of the platform in an environment of its own and opens it to sign in.
+    /// </summary>
+    async Task Create(SocialPlatform platform)
+    {
+        var account = new MatrixAccount { Platform = platform };
+        await State.AddAccountsAsync([account]);
+        await account.OpenWindowAsync();
+    }
+
+    Task Import() => DialogService.ShowDialogAsync<Norvilio.MatrixFramework.Components.Browser.BrowserImportDialog>(options =>
+    {
+        options.Header.Title = Localizer["mtx:action.browser.import"];
+        options.Header.CloseAction.Visible = true;
+        options.Modal = true;
+        options.Width = "600px";
+    });
+
+    Task Import(SocialPlatform platform) => DialogService.ShowDialogAsync<AccountImportDialog>(options =>
+    {
+        options.Header.Title = $"{Localizer["mtx:action.account.import"]} ({platform.Name})";
+        options.Header.CloseAction.Visible = true;
+        options.Modal = true;
+        options.Width = "600px";
+        options.Parameters.Add(nameof(AccountImportDialog.Content), platform);
+    });
 
     /// <summary>
     /// Opens as a modal with a visible close button.
