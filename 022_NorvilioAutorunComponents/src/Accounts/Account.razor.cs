@@ -173,6 +173,99 @@ public partial class Account : StateComponentBase
         options.Width = "800px";
         options.Parameters.Add(nameof(TagEditDialog.Content), MatrixTagType.Account);
     });
+    Task<DialogResult> ShowAccountsDialogAsync(string title, AccountSelectDialogOptions content) =>
+        DialogService.ShowDialogAsync<AccountMultipleSelectDialog>(options =>
+        {
+            options.Header.Title = title;
+            options.Header.CloseAction.Visible = true;
+            options.Modal = true;
+            options.Width = "1000px";
+            options.Parameters.Add(nameof(AccountMultipleSelectDialog.Content), content);
+        });
+    async Task Delete()
+    {
+        var result = await ShowAccountsDialogAsync(Localizer["action.delete"], new AccountSelectDialogOptions
+        {
+            SubscribeRequired = false,
+            DangerOperation = true,
+            ConfirmLabel = Localizer["action.delete"],
+            TwoStepConfirmation = "账号的浏览器环境及其数据将一并删除，且无法恢复",
+            PlatformId = Condition.PlatformId,
+            Tag = Condition.Tag,
+            SearchText = SearchText
+        });
+        if (!result.Cancelled && result.Value is List<MatrixAccount> accounts)
+        {
+            foreach (var account in accounts)
+                await account.DeleteAsync();
+        }
+    }
+    async Task Refresh()
+    {
+        var result = await ShowAccountsDialogAsync(Localizer["action.refresh"], new AccountSelectDialogOptions
+        {
+            ConfirmLabel = Localizer["action.refresh"],
+            PlatformId = Condition.PlatformId,
+            Tag = Condition.Tag
+        });
+        if (!result.Cancelled && result.Value is List<MatrixAccount> accounts)
+        {
+            foreach (var account in accounts)
+                account.ExecuteLoginStatusRefreshTask();
+        }
+    }
+    Task Login() => DialogService.ShowDialogAsync<Browser.BrowserLoginBatchDialog>(options =>
+    {
+        options.Header.Title = Localizer["action.signin"]!;
+        options.Header.CloseAction.Visible = true;
+        options.Modal = true;
+        options.Width = "1000px";
+        options.Parameters.Add(nameof(Browser.BrowserLoginBatchDialog.Content), new AccountSelectDialogOptions
+        {
+            LoginStatus = SocialLoginStatus.Initial,
+            DisableLoginStatusSelect = true
+        });
+    });
+    Task UpdateProfile() => DialogService.ShowDialogAsync<Tasks.UpdateProfileDialog>(options =>
+    {
+        options.Header.Title = "昵称&简介";
+        options.Header.CloseAction.Visible = true;
+        options.Modal = true;
+        options.Width = "1000px";
+    });
+    Task UpdateAvatar() => DialogService.ShowDialogAsync<Tasks.UpdateAvatarDialog>(options =>
+    {
+        options.Header.Title = "头像";
+        options.Header.CloseAction.Visible = true;
+        options.Modal = true;
+        options.Width = "1000px";
+    });
+    /// <summary>
+    /// Exports the picked environments to the exports folder.
+    /// </summary>
+    async Task ExportEnv()
+    {
+        var result = await DialogService.ShowDialogAsync<Browser.BrowserMultipleSelectDialog>(options =>
+        {
+            options.Header.Title = Localizer["mtx:action.browser.export"]!;
+            options.Header.CloseAction.Visible = true;
+            options.Modal = true;
+            options.Width = "1000px";
+        });
+        if (!result.Cancelled && result.Value is List<Norvilio.MatrixFramework.Browser.MatrixBrowser> browsers && browsers.Count > 0)
+        {
+            foreach (var browser in browsers)
+                await State.ExportBrowserAsync(browser);
+            await DialogService.ToastSuccessAsync($"已导出 {browsers.Count} 个环境到 {State.ExportDirectory}");
+        }
+    }
+    Task Import() => DialogService.ShowDialogAsync<BrowserImportDialog>(options =>
+    {
+        options.Header.Title = Localizer["mtx:action.browser.import"]!;
+        options.Header.CloseAction.Visible = true;
+        options.Modal = true;
+        options.Width = "600px";
+    });
     Task ManageEnv() => DialogService.ShowDialogAsync<BrowserManageDialog>(options =>
     {
         options.Header.Title = Localizer["mtx:label.matrix.settings"]!;

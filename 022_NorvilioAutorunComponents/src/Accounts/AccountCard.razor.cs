@@ -114,6 +114,15 @@ public partial class AccountCard : StateComponentBase
         });
     }
 
+    private async Task ExportEnv()
+    {
+        if (Device is null)
+            return;
+
+        var path = await State.ExportBrowserAsync(Device);
+        await DialogService.ToastSuccessAsync($"已导出到 {path}");
+    }
+
     private Task ImportCookie()
     {
         return DialogService.ShowBrowserImportCookieDialogAsync($"{Localizer["action.import"]} Cookie", Device!);

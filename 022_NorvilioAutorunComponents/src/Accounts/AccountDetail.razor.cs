@@ -128,6 +128,15 @@ public partial class AccountDetail : StateComponentBase
         Navigation.NavigateTo($"/post/publish?accountId={Id}");
     }
 
+    private async Task ExportEnv()
+    {
+        if (Account?.Browser is null)
+            return;
+
+        var path = await State.ExportBrowserAsync(Account.Browser);
+        await Norvilio.Components.Dialogs.IDialogServiceExtensions.ToastSuccessAsync(DialogService, $"已导出到 {path}");
+    }
+
     private Task ExportCookie()
     {
         if (Account?.Browser is null)
