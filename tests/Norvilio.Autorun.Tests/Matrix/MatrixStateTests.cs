@@ -133,4 +133,32 @@ public class MatrixStateTests : IDisposable
 
         Assert.Null((await LoadAsync(_folder)).Browsers.Single().ProxyId);
     }
+
+    [Fact]
+    public async Task ClearingTheBrowserCacheKeepsCookies()
+    {
+        var state = await LoadAsync(_folder);
+        await state.AddAccountsAsync([new MatrixAccount { Platform = SocialPlatform.Demo }]);
+        var profile = Path.Combine(state.Browsers[0].UserDataFolder, "EBWebView", "Default");
+        Directory.CreateDirectory(Path.Combine(profile, "Cache", "Cache_Data"));
+        await File.WriteAllTextAsync(Path.Combine(profile, "Cookies"), "c");
+
+        await state.ClearBrowserCacheAsync();
+
+        Assert.False(Directory.Exists(Path.Combine(profile, "Cache")));
+        Assert.True(File.Exists(Path.Combine(profile, "Cookies")));
+    }
+
+    [Fact]
+    public async Task ImportedCookiesBecomeTheAccountsCacheAndExportAgain()
+    {
+        var state = await LoadAsync(_folder);
+        await state.AddAccountsAsync([new MatrixAccount { Platform = SocialPlatform.TikTok }]);
+        var account = state.Accounts[0];
+
+        await account.Browser!.ImportCookiesAsync([new MatrixCookie { Name = "sid", Value = "1", Domain = ".tiktok.com" }, new MatrixCookie { Name = "tt", Value = "2" }]);
+
+        Assert.Equal("sid=1; tt=2", await (await LoadAsync(_folder)).Accounts[0].GetCookiesAsStringAsync());
+        Assert.Equal(["sid", "tt"], (await account.Browser.GetAllCookiesAsync()).Select(x => x.Name));
+    }
 }
