@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Welrevel.Utils
 {
@@ -31,6 +33,22 @@ namespace Welrevel.Utils
 
                 _sleepDurationProvider = sleepDurationProvider;
                 return this;
+            }
+
+            public async Task<TResult> ExecuteAsync<TResult>(Func<Task<TResult>> action, CancellationToken cancellationToken = default)
+            {
+                for (var attempt = 1; ; attempt++)
+                {
+                    try
+                    {
+                        return await action().ConfigureAwait(false);
+                    }
+                    catch (TException ex) when (attempt <= _retryCount && (predicate == null || predicate(ex)))
+                    {
+                        if (_sleepDurationProvider != null)
+                            await Task.Delay(_sleepDurationProvider(attempt), cancellationToken).ConfigureAwait(false);
+                    }
+                }
             }
 
             public PolicyBuilder<TException> Retry(int retryCount)
