@@ -34,6 +34,7 @@ public class CoreWebView2
 
     private readonly SynchronizationContext _context;
     private readonly List<Regex> _filters = [];
+    private readonly Lock _postingLock = new();
     private Task _posting = Task.CompletedTask;
 
     internal CoreWebView2(CoreWebView2Environment environment, IPage page)
@@ -138,7 +139,7 @@ public class CoreWebView2
     /// <summary>Hands the message to the page's 'message' listeners, in the order posted.</summary>
     public void PostWebMessageAsString(string webMessageAsString)
     {
-        lock (_filters)
+        lock (_postingLock)
         {
             _posting = _posting.ContinueWith(_ => Page.EvaluateFunctionAsync("m => window.chrome.webview.__dispatch(m)", webMessageAsString)).Unwrap();
         }
