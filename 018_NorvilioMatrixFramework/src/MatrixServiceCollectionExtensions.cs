@@ -1,22 +1,31 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Norvilio.MatrixFramework.Stores;
 
 namespace Norvilio.MatrixFramework;
 
-/// <summary>
-/// The Matrix framework's registrations; each registers what its area has so far.
-/// </summary>
 public static class MatrixServiceCollectionExtensions
 {
-    public static IServiceCollection AddMatrix(this IServiceCollection services, Action<MatrixOptions> optionsAction)
+    public static IServiceCollection AddMatrix(this IServiceCollection services, Action<MatrixOptions> configure)
     {
         var options = new MatrixOptions();
-        optionsAction(options);
-        return services.AddSingleton(options);
+        configure(options);
+        services.AddSingleton(options);
+        services.AddSingleton<MatrixState>();
+        return services;
     }
 
     public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services;
 
-    public static IServiceCollection AddMatrixDbContext(this IServiceCollection services, string systemDataFolder, string name) => services;
-
     public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder) => services;
+
+    /// <summary>
+    /// The matrix database: <c>{systemDataFolder}/{name}.db</c>.
+    /// </summary>
+    public static IServiceCollection AddMatrixDbContext(this IServiceCollection services, string systemDataFolder, string name = "autorun")
+    {
+        Directory.CreateDirectory(systemDataFolder);
+        var path = Path.Combine(systemDataFolder, $"{name}.db");
+        return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
+    }
 }
