@@ -269,7 +269,7 @@ public class AutoflowReportList : StateComponentBase
     {
         if (action.Task is AutoflowTask flowTask
             && flowTask.Flow.Id == Flow.Id
-            && flowTask.Status >= MatrixTaskStatus.Succeeded)
+            && flowTask.Status >= MatrixTaskStatus.Completed)
         {
             // The task event can arrive off the render thread, so the refresh is marshalled
             // through InvokeAsync.

@@ -1,0 +1,9 @@
+namespace Norvilio.Tracer;
+
+public enum TraceLevel
+{
+    Debug,
+    Info,
+    Warning,
+    Error,
+}
