@@ -3,11 +3,17 @@ using Microsoft.EntityFrameworkCore;
 namespace Norvilio.MatrixFramework.Stores;
 
 /// <summary>
-/// How often each account did each operation, one row per use (or per counted batch).
+/// How often each account did each operation, one row per use (or per counted batch), and the
+/// risk limit settings of each platform.
 /// </summary>
 public class MatrixUsageDbContext(DbContextOptions<MatrixUsageDbContext> options) : DbContext(options)
 {
     public DbSet<MatrixAccountUsage> AccountUsages { get; set; } = null!;
+
+    /// <summary>
+    /// Keyed by the platform id.
+    /// </summary>
+    public DbSet<MatrixRiskLimitRecord> RiskLimits { get; set; } = null!;
 
     protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
         => configurationBuilder.Properties<DateTimeOffset>().HaveConversion<UnixTimeMillisecondsConverter>();
@@ -26,4 +32,14 @@ public class MatrixAccountUsage
     public long Amount { get; set; }
 
     public MatrixOperationType Type { get; set; }
+}
+
+/// <summary>
+/// The risk limit settings of one platform, as JSON.
+/// </summary>
+public class MatrixRiskLimitRecord
+{
+    public long Id { get; set; }
+
+    public string Content { get; set; } = string.Empty;
 }
