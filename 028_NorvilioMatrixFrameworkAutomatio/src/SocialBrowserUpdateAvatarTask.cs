@@ -16,4 +16,11 @@ public class SocialBrowserUpdateAvatarTask : SocialAccountBrowserTask
     }
 
     public override MatrixOperationType OperationType => MatrixOperationType.UpdatingAvatar;
+
+    protected override async Task ExecuteAsync()
+    {
+        var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
+        await simulator.UpdateAvatarAsync(_filename, _tags, Cancellation).ConfigureAwait(false);
+        UpdateAccount(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false));
+    }
 }

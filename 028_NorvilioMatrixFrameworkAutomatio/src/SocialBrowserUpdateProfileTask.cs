@@ -22,4 +22,11 @@ public class SocialBrowserUpdateProfileTask : SocialAccountBrowserTask
     }
 
     public override MatrixOperationType OperationType => MatrixOperationType.EditingProfile;
+
+    protected override async Task ExecuteAsync()
+    {
+        var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
+        await simulator.UpdateProfileAsync(_fullname, _firstName, _lastName, _bio, Cancellation).ConfigureAwait(false);
+        UpdateAccount(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false));
+    }
 }

@@ -15,4 +15,17 @@ class SocialSetNameTask : MatrixAccountTask
     }
 
     public override MatrixOperationType OperationType => MatrixOperationType.EditingName;
+
+    /// <summary>
+    /// The name is changed on the platform as a profile change with only the name set.
+    /// </summary>
+    protected override async Task ExecuteAsync()
+    {
+        var task = new SocialBrowserUpdateProfileTask(Account, _newName, null, null, null) { Tracer = Tracer };
+        await Scheduler.RunAsync(task, Cancellation).ConfigureAwait(false);
+        if (task.Exception != null)
+        {
+            throw task.Exception;
+        }
+    }
 }

@@ -14,4 +14,10 @@ class SocialSimulateApiAuthorizeTask : SocialAccountBrowserTask
     /// Reports as PerformingBrowserLogin. There is no separate authorize operation type.
     /// </summary>
     public override MatrixOperationType OperationType => MatrixOperationType.PerformingBrowserLogin;
+
+    protected override async Task ExecuteAsync()
+    {
+        var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
+        await simulator.AuthorizeApiAsync(Cancellation).ConfigureAwait(false);
+    }
 }

@@ -13,4 +13,10 @@ public class SocialSimulateLoginStatusRefreshTask : SocialAccountBrowserTask
     public override string Name => OperationType.ToDisplayText();
 
     public override MatrixOperationType OperationType => MatrixOperationType.RefreshingLoginState;
+
+    protected override async Task ExecuteAsync()
+    {
+        var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
+        UpdateAccount(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false));
+    }
 }

@@ -14,4 +14,20 @@ public class SocialSimulateLoginTask : SocialAccountBrowserTask
     }
 
     public override MatrixOperationType OperationType => MatrixOperationType.Login;
+
+    protected override async Task ExecuteAsync()
+    {
+        var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
+        var user = await simulator.LoginAsync(Cancellation).ConfigureAwait(false);
+        UpdateAccount(user);
+        if (user == null)
+        {
+            throw new InvalidOperationException("登录失败");
+        }
+
+        if (_autoAuthorizeApi)
+        {
+            await simulator.AuthorizeApiAsync(Cancellation).ConfigureAwait(false);
+        }
+    }
 }

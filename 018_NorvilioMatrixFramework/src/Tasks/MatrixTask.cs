@@ -38,6 +38,11 @@ public abstract class MatrixTask
 
     protected MatrixTaskScheduler Scheduler { get; private set; } = null!;
 
+    /// <summary>
+    /// The account the task works for, kept with its log.
+    /// </summary>
+    protected internal virtual Guid? AccountId => null;
+
     protected abstract Task ExecuteAsync();
 
     /// <summary>
@@ -105,6 +110,7 @@ public abstract class MatrixTask
         else if (status == MatrixTaskStatus.Canceled) entry?.Cancel();
         else entry?.Fail(exception);
         SetStatus(status);
+        Scheduler.WriteLog(this);
     }
 
     private void SetStatus(MatrixTaskStatus status)

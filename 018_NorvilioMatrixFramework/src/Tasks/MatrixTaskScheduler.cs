@@ -1,4 +1,7 @@
 using System.Collections.Immutable;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Norvilio.MatrixFramework.Stores;
 using Norvilio.MatrixFramework.Tracking;
 using Norvilio.Tracer;
 using SourceGeneration.ActionDispatcher;
@@ -19,6 +22,7 @@ public partial class MatrixTaskScheduler : IDisposable
     private readonly IActionDispatcher _dispatcher;
     private readonly TraceConsole _console;
     private Timer? _timer;
+    private bool _logCreated;
 
     public MatrixTaskScheduler(IServiceProvider services, IActionDispatcher dispatcher, TraceConsole console)
     {
@@ -86,6 +90,43 @@ public partial class MatrixTaskScheduler : IDisposable
     internal void OnTaskStatusChanged(MatrixTask task)
     {
         _ = _dispatcher.Notify(new MatrixTaskStatusChangedEvent(task));
+    }
+
+    /// <summary>
+    /// Keeps a finished account task in the task log, when the log database is registered.
+    /// </summary>
+    internal void WriteLog(MatrixTask task)
+    {
+        if (task.AccountId is not { } accountId || Services.GetService<IDbContextFactory<MatrixLogDbContext>>() is not { } factory)
+        {
+            return;
+        }
+
+        try
+        {
+            using var db = factory.CreateDbContext();
+            if (!_logCreated)
+            {
+                db.Database.EnsureCreated();
+                _logCreated = true;
+            }
+
+            db.TaskLogs.Add(new MatrixTaskLog
+            {
+                TaskId = task.Id,
+                AccountId = accountId,
+                Name = task.Name,
+                Status = task.Status,
+                StartedAt = task.StartedAt,
+                EndedAt = task.EndedAt ?? DateTimeOffset.Now,
+                Message = task.Exception?.Message,
+            });
+            db.SaveChanges();
+        }
+        catch (Exception ex)
+        {
+            task.Tracer?.Error("任务日志保存失败", ex);
+        }
     }
 
     public void Add(MatrixScheduledTask task)

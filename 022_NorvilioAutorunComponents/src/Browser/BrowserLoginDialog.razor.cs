@@ -31,7 +31,7 @@ partial class BrowserLoginDialog
     /// </summary>
     private Task Confirm()
     {
-        Content.ExecuteLoginTask(false);
+        Content.ExecuteLoginTask(AuthorizeApi);
         return DialogInstance.CloseAsync();
     }
 }
