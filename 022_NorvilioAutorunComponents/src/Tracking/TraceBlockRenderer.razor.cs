@@ -14,7 +14,7 @@ using Welrevel.Extensions;
 
 namespace Norvilio.Autorun.Components.Tracking;
 
-public partial class TraceBlockRednerer : ComponentBase, IDisposable
+public partial class TraceBlockRenderer : ComponentBase, IDisposable
 {
     /// <summary>
     /// Shared by every Update call and disposed in Dispose. A callback already queued when the

@@ -124,6 +124,19 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
         await InvokeAsync(StateHasChanged);
     }
 
+    private void SetPin(bool pin)
+    {
+        Pin = pin;
+        UpdateState();
+    }
+
+    private Task SetState(WindowState state)
+    {
+        State = state;
+        UpdateState();
+        return Task.CompletedTask;
+    }
+
     /// <summary>
     /// This must run after every change of State or Pin, because the render reads only OuterClass
     /// and OuterStyle. Pinned windows sit full width in the page flow. Floating ones are fixed and
@@ -396,7 +409,7 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
             }
             else
             {
-                builder.OpenComponent<TraceBlockRednerer>(96);
+                builder.OpenComponent<TraceBlockRenderer>(96);
                 builder.AddComponentParameter(97, "AutoScroll", AutoScroll);
                 builder.AddComponentParameter(98, "Class", "flex-1");
                 builder.AddComponentParameter(99, "Block", CurrentBlock);

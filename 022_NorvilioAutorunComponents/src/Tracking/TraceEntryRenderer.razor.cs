@@ -10,14 +10,6 @@ using Microsoft.Extensions.Localization;
 
 namespace Norvilio.Autorun.Components.Tracking;
 
-/// <summary>
-/// 单个可见日志项, 包含当前的 Entity 和是否是某个 Entity 的子项, 用于确定是否缩进, 以及所有子项中哪一项是最后一项, 用来设置树的虚线, 实线
-/// </summary>
-/// <param name="Entry"></param>
-/// <param name="IsChild"></param>
-/// <param name="IsLast"></param>
-sealed record FlatTraceEntry(TraceEntry Entry, bool IsChild, bool IsLast);
-
 public partial class TraceEntryRenderer : ComponentBase, IDisposable
 {
     [Parameter]
