@@ -9,8 +9,6 @@ using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Pool;
 using Norvilio.SocialSdk;
 using Norvilio.SocialSdk.Services.Auth;
-using Maec;
-using Maec.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -51,6 +49,7 @@ public partial class AccountRuleList : ComponentBase
 	protected override void OnInitialized()
 	{
 		UsageOptions = State.GetRiskLimitSettings(PlatformId);
+		UseAllAccount = Type == MatrixAccountUseScenario.Touch ? UsageOptions.Common.UseAllAccountsForTouch : UsageOptions.Common.UseAllAccountsForCollect;
 		Rule = UseAllAccount ? RuleType.Deny : RuleType.Allow;
 	}
 
@@ -75,6 +74,31 @@ public partial class AccountRuleList : ComponentBase
 			return UsageOptions.SetAllAccountsForCollect(useAllAccount);
 		}
 	}
+
+	/// <summary>
+	/// Picks accounts of this platform and adds them to the list shown.
+	/// </summary>
+	private async Task Add()
+	{
+		var result = await DialogService.ShowDialogAsync<AccountMultipleSelectDialog>(options =>
+		{
+			options.Header.Title = Title;
+			options.Width = "1000px";
+			options.Parameters.Add(nameof(AccountMultipleSelectDialog.Content), new AccountSelectDialogOptions
+			{
+				PlatformId = PlatformId,
+				DisablePlatformSelect = true,
+			});
+		});
+		if (!result.Cancelled && result.GetValue<List<MatrixAccount>>() is { Count: > 0 } accounts)
+		{
+			await UsageOptions.AddRuleAccountsAsync(Type, Rule, accounts);
+		}
+	}
+
+	private Task Clear() => UsageOptions.ClearRuleAccountsAsync(Type, Rule);
+
+	private Task Remove(MatrixAccount account) => UsageOptions.RemoveRuleAccountAsync(Type, Rule, account);
 
 	[Inject]
 	private MatrixPoolState State { get; set; } = null!;

@@ -12,6 +12,15 @@ public partial class RiskLimitWeightLevelView
     [Parameter]
     public RiskLimitSettings Settings { get; set; }
 
+    /// <summary>
+    /// Applies one change to the level's limits and saves the platform's settings.
+    /// </summary>
+    private Task Update(RiskLimitWeightLevelSettings settings, Action<RiskLimitWeightLevelSettings> update)
+    {
+        update(settings);
+        return Settings.SaveAsync();
+    }
+
     [Inject]
     private IStringLocalizer Localizer { get; set; }
 }

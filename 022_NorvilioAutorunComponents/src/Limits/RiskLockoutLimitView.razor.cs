@@ -19,6 +19,15 @@ namespace Norvilio.Autorun.Components.Limits
             LockoutSettings = RiskLockoutViewModel.From(Settings.LockoutSettings);
         }
 
+        /// <summary>
+        /// Applies one change to the form and saves it as the platform's lockout durations.
+        /// </summary>
+        private Task Update(Action<RiskLockoutViewModel> update)
+        {
+            update(LockoutSettings);
+            return Settings.SetLockoutSettingsAsync(LockoutSettings.To());
+        }
+
         [Inject]
         IStringLocalizer Localizer { get; set; }
 

@@ -54,6 +54,23 @@ public partial class SetIntervalMenu
         }
     }
 
+    /// <summary>
+    /// Clears the interval ("无间隔") and closes the menu.
+    /// </summary>
+    private Task Reset()
+    {
+        Min = 0;
+        Max = 0;
+        Open = false;
+        return ValueChanged.InvokeAsync(default);
+    }
+
+    private Task Confirm()
+    {
+        Open = false;
+        return ValueChanged.InvokeAsync(new IntegerRange(Min, Max));
+    }
+
     [Inject]
     private IStringLocalizer Localizer { get; set; }
 }

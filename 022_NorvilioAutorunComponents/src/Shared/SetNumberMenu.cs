@@ -48,6 +48,21 @@ public partial class SetNumberMenu : ComponentBase
 
     int NewValue;
 
+    /// <summary>
+    /// Sets the lowest value, which reads as "no limit", and closes the menu.
+    /// </summary>
+    private Task Reset()
+    {
+        NewValue = Min ?? 0;
+        return Confirm();
+    }
+
+    private Task Confirm()
+    {
+        Open = false;
+        return ValueChanged.InvokeAsync(NewValue);
+    }
+
     [Inject]
     IStringLocalizer Localizer { get; set; }
 
