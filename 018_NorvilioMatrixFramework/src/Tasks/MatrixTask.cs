@@ -55,17 +55,16 @@ public abstract class MatrixTask
     /// <summary>
     /// Asks the task to stop; it ends as Canceled once ExecuteAsync gives up.
     /// </summary>
-    public void Cancel()
+    public Task CancelAsync()
     {
-        if (Status is MatrixTaskStatus.Pending or MatrixTaskStatus.Running)
+        if (Status == MatrixTaskStatus.Running)
         {
-            if (Status == MatrixTaskStatus.Running)
-            {
-                SetStatus(MatrixTaskStatus.Canceling);
-            }
-
-            _cancellation.Cancel();
+            SetStatus(MatrixTaskStatus.Canceling);
         }
+
+        return Status is MatrixTaskStatus.Pending or MatrixTaskStatus.Canceling
+            ? _cancellation.CancelAsync()
+            : Task.CompletedTask;
     }
 
     internal async Task RunAsync(MatrixTaskScheduler scheduler, CancellationToken parentCancellation)

@@ -193,7 +193,7 @@ public partial class MatrixTaskScheduler : IDisposable
 
         if (maxDuration > TimeSpan.Zero)
         {
-            _ = Task.Delay(maxDuration.Value).ContinueWith(_ => task.Cancel(), TaskScheduler.Default);
+            _ = Task.Delay(maxDuration.Value).ContinueWith(_ => task.CancelAsync(), TaskScheduler.Default);
         }
 
         await ExecuteAsync(task).ConfigureAwait(false);
@@ -204,7 +204,7 @@ public partial class MatrixTaskScheduler : IDisposable
         _timer?.Dispose();
         foreach (var task in RunningTasks)
         {
-            task.Cancel();
+            _ = task.CancelAsync();
         }
     }
 }

@@ -61,7 +61,7 @@ public class MatrixTaskSchedulerTests
         var endless = new DelegateTask("endless", ct => Task.Delay(Timeout.Infinite, ct));
         run = scheduler.ExecuteAsync(endless);
         while (endless.Status != MatrixTaskStatus.Running) await Task.Delay(5);
-        endless.Cancel();
+        await endless.CancelAsync();
         await run;
         Assert.Equal([MatrixTaskStatus.Running, MatrixTaskStatus.Canceling, MatrixTaskStatus.Canceled], statuses);
     }
