@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Norvilio.MatrixFramework.Stores;
+using Norvilio.MatrixFramework.Tasks;
 
 namespace Norvilio.MatrixFramework;
 
@@ -12,6 +13,7 @@ public static class MatrixServiceCollectionExtensions
         configure(options);
         services.AddSingleton(options);
         services.AddSingleton<MatrixState>();
+        services.AddMatrixTasks();
         return services;
     }
 
@@ -22,6 +24,7 @@ public static class MatrixServiceCollectionExtensions
     {
         Directory.CreateDirectory(systemDataFolder);
         var path = Path.Combine(systemDataFolder, $"{name}.db");
+        services.AddMatrixTaskDbContexts(systemDataFolder);
         return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
     }
 }

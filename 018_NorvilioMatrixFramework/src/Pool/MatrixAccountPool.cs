@@ -188,7 +188,7 @@ public class MatrixAccountPool
     /// Locks out for the reason's duration: network, server and IP limits lock the whole pool, rate
     /// limits and restrictions lock the account's operation, the rest lock the account.
     /// </summary>
-    public void Lockout(MatrixAccount? account, LockoutReason reason, MatrixOperationType operation = MatrixOperationType.None,
+    public Task LockoutAsync(MatrixAccount? account, LockoutReason reason, MatrixOperationType operation = MatrixOperationType.None,
         DateTimeOffset? now = null)
     {
         var end = (now ?? DateTimeOffset.Now) + UsageOptions.LockoutSettings.GetDuration(reason);
@@ -198,21 +198,21 @@ public class MatrixAccountPool
             {
                 case LockoutReason.NetworkError or LockoutReason.PlatformServerError or LockoutReason.IpRateLimit:
                     if (end > _lockoutEnd) _lockoutEnd = end;
-                    break;
+                    return Task.CompletedTask;
                 case LockoutReason.CollectRateLimit or LockoutReason.TouchRateLimit or LockoutReason.TouchViolated
                     or LockoutReason.TouchDailyLimit or LockoutReason.OperationRestricted when account != null:
                     _operationLockouts[(account.Id, operation)] = end;
-                    break;
-                default:
-                    if (account != null)
-                    {
-                        account.LockoutReason = reason;
-                        account.LockoutEnd = end;
-                    }
-
-                    break;
+                    return Task.CompletedTask;
             }
         }
+
+        return account == null
+            ? Task.CompletedTask
+            : _state.Matrix.UpdateAsync(account, x =>
+            {
+                x.LockoutReason = reason;
+                x.LockoutEnd = end;
+            });
     }
 
     public UsageAccountSnapshot GetUsageSnapshot()

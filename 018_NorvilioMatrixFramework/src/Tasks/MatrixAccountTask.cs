@@ -42,6 +42,8 @@ public abstract class MatrixAccountTask(MatrixAccount account) : MatrixTask
             Account.CurrentTask = null;
         }
 
-        Account.AcceptChanges();
+        Account.IsRunning = Account.CurrentTask != null;
+
+        Account.State.AcceptChanges();
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Norvilio.MatrixFramework.Pool;
 using Norvilio.MatrixFramework.Stores;
 using Norvilio.Tracer;
 
@@ -14,6 +15,7 @@ internal static class MatrixTaskServiceCollectionExtensions
     {
         services.AddSingleton<TraceConsole>();
         services.AddSingleton<MatrixTaskScheduler>();
+        services.AddSingleton<MatrixPoolState>();
         return services;
     }
 
@@ -27,5 +29,16 @@ internal static class MatrixTaskServiceCollectionExtensions
         services.AddDbContextFactory<MatrixUsageDbContext>(
             x => x.UseSqlite($"Data Source={Path.Combine(systemDataFolder, "matrix-usage.db")}"), ServiceLifetime.Singleton);
         return services;
+    }
+}
+
+public static class MatrixStateTaskExtensions
+{
+    /// <summary>
+    /// The scheduler the accounts of the state run their tasks with.
+    /// </summary>
+    extension(MatrixState state)
+    {
+        public MatrixTaskScheduler TaskState => state.Services.GetRequiredService<MatrixTaskScheduler>();
     }
 }
