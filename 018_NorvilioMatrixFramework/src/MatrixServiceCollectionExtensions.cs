@@ -27,4 +27,8 @@ public static class MatrixServiceCollectionExtensions
         services.AddMatrixTaskDbContexts(systemDataFolder);
         return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
     }
+
+    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services;
+
+    public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder) => services;
 }
