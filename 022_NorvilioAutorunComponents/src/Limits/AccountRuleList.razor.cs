@@ -4,16 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.Reflection.Metadata;
 using System.Threading.Tasks;
+using Norvilio.Autorun.Components.Accounts;
 using Norvilio.Components;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Pool;
 using Norvilio.SocialSdk;
-using Norvilio.SocialSdk.Services.Auth;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using Welrevel.Extensions.Primitives;
 using Welrevel.Utils;
 

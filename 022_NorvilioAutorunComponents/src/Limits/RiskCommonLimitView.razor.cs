@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Norvilio.Components.Dialogs;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.Autorun.Components.Limits;
 

@@ -23,6 +23,20 @@ public partial class RunModeMenu
         ModifyValue = Value;
     }
 
+    /// <summary>
+    /// A radio item reports both its check and its uncheck; only the check picks the mode.
+    /// </summary>
+    private Task Set(RunMode mode, bool check)
+    {
+        if (!check || mode == Value)
+        {
+            return Task.CompletedTask;
+        }
+
+        ModifyValue = mode;
+        return ValueChanged.InvokeAsync(mode);
+    }
+
     private string GetModeColor()
     {
         return Value switch
