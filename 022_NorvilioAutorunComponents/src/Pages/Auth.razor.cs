@@ -1,7 +1,6 @@
 namespace Norvilio.Autorun.Components.Pages;
 
 using System.Reflection.Metadata;
-using Norvilio.Autorun.Components.Layouts;
 using Norvilio.Components.Hybrid;
 using Norvilio.Identity.Components.Client;
 using Microsoft.AspNetCore.Components;
