@@ -1,3 +1,4 @@
+using Norvilio.Components;
 using Norvilio.Identity;
 using Microsoft.Extensions.Hosting;
 using System.Threading;
@@ -9,9 +10,17 @@ namespace Norvilio.Autorun;
 /// Started by the Lantern app when it is built, before the main window opens: restores the sign-in
 /// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
-internal class AppInitializer(AuthState authState) : IHostedService
+internal class AppInitializer(AuthState authState, HybridConfiguration configuration) : IHostedService
 {
-    public Task StartAsync(CancellationToken cancellationToken) => authState.RestoreAsync(cancellationToken);
+    public Task StartAsync(CancellationToken cancellationToken)
+    {
+        // The sign-in (its refresh token) is kept across restarts; signing out forgets it.
+        authState.OnSignedIn += SaveCredentials;
+        authState.OnSignedOut += SaveCredentials;
+        return authState.RestoreAsync(cancellationToken);
+    }
+
+    private void SaveCredentials() => configuration.SaveCredentials(authState.Credentials);
 
     public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
 }

@@ -1,5 +1,6 @@
 using Norvilio.Identity;
 using Microsoft.Extensions.Configuration;
+using System.Text.Json;
 
 namespace Norvilio.Components;
 
@@ -26,7 +27,10 @@ public class HybridConfiguration
     /// <summary>The app's own data (databases, assets, the WebView's profile).</summary>
     public string SystemDataFolder { get; set; } = null!;
 
+    /// <summary>The sign-in; unset in the settings, the one kept in <see cref="CredentialsPath"/> by the last run.</summary>
     public AuthCredentials? Credentials { get; set; }
+
+    public string CredentialsPath => Path.Combine(SystemDataFolder, "credentials.json");
 
     public BrandInfo Brand { get; set; } = new() { Name = "Norvilio" };
 
@@ -39,6 +43,17 @@ public class HybridConfiguration
             .Get<HybridConfiguration>() ?? new();
         configuration.SystemDataFolder ??= Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Norvilio", name);
+        if (configuration.Credentials is null && File.Exists(configuration.CredentialsPath))
+        {
+            configuration.Credentials = JsonSerializer.Deserialize<AuthCredentials>(File.ReadAllText(configuration.CredentialsPath));
+        }
         return configuration;
+    }
+
+    /// <summary>Keeps the sign-in for the next run.</summary>
+    public void SaveCredentials(AuthCredentials? credentials)
+    {
+        Directory.CreateDirectory(SystemDataFolder);
+        File.WriteAllText(CredentialsPath, JsonSerializer.Serialize(credentials));
     }
 }
