@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Norvilio.MatrixFramework.Stores;
+using Norvilio.MatrixFramework.Tasks;
 
 namespace Norvilio.MatrixFramework;
 
@@ -13,6 +14,7 @@ public static class MatrixServiceCollectionExtensions
         services.AddSingleton(options);
         services.AddSingleton<MatrixState>();
         services.AddSingleton<EnvironmentState>();
+        services.AddMatrixTasks();
         return services;
     }
 
@@ -27,6 +29,7 @@ public static class MatrixServiceCollectionExtensions
     {
         Directory.CreateDirectory(systemDataFolder);
         var path = Path.Combine(systemDataFolder, $"{name}.db");
+        services.AddMatrixTaskDbContexts(systemDataFolder);
         return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
     }
 }

@@ -5,7 +5,8 @@ namespace Norvilio.SocialSdk.Automation;
 public static class AutomationServiceCollectionExtensions
 {
     /// <summary>
-    /// Registers the social automation (browser simulators); it registers what the area has so far.
+    /// Registers the social automation: the factory of the platforms' browser simulators.
     /// </summary>
-    public static IServiceCollection AddSocailAutomationServices(this IServiceCollection services) => services;
+    public static IServiceCollection AddSocailAutomationServices(this IServiceCollection services)
+        => services.AddSingleton<ISocialSimulatorFactory, SocialSimulatorFactory>();
 }
