@@ -1,6 +1,7 @@
 // Stands in for Microsoft.Web.WebView2.Core.CoreWebView2 of the WebView2 runtime (Windows only): one chromium page
 // driven through PuppeteerSharp. Requests matching a filter are handed to WebResourceRequested and answered with its
-// Response; window.chrome.webview carries web messages both ways. Events are raised on the creating thread's context.
+// Response; every response is reported to WebResourceResponseReceived; window.chrome.webview carries web messages both
+// ways. Events are raised on the creating thread's context.
 using System.Text.RegularExpressions;
 using PuppeteerSharp;
 
@@ -53,6 +54,8 @@ public class CoreWebView2
 
     public event EventHandler<CoreWebView2WebResourceRequestedEventArgs>? WebResourceRequested;
 
+    public event EventHandler<CoreWebView2WebResourceResponseReceivedEventArgs>? WebResourceResponseReceived;
+
     internal async Task InitializeAsync()
     {
         await Page.ExposeFunctionAsync<string, object?>("__webview_postMessage", message =>
@@ -65,6 +68,8 @@ public class CoreWebView2
         });
         await Page.EvaluateExpressionOnNewDocumentAsync(Bridge);
         await Page.SetRequestInterceptionAsync(true);
+        Page.Response += (_, e) => _context.Post(_ => WebResourceResponseReceived?.Invoke(this,
+            new(new CoreWebView2WebResourceRequest(e.Response.Url), new CoreWebView2WebResourceResponseView(e.Response))), null);
         Page.Request += async (_, e) =>
         {
             try
@@ -178,6 +183,32 @@ public class CoreWebView2WebResourceRequestedEventArgs : EventArgs
     public CoreWebView2WebResourceRequest Request { get; }
 
     public CoreWebView2WebResourceResponse? Response { get; set; }
+}
+
+public class CoreWebView2WebResourceResponseReceivedEventArgs : EventArgs
+{
+    internal CoreWebView2WebResourceResponseReceivedEventArgs(CoreWebView2WebResourceRequest request, CoreWebView2WebResourceResponseView response)
+    {
+        Request = request;
+        Response = response;
+    }
+
+    public CoreWebView2WebResourceRequest Request { get; }
+
+    public CoreWebView2WebResourceResponseView Response { get; }
+}
+
+public class CoreWebView2WebResourceResponseView
+{
+    private readonly IResponse _response;
+
+    internal CoreWebView2WebResourceResponseView(IResponse response) => _response = response;
+
+    public int StatusCode => (int)_response.Status;
+
+    public string ReasonPhrase => _response.StatusText;
+
+    public async Task<Stream> GetContentAsync() => new MemoryStream(await _response.BufferAsync());
 }
 
 public class CoreWebView2WebResourceResponse

@@ -1,0 +1,8 @@
+namespace Norvilio.SocialSdk;
+
+public enum Gender
+{
+    Unknown,
+    Male,
+    Female,
+}
