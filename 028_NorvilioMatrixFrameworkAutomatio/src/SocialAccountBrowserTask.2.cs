@@ -17,25 +17,22 @@ public abstract partial class SocialAccountBrowserTask
     }
 
     /// <summary>
-    /// Takes the signed-in user (or null: signed out) into the account.
+    /// Takes the signed-in user (or null: signed out) into the account and saves it.
     /// </summary>
-    protected void UpdateAccount(UnofficialUserInfo? user)
+    protected Task UpdateAccountAsync(UnofficialUserInfo? user) => Account.State.UpdateAsync(Account, account =>
     {
         if (user == null)
         {
-            Account.LoginStatus = Account.LoginStatus == SocialLoginStatus.LoggedIn ? SocialLoginStatus.Expired : SocialLoginStatus.Initial;
-        }
-        else
-        {
-            Account.LoginStatus = SocialLoginStatus.LoggedIn;
-            Account.RawId ??= user.Id.ToString();
-            Account.Username = user.Username ?? Account.Username;
-            Account.Name = user.Name ?? Account.Name;
-            Account.AvatarUrl = string.IsNullOrEmpty(user.AvatarUrl) ? Account.AvatarUrl : user.AvatarUrl;
+            account.LoginStatus = account.LoginStatus == SocialLoginStatus.LoggedIn ? SocialLoginStatus.Expired : SocialLoginStatus.Initial;
+            return;
         }
 
-        Account.AcceptChanges();
-    }
+        account.LoginStatus = SocialLoginStatus.LoggedIn;
+        account.RawId ??= user.Id.ToString();
+        account.Username = user.Username ?? account.Username;
+        account.Name = user.Name ?? account.Name;
+        account.AvatarUrl = string.IsNullOrEmpty(user.AvatarUrl) ? account.AvatarUrl : user.AvatarUrl;
+    }, Cancellation);
 
     /// <summary>
     /// Keeps the page's language (the html lang attribute) with the account's data.

@@ -21,6 +21,6 @@ public class SocialBrowserUpdateAvatarTask : SocialAccountBrowserTask
     {
         var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
         await simulator.UpdateAvatarAsync(_filename, _tags, Cancellation).ConfigureAwait(false);
-        UpdateAccount(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false));
+        await UpdateAccountAsync(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false)).ConfigureAwait(false);
     }
 }

@@ -27,6 +27,6 @@ public class SocialBrowserUpdateProfileTask : SocialAccountBrowserTask
     {
         var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
         await simulator.UpdateProfileAsync(_fullname, _firstName, _lastName, _bio, Cancellation).ConfigureAwait(false);
-        UpdateAccount(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false));
+        await UpdateAccountAsync(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false)).ConfigureAwait(false);
     }
 }

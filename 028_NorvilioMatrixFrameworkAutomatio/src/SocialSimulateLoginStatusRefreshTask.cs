@@ -17,6 +17,6 @@ public class SocialSimulateLoginStatusRefreshTask : SocialAccountBrowserTask
     protected override async Task ExecuteAsync()
     {
         var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
-        UpdateAccount(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false));
+        await UpdateAccountAsync(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false)).ConfigureAwait(false);
     }
 }

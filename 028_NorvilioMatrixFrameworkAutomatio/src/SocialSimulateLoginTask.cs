@@ -19,7 +19,7 @@ public class SocialSimulateLoginTask : SocialAccountBrowserTask
     {
         var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
         var user = await simulator.LoginAsync(Cancellation).ConfigureAwait(false);
-        UpdateAccount(user);
+        await UpdateAccountAsync(user).ConfigureAwait(false);
         if (user == null)
         {
             throw new InvalidOperationException("登录失败");

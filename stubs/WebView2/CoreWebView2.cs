@@ -12,6 +12,12 @@ public enum CoreWebView2WebResourceContext
     All,
 }
 
+public enum CoreWebView2CapturePreviewImageFormat
+{
+    Png,
+    Jpeg,
+}
+
 public class CoreWebView2Settings
 {
     public bool IsScriptEnabled { get; set; } = true;
@@ -147,6 +153,16 @@ public class CoreWebView2
         {
             _posting = _posting.ContinueWith(_ => Page.EvaluateFunctionAsync("m => window.chrome.webview.__dispatch(m)", webMessageAsString)).Unwrap();
         }
+    }
+
+    /// <summary>Writes an image of the page's viewport to the stream.</summary>
+    public async Task CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat imageFormat, Stream imageStream)
+    {
+        var data = await Page.ScreenshotDataAsync(new ScreenshotOptions
+        {
+            Type = imageFormat == CoreWebView2CapturePreviewImageFormat.Png ? ScreenshotType.Png : ScreenshotType.Jpeg,
+        });
+        await imageStream.WriteAsync(data);
     }
 
     /// <summary>Runs the script in the page and returns its result as JSON.</summary>

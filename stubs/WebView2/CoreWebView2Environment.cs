@@ -1,5 +1,6 @@
 // Stands in for Microsoft.Web.WebView2.Core.CoreWebView2Environment of the WebView2 runtime (Windows only):
-// one Debian chromium per user-data folder, started through PuppeteerSharp.
+// one Debian chromium per user-data folder (environments made for a folder whose chromium runs share it), started
+// through PuppeteerSharp.
 // WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS (as with the real runtime) adds flags; "--headless" there runs it without a window.
 using PuppeteerSharp;
 
@@ -12,12 +13,36 @@ public class CoreWebView2EnvironmentOptions
 
 public class CoreWebView2Environment
 {
+    private static readonly Dictionary<string, Task<CoreWebView2Environment>> Running = [];
     private readonly IBrowser _browser;
     private bool _initialPageTaken;
 
     private CoreWebView2Environment(IBrowser browser) => _browser = browser;
 
-    public static async Task<CoreWebView2Environment> CreateAsync(string? browserExecutableFolder = null, string? userDataFolder = null, CoreWebView2EnvironmentOptions? options = null)
+    public static Task<CoreWebView2Environment> CreateAsync(string? browserExecutableFolder = null, string? userDataFolder = null, CoreWebView2EnvironmentOptions? options = null)
+    {
+        if (userDataFolder is null)
+        {
+            return LaunchAsync(browserExecutableFolder, null, options);
+        }
+
+        lock (Running)
+        {
+            var key = Path.GetFullPath(userDataFolder);
+            if (!Running.TryGetValue(key, out var environment) || environment.IsFaulted)
+            {
+                Running[key] = environment = LaunchAsync(browserExecutableFolder, userDataFolder, options);
+                _ = environment.ContinueWith(x => x.Result._browser.Disconnected += (_, _) =>
+                {
+                    lock (Running) Running.Remove(key);
+                }, TaskContinuationOptions.OnlyOnRanToCompletion);
+            }
+
+            return environment;
+        }
+    }
+
+    private static async Task<CoreWebView2Environment> LaunchAsync(string? browserExecutableFolder, string? userDataFolder, CoreWebView2EnvironmentOptions? options)
     {
         var args = $"{Environment.GetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS")} {options?.AdditionalBrowserArguments}"
             .Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
