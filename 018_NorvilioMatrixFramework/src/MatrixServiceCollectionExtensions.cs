@@ -13,9 +13,14 @@ public static class MatrixServiceCollectionExtensions
         configure(options);
         services.AddSingleton(options);
         services.AddSingleton<MatrixState>();
+        services.AddSingleton<EnvironmentState>();
         services.AddMatrixTasks();
         return services;
     }
+
+    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services;
+
+    public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder) => services;
 
     /// <summary>
     /// The matrix database: <c>{systemDataFolder}/{name}.db</c>.
@@ -27,8 +32,4 @@ public static class MatrixServiceCollectionExtensions
         services.AddMatrixTaskDbContexts(systemDataFolder);
         return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
     }
-
-    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services;
-
-    public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder) => services;
 }

@@ -56,6 +56,8 @@ public class CoreWebView2
 
     public CoreWebView2Settings Settings { get; } = new();
 
+    public CoreWebView2CookieManager CookieManager => new(Page);
+
     public event EventHandler<CoreWebView2WebMessageReceivedEventArgs>? WebMessageReceived;
 
     public event EventHandler<CoreWebView2WebResourceRequestedEventArgs>? WebResourceRequested;
@@ -155,19 +157,16 @@ public class CoreWebView2
         }
     }
 
-    /// <summary>Writes an image of the page's viewport to the stream.</summary>
-    public async Task CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat imageFormat, Stream imageStream)
-    {
-        var data = await Page.ScreenshotDataAsync(new ScreenshotOptions
-        {
-            Type = imageFormat == CoreWebView2CapturePreviewImageFormat.Png ? ScreenshotType.Png : ScreenshotType.Jpeg,
-        });
-        await imageStream.WriteAsync(data);
-    }
-
     /// <summary>Runs the script in the page and returns its result as JSON.</summary>
     public async Task<string> ExecuteScriptAsync(string javaScript)
         => (await Page.EvaluateExpressionAsync<System.Text.Json.JsonElement?>(javaScript))?.GetRawText() ?? "null";
+
+    /// <summary>Writes a picture of the page as it shows now to <paramref name="imageStream"/>.</summary>
+    public async Task CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat imageFormat, Stream imageStream)
+        => await imageStream.WriteAsync(await Page.ScreenshotDataAsync(new ScreenshotOptions
+        {
+            Type = imageFormat == CoreWebView2CapturePreviewImageFormat.Png ? ScreenshotType.Png : ScreenshotType.Jpeg,
+        }));
 }
 
 public class CoreWebView2WebMessageReceivedEventArgs : EventArgs

@@ -26,32 +26,14 @@ public partial class MatrixBrowser
     {
         var environment = await CoreWebView2Environment.CreateAsync(null, UserDataFolder, new CoreWebView2EnvironmentOptions
         {
-            AdditionalBrowserArguments = Proxy is null ? null : $"--proxy-server={Proxy.ToAddressString()}",
+            AdditionalBrowserArguments = Proxy is null ? null : $"--proxy-server={State.ProxyCore.GetProxyServer(Proxy)}",
         }).ConfigureAwait(false);
         var controller = await environment.CreateCoreWebView2ControllerAsync(IntPtr.Zero).ConfigureAwait(false);
         return new BrowserSimulator(controller.CoreWebView2);
     }
 
-    public void Screenshot() => _ = ScreenshotAsync();
-
     /// <summary>
-    /// Saves an image of the tasks' page as the environment's screenshot; nothing when no task
-    /// opened it.
+    /// The tasks' page once it is open.
     /// </summary>
-    public async Task ScreenshotAsync(CancellationToken cancellationToken = default)
-    {
-        if (_simulator is not { IsCompletedSuccessfully: true } simulator)
-        {
-            return;
-        }
-
-        Directory.CreateDirectory(State.Options.ScreenshotDirectory);
-        await using (var file = File.Create(ScreenshotPath))
-        {
-            await simulator.Result.WebView.CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat.Png, file).ConfigureAwait(false);
-        }
-
-        await State.UpdateAsync(this, x => x.ScreenshotAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), cancellationToken)
-            .ConfigureAwait(false);
-    }
+    private CoreWebView2? TasksPage => _simulator is { IsCompletedSuccessfully: true } simulator ? simulator.Result.WebView : null;
 }

@@ -18,6 +18,8 @@ public class MatrixStateTests : IDisposable
             {
                 o.UserDataDirectory = Path.Combine(folder, "userdata");
                 o.ScreenshotDirectory = Path.Combine(folder, "screenshots");
+                o.AvatarDirectory = Path.Combine(folder, "avatars");
+                o.XrayConfigurePath = Path.Combine(folder, "xray-config.json");
             })
             .AddMatrixDbContext(folder, "autorun")
             .BuildServiceProvider();
@@ -77,5 +79,58 @@ public class MatrixStateTests : IDisposable
         await state.DeleteTagAsync(first);
 
         Assert.All((await LoadAsync(_folder)).Accounts, x => Assert.DoesNotContain(first.Id, x.TagIds));
+    }
+
+    [Fact]
+    public async Task VirtualAccountsAreSignedInDemoAccountsWithTheirOwnEnvironmentAndAvatar()
+    {
+        var state = await LoadAsync(_folder);
+
+        await state.CreateVirtualAccountsAsync(10);
+
+        Assert.Equal(10, state.Accounts.Count);
+        Assert.Equal(10, state.Browsers.Count);
+        Assert.All(state.Accounts, x =>
+        {
+            Assert.Equal(SocialPlatformId.Virtual, x.Platform.Id);
+            Assert.Equal(SocialLoginStatus.LoggedIn, x.LoginStatus);
+            Assert.True(File.Exists(Path.Combine(_folder, "avatars", $"{x.Id}.svg")));
+        });
+    }
+
+    [Fact]
+    public async Task AnExportedEnvironmentImportsAsANewOneWithItsAccountsAndProfile()
+    {
+        var state = await LoadAsync(_folder);
+        await state.AddAccountsAsync([new MatrixAccount { Platform = SocialPlatform.TikTok, Username = "a", Password = "p" }]);
+        var browser = state.Browsers[0];
+        Directory.CreateDirectory(Path.Combine(browser.UserDataFolder, "Default"));
+        await File.WriteAllTextAsync(Path.Combine(browser.UserDataFolder, "Default", "Cookies"), "c");
+
+        var imported = await state.ImportBrowserAsync(await state.ExportBrowserAsync(browser));
+
+        Assert.NotEqual(browser.Id, imported.Id);
+        Assert.Equal("c", await File.ReadAllTextAsync(Path.Combine(imported.UserDataFolder, "Default", "Cookies")));
+        var account = Assert.Single(imported.LinkedAccounts);
+        Assert.Equal(("a", "p", SocialPlatformId.TikTok), (account.Username, account.Password, account.Platform.Id));
+        Assert.Equal(2, (await LoadAsync(_folder)).Accounts.Count);
+    }
+
+    [Fact]
+    public async Task AProxyWithCredentialsIsRoutedThroughTheProxyCoreAndADeletedOneLeavesItsEnvironmentsDirect()
+    {
+        var state = await LoadAsync(_folder);
+        await state.AddProxyAsync(new MatrixProxy { Protocol = "socks5", Host = "10.0.0.2", Port = 1080, Username = "u", Password = "p" });
+        var proxy = state.Proxies[0];
+        var browser = await state.AddBrowserAsync();
+        await state.UpdateAsync(browser, x => x.ProxyId = proxy.Id);
+
+        var config = System.Text.Json.JsonDocument.Parse(await File.ReadAllTextAsync(Path.Combine(_folder, "xray-config.json"))).RootElement;
+        Assert.Equal(proxy.LocalPort, config.GetProperty("inbounds")[0].GetProperty("port").GetInt32());
+        Assert.Equal("u", config.GetProperty("outbounds")[0].GetProperty("settings").GetProperty("servers")[0].GetProperty("users")[0].GetProperty("user").GetString());
+
+        await state.DeleteProxyAsync(proxy);
+
+        Assert.Null((await LoadAsync(_folder)).Browsers.Single().ProxyId);
     }
 }
