@@ -1,5 +1,10 @@
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Tasks;
+using Norvilio.Autorun.Components.Accounts;
+using Norvilio.SocialSdk;
+using Avalonia.Controls;
+using Avalonia.Platform.Storage;
 using Lantern;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -50,6 +55,68 @@ public partial class UpdateAvatarDialog
 		SelectedAccounts.Count == 0 ||
 			(Random == false && Files.Count == 0);
 
+	async Task SelectAccount()
+	{
+		var result = await DialogService.ShowDialogAsync<AccountMultipleSelectDialog>(options =>
+		{
+			options.Header.Title = "选择账号";
+			options.Width = "1000px";
+			options.Parameters.Add(nameof(AccountMultipleSelectDialog.Content), new AccountSelectDialogOptions
+			{
+				LoginStatus = SocialLoginStatus.LoggedIn,
+				DisableLoginStatusSelect = true,
+			});
+		});
+		if (!result.Cancelled && result.GetValue<List<MatrixAccount>>() is { } accounts)
+		{
+			SelectedAccounts.UnionWith(accounts);
+		}
+	}
+
+	/// <summary>
+	/// Picks avatar images from disk, starting in the avatar folder.
+	/// </summary>
+	async Task SelectFile()
+	{
+		var files = await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(async () =>
+		{
+			var storage = ((TopLevel)App.MainWindow).StorageProvider;
+			return await storage.OpenFilePickerAsync(new FilePickerOpenOptions
+			{
+				AllowMultiple = true,
+				FileTypeFilter = [FilePickerFileTypes.ImageAll],
+				SuggestedStartLocation = await storage.TryGetFolderFromPathAsync(Options.AvatarDirectory),
+			});
+		});
+		Files.UnionWith(files.Select(x => x.Path.LocalPath));
+	}
+
+	/// <summary>
+	/// Starts one avatar change per account (as one batch) and closes the dialog.
+	/// </summary>
+	Task Publish()
+	{
+		HashSet<string> tags = [];
+		if (RandomMan) tags.Add("man");
+		if (RandomWoman) tags.Add("woman");
+		if (RandomTeenage) tags.Add("teenage");
+		if (RandomChild) tags.Add("child");
+		if (OnlyAsia) tags.Add("asian");
+		var task = new UpdateAvatarParameters
+		{
+			Accounts = SelectedAccounts,
+			Files = Random ? null : Files.ToList(),
+			RandomAvatar = Random,
+			Tags = tags,
+		}.CreateTask();
+		if (task != null)
+		{
+			Matrix.TaskState.Execute(task);
+		}
+
+		return DialogInstance.CloseAsync();
+	}
+
 	void ClearAccount()
 	{
 		SelectedAccounts.Clear();
@@ -72,6 +139,9 @@ public partial class UpdateAvatarDialog
 
 	[Inject]
 	MatrixState Matrix { get; set; }
+
+	[Inject]
+	MatrixOptions Options { get; set; }
 
 	[Inject]
 	AuthState Auth { get; set; }

@@ -5,6 +5,8 @@ using Lantern;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Norvilio.Identity;
+using Norvilio.Autorun.Components.Accounts;
+using Norvilio.MatrixFramework.Tasks;
 using Microsoft.Extensions.Localization;
 
 namespace Norvilio.Autorun.Components.Tasks;
@@ -78,6 +80,49 @@ public partial class UpdateProfileDialog : ComponentBase
 
             return false;
         }
+    }
+
+    /// <summary>
+    /// Adds the picked signed-in accounts to the selection.
+    /// </summary>
+    private async Task SelectAccount()
+    {
+        var result = await DialogService.ShowDialogAsync<AccountMultipleSelectDialog>(options =>
+        {
+            options.Header.Title = "选择账号";
+            options.Width = "1000px";
+            options.Parameters.Add(nameof(AccountMultipleSelectDialog.Content), new AccountSelectDialogOptions
+            {
+                LoginStatus = SocialLoginStatus.LoggedIn,
+                DisableLoginStatusSelect = true,
+            });
+        });
+        if (!result.Cancelled && result.GetValue<List<MatrixAccount>>() is { } accounts)
+        {
+            SelectedAccounts.UnionWith(accounts);
+        }
+    }
+
+    /// <summary>
+    /// Starts one profile change per account (as one batch) and closes the dialog.
+    /// </summary>
+    private Task Publish()
+    {
+        var task = new UpdateProfileParameters
+        {
+            Accounts = SelectedAccounts,
+            Name = SetName ? Name : null,
+            FirstName = SetName ? FirstName : null,
+            LastName = SetName ? LastName : null,
+            Bio = SetBio ? Bio : null,
+            NameSuffixBits = SuffixCount,
+        }.CreateTask();
+        if (task != null)
+        {
+            Matrix.TaskState.Execute(task);
+        }
+
+        return DialogInstance.CloseAsync();
     }
 
     private void ClearAccount()

@@ -77,10 +77,10 @@ internal class UpdateProfileParameters
 
             tasks.Add(new SocialBrowserUpdateProfileTask(   
                 account,                 
-                Name: accountName,
-                FirstName: FirstName,
-                LastName: LastName,
-                Bio: Bio));
+                fullname: accountName,
+                firstName: FirstName,
+                lastName: LastName,
+                bio: Bio));
         }
 
         // A single account returns its own task without a composite wrapper.
