@@ -119,16 +119,19 @@ public partial class MatrixBrowser
     public void Screenshot() => _ = ScreenshotAsync();
 
     /// <summary>
-    /// Saves a picture of the open window as the environment's screenshot.
+    /// Saves a picture of the open window (or else of the tasks' page) as the environment's screenshot.
     /// </summary>
     public async Task ScreenshotAsync(CancellationToken cancellationToken = default)
     {
-        if (_window?.WebView is not { } webView)
+        var webView = _window?.WebView;
+        var page = webView is null ? TasksPage : null;
+        if (webView is null && page is null)
             return;
 
         Directory.CreateDirectory(State.Options.ScreenshotDirectory);
         await using (var file = File.Create(ScreenshotPath))
-            await Dispatcher.UIThread.InvokeAsync(() => webView.CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat.Png, file));
+            await (page?.CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat.Png, file)
+                ?? Dispatcher.UIThread.InvokeAsync(() => webView!.CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat.Png, file)));
         ScreenshotAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         await State.SaveAsync(this, cancellationToken).ConfigureAwait(false);
     }
