@@ -56,6 +56,70 @@ public sealed partial class FileUploadService(IStringLocalizer localizer, IOssUp
         _ = Task.Run(TryStartNextTaskAsync);
     }
 
+    /// <summary>
+    /// Cancels a task that has not finished. A running one gives back its slot, and the server
+    /// drops its upload session.
+    /// </summary>
+    public async Task CancelTaskAsync(FileUploadTask task)
+    {
+        if (task.Status >= FileUploadTaskStatus.RanToComplation) return;
+        var running = task.Status == FileUploadTaskStatus.Running;
+        task.Status = FileUploadTaskStatus.Canceled;
+        TaskChanged?.Invoke(task.ProviderId, task);
+        await GetProvider(task.ProviderId).RemoveTaskAsync(task.Id);
+        if (running)
+            ReleaseAndNextTask(task);
+        if (task.UploadId != Guid.Empty)
+            await _oss.CancelAsync(task.UploadId).ConfigureAwait(false);
+    }
+
+    public async Task RemoveTaskAsync(FileUploadTask task)
+    {
+        lock (_tasks)
+            _tasks.Remove(task);
+        if (task.Status < FileUploadTaskStatus.RanToComplation)
+            await CancelTaskAsync(task);
+        else
+            await GetProvider(task.ProviderId).RemoveTaskAsync(task.Id);
+    }
+
+    /// <summary>
+    /// Waits for a free slot, then starts hashing the next waiting task; from then on it is Running
+    /// and holds the slot. Canceled tasks still in the queue are skipped.
+    /// </summary>
+    async Task TryStartNextTaskAsync()
+    {
+        await _semaphore.WaitAsync();
+        while (_pendingTasks.TryDequeue(out var task))
+        {
+            if (task.Status != FileUploadTaskStatus.WaitingToRun) continue;
+            task.Status = FileUploadTaskStatus.Running;
+            TaskChanged?.Invoke(task.ProviderId, task);
+            var provider = GetProvider(task.ProviderId);
+            try
+            {
+                await provider.StartHashAsync(task.Id);
+            }
+            catch (Exception ex)
+            {
+                task.Error = ex.Message;
+                await ProcessErrorAsync(provider, task);
+            }
+            return;
+        }
+        _semaphore.Release();
+    }
+
+    async Task ProcessErrorAsync(FileUploadProvider provider, FileUploadTask task)
+    {
+        task.Status = FileUploadTaskStatus.Faulted;
+        lock (_tasks)
+            _tasks.Remove(task);
+        TaskChanged?.Invoke(task.ProviderId, task);
+        ReleaseAndNextTask(task);
+        await provider.RemoveTaskAsync(task.Id);
+    }
+
 
     // 释放当前任务槽位并尝试恢复更多任务
     void ReleaseAndNextTask(FileUploadTask current)

@@ -1,5 +1,5 @@
 // Stand-in for the maker's server (ServerAddress): sign-in, user and brand info, the event bus hub,
-// notifications and avatar assets, with state kept in memory. Billing always answers unpaid.
+// notifications, avatar assets and object storage (ObjectStorage.cs), with state kept in memory. Billing always answers unpaid.
 using Microsoft.AspNetCore.Authentication;
 using StandIn.Server;
 
@@ -23,14 +23,19 @@ namespace StandIn.Server
                 .AddScheme<AuthenticationSchemeOptions, TokenAuthHandler>(TokenAuthHandler.SchemeName, null);
             builder.Services.AddAuthorization();
             builder.Services.AddSignalR();
+            builder.Services.AddSingleton<ObjectStorage>();
+            builder.Services.AddCors(cors => cors.AddPolicy(ObjectStorageEndpoints.CorsPolicy,
+                policy => policy.AllowAnyOrigin().AllowAnyMethod().AllowAnyHeader()));
 
             var app = builder.Build();
+            app.UseCors();
             app.UseAuthentication();
             app.UseAuthorization();
             var api = app.MapGroup("/api/v1");
             IdentityEndpoints.Map(api);
             NotificationEndpoints.Map(api);
             AssetEndpoints.Map(api);
+            ObjectStorageEndpoints.Map(app, api);
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
