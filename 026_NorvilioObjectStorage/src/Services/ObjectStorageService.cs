@@ -17,7 +17,9 @@ internal sealed class ObjectStorageService(IHttpClientFactory httpClientFactory,
         var http = httpClientFactory.CreateClient(ObjectStorageClientServiceCollectionExtensions.HttpClientName);
         if (state.AccessToken is not null)
             http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", state.AccessToken);
-        http.DefaultRequestHeaders.AcceptLanguage.Add(new(Thread.CurrentThread.CurrentUICulture.Name));
+        // The invariant culture has no name to send.
+        if (Thread.CurrentThread.CurrentUICulture.Name is { Length: > 0 } language)
+            http.DefaultRequestHeaders.AcceptLanguage.Add(new(language));
         return http;
     }
 
