@@ -37,6 +37,29 @@ class SocialDataClient
         return null;
     }
 
+    /// <summary>
+    /// The location id kept for the key; null when none is (a non-success status).
+    /// </summary>
+    public async Task<long?> GetFacebookLocationIdAsync(string key, CancellationToken cancellationToken)
+    {
+        using var http = _httpClient.CreateClient("socialdata");
+        using var response = await http.GetAsync($"facebook/location?k={Uri.EscapeDataString(key)}", cancellationToken).ConfigureAwait(false);
+        if (response.IsSuccessStatusCode)
+        {
+            return (await response.Content.ReadFromJsonAsync<FacebookLocationId>(cancellationToken).ConfigureAwait(false))?.LocationId;
+        }
+
+        return null;
+    }
+
+    public async Task SetFacebookLocationIdAsync(string key, long locationId, string? location, CancellationToken cancellationToken)
+    {
+        using var http = _httpClient.CreateClient("socialdata");
+        using var response = await http.PostAsJsonAsync("facebook/location",
+            new FacebookLocationId { Key = key, LocationId = locationId, Location = location }, cancellationToken).ConfigureAwait(false);
+        response.EnsureSuccessStatusCode();
+    }
+
     private class FacebookLocationId
     {
         [JsonPropertyName("k")]

@@ -4,7 +4,6 @@ using System.Text.Json;
 using Lantern.AsService;
 using Welrevel.Extensions.Http;
 using Welrevel.Results;
-using static Welrevel.Results.ResultOp;
 
 namespace Norvilio.SocialSdk.Unofficial.TikTok;
 

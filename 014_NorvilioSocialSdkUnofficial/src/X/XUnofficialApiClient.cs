@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
@@ -11,6 +12,8 @@ namespace Norvilio.SocialSdk.Unofficial.X;
 internal class XUnofficialApiClient(IHttpClientFactory httpClientFactory) : UnofficialApiClient(httpClientFactory)
 {
     private const string Authorization = "YOUR_X_BEARER_TOKEN";
+    // X's web client names its GraphQL queries by ids of its build; like the token, not in the code.
+    private const string UserByScreenNameQueryId = "YOUR_X_USER_BY_SCREEN_NAME_QUERY_ID";
     private string? _csrf;
 
     protected override HttpClient CreateHttpClient(bool useCookie)
@@ -52,6 +55,61 @@ internal class XUnofficialApiClient(IHttpClientFactory httpClientFactory) : Unof
         // ArgumentException.
         ArgumentException.ThrowIfNullOrWhiteSpace(identifier.Username, nameof(identifier.Username));
         return GetUserInfoAsync(identifier.Username, cancellationToken);
+    }
+
+    /// <summary>
+    /// X's web API query UserByScreenName, sent with the account's cookie and its CSRF token. A
+    /// rejected cookie or CSRF token gives AccountCookieInvalid, a 429 OperationRateLimit, an
+    /// unknown user Ok(null).
+    /// </summary>
+    private async Task<Result<UnofficialUserInfo, UnofficialApiError>> GetUserInfoAsync(string username, CancellationToken cancellationToken)
+    {
+        var csrf = GetCsrfTokenFromCookie();
+        if (!csrf.IsOk)
+        {
+            return csrf.Error;
+        }
+
+        using var httpClient = CreateHttpClient(true);
+        using var request = new HttpRequestMessage(HttpMethod.Get,
+            $"https://www.x.com/i/api/graphql/{UserByScreenNameQueryId}/UserByScreenName?variables={Uri.EscapeDataString(JsonSerializer.Serialize(new { screen_name = username }))}");
+        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Authorization);
+        request.Headers.Add("x-csrf-token", csrf.Value);
+        using var response = await httpClient.SendAsync(request, cancellationToken).ConfigureAwait(false);
+        if (response.StatusCode is System.Net.HttpStatusCode.Unauthorized or System.Net.HttpStatusCode.Forbidden)
+        {
+            return new UnofficialApiError(UnofficialApiErrorCode.AccountCookieInvalid);
+        }
+
+        if (response.StatusCode == System.Net.HttpStatusCode.TooManyRequests)
+        {
+            return new UnofficialApiError(UnofficialApiErrorCode.OperationRateLimit);
+        }
+
+        response.EnsureSuccessStatusCode();
+        var user = (await response.Content.ReadFromJsonAsync<UserByScreenNameResult>(SerializerOptions, cancellationToken).ConfigureAwait(false))
+            ?.data?.user?.result;
+        if (user is null || !long.TryParse(user.rest_id, out var userId))
+        {
+            return (UnofficialUserInfo?)null;
+        }
+
+        return new UnofficialUserInfo
+        {
+            Id = userId,
+            Name = user.core?.name ?? user.legacy?.name,
+            Username = user.core?.screen_name ?? user.legacy?.screen_name,
+            AvatarUrl = user.avatar?.image_url ?? user.legacy?.profile_image_url_https,
+            Bio = user.legacy?.description,
+            BioLink = user.legacy?.url,
+            Address = user.location?.location ?? user.legacy?.location,
+            IsVerified = user.is_blue_verified ?? user.legacy?.verified,
+            PostCount = user.legacy?.statuses_count,
+            FollowerCount = user.legacy?.followers_count,
+            FollowingCount = user.legacy?.friends_count,
+            CanMessage = user.dm_permissions?.can_dm ?? user.legacy?.can_dm,
+            JoinedAt = ParseUnixTimeSeconds(user.legacy?.created_at)
+        };
     }
 
     /// <summary>

@@ -1,0 +1,6 @@
+namespace Norvilio.SocialSdk.Unofficial;
+
+public class UnofficialApiSearchOptions
+{
+    public required string SearchTerm { get; set; }
+}
