@@ -1,5 +1,5 @@
 // Stand-in for the maker's server (ServerAddress): sign-in, user and brand info, the event bus hub,
-// notifications and avatar assets, with state kept in memory. Billing always answers unpaid.
+// notifications, avatar assets and social data, with state kept in memory. Billing always answers unpaid.
 using Microsoft.AspNetCore.Authentication;
 using StandIn.Server;
 
@@ -31,6 +31,7 @@ namespace StandIn.Server
             IdentityEndpoints.Map(api);
             NotificationEndpoints.Map(api);
             AssetEndpoints.Map(api);
+            SocialDataEndpoints.Map(api);
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
