@@ -3,7 +3,7 @@ using Welrevel.Results;
 namespace Norvilio.SocialSdk.Unofficial;
 
 /// <summary>
-/// A platform's web API, called with the signed-in account's cookies.
+/// A platform's web API as a signed-in account (its cookie) sees it.
 /// </summary>
 public interface IUnofficialApiClient
 {
@@ -16,8 +16,10 @@ public interface IUnofficialApiClient
     /// </summary>
     Task<Result<UnofficialUserInfo, UnofficialApiError>> GetUserInfoAsync(CancellationToken cancellationToken = default);
 
+    Task<Result<UnofficialUserInfo, UnofficialApiError>> GetUserInfoAsync(UnofficialUserIdentifier identifier, CancellationToken cancellationToken = default);
+
     /// <summary>
-    /// The signed-in user as a platform page shows it; a null value when the page has none.
+    /// The user shown by a page's html; Ok(null) when the page shows none.
     /// </summary>
     Result<UnofficialUserInfo, UnofficialApiError> ExtractUserInfoFromPageContent(string html, bool throwOnError);
 }

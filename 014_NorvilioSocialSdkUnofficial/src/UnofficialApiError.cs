@@ -2,13 +2,12 @@ namespace Norvilio.SocialSdk.Unofficial;
 
 public enum UnofficialApiErrorCode
 {
+    /// <summary>
+    /// The platform's API is not reached through this client.
+    /// </summary>
+    NotSupported,
     OperationRateLimit,
     AccountCookieInvalid,
 }
 
-public class UnofficialApiError(UnofficialApiErrorCode code, string? message = null)
-{
-    public UnofficialApiErrorCode Code { get; } = code;
-
-    public string? Message { get; } = message;
-}
+public record UnofficialApiError(UnofficialApiErrorCode Code, string? Message = null);

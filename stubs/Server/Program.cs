@@ -1,5 +1,5 @@
 // Stand-in for the maker's server (ServerAddress): sign-in, user and brand info, the event bus hub,
-// notifications, avatar assets and object storage (ObjectStorage.cs), with state kept in memory. Billing always answers unpaid.
+// notifications, avatar assets, object storage (ObjectStorage.cs) and social data, with state kept in memory. Billing always answers unpaid.
 using Microsoft.AspNetCore.Authentication;
 using StandIn.Server;
 
@@ -36,6 +36,7 @@ namespace StandIn.Server
             NotificationEndpoints.Map(api);
             AssetEndpoints.Map(api);
             ObjectStorageEndpoints.Map(app, api);
+            SocialDataEndpoints.Map(api);
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
