@@ -85,17 +85,17 @@ public sealed partial class FileUploadService(IStringLocalizer localizer, IOssUp
 
     /// <summary>
     /// Waits for a free slot, then starts hashing the next waiting task; from then on it is Running
-    /// and holds the slot. Canceled tasks still in the queue are skipped.
+    /// and holds the slot. Canceled tasks, and those whose provider is gone, are skipped.
     /// </summary>
     async Task TryStartNextTaskAsync()
     {
         await _semaphore.WaitAsync();
         while (_pendingTasks.TryDequeue(out var task))
         {
-            if (task.Status != FileUploadTaskStatus.WaitingToRun) continue;
+            if (task.Status != FileUploadTaskStatus.WaitingToRun
+                || !_providerPool.TryGetValue(task.ProviderId, out var provider)) continue;
             task.Status = FileUploadTaskStatus.Running;
             TaskChanged?.Invoke(task.ProviderId, task);
-            var provider = GetProvider(task.ProviderId);
             try
             {
                 await provider.StartHashAsync(task.Id);

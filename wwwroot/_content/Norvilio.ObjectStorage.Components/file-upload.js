@@ -78,6 +78,7 @@ class UploadManager {
 
     startUpload(taskId, url) {
         const entry = this.tasks.get(taskId);
+        if (!entry) return; // removed while its upload was being set up
         const xhr = entry.xhr = new XMLHttpRequest();
         let progress = 0;
         const fail = error => this.dotNetRef.invokeMethodAsync('OnUploadProgress', taskId, progress, error);
