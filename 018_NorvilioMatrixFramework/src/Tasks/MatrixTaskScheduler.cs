@@ -65,8 +65,8 @@ public partial class MatrixTaskScheduler : IDisposable
         AcceptChanges();
         try
         {
-            await Task.Yield();
-            await RunAsync(task, default).ConfigureAwait(false);
+            // Off the caller's (UI) context, so Execute returns at once.
+            await Task.Run(() => RunAsync(task, default)).ConfigureAwait(false);
         }
         finally
         {
