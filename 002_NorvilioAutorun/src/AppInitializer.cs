@@ -1,3 +1,4 @@
+using Norvilio.Components;
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
 using Microsoft.Extensions.Hosting;
@@ -10,13 +11,18 @@ namespace Norvilio.Autorun;
 /// Started by the Lantern app when it is built, before the main window opens: loads the matrix and restores the sign-in
 /// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
-internal class AppInitializer(AuthState authState, MatrixState matrixState) : IHostedService
+internal class AppInitializer(AuthState authState, HybridConfiguration configuration, MatrixState matrixState) : IHostedService
 {
     public async Task StartAsync(CancellationToken cancellationToken)
     {
         await matrixState.LoadAsync(cancellationToken);
+        // The sign-in (its refresh token) is kept across restarts; signing out forgets it.
+        authState.OnSignedIn += SaveCredentials;
+        authState.OnSignedOut += SaveCredentials;
         await authState.RestoreAsync(cancellationToken);
     }
+
+    private void SaveCredentials() => configuration.SaveCredentials(authState.Credentials);
 
     public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
 }
