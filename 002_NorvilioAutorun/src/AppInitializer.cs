@@ -1,6 +1,8 @@
 using Norvilio.Components;
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Business;
+using Norvilio.MatrixFramework.Flow;
 using Microsoft.Extensions.Hosting;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,11 +13,14 @@ namespace Norvilio.Autorun;
 /// Started by the Lantern app when it is built, before the main window opens: loads the matrix and restores the sign-in
 /// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
-internal class AppInitializer(AuthState authState, HybridConfiguration configuration, MatrixState matrixState) : IHostedService
+internal class AppInitializer(AuthState authState, HybridConfiguration configuration, MatrixState matrixState,
+    BusinessScopeManager businessScopes, AutoflowManager flows) : IHostedService
 {
     public async Task StartAsync(CancellationToken cancellationToken)
     {
         await matrixState.LoadAsync(cancellationToken);
+        await businessScopes.LoadAsync(cancellationToken);
+        await flows.LoadAsync(cancellationToken);
         // The sign-in (its refresh token) is kept across restarts; signing out forgets it.
         authState.OnSignedIn += SaveCredentials;
         authState.OnSignedOut += SaveCredentials;

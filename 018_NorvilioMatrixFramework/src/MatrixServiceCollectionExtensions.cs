@@ -1,5 +1,9 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Norvilio.Components;
+using Norvilio.MatrixFramework.Business;
+using Norvilio.MatrixFramework.Flow;
+using Norvilio.MatrixFramework.Flow.Stores;
 using Norvilio.MatrixFramework.Stores;
 using Norvilio.MatrixFramework.Tasks;
 
@@ -14,13 +18,21 @@ public static class MatrixServiceCollectionExtensions
         services.AddSingleton(options);
         services.AddSingleton<MatrixState>();
         services.AddSingleton<EnvironmentState>();
+        services.AddSingleton<BusinessScopeManager>();
         services.AddMatrixTasks();
         return services;
     }
 
-    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services;
+    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services.AddSingleton<AutoflowManager>();
 
-    public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder) => services;
+    /// <summary>
+    /// The flow database: <c>{systemDataFolder}/flow.db</c>.
+    /// </summary>
+    public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder)
+    {
+        Directory.CreateDirectory(systemDataFolder);
+        return services.AddDbContextFactory<AutoflowDbContext>(options => options.UseSqlite($"Data Source={Path.Combine(systemDataFolder, "flow.db")}"));
+    }
 
     /// <summary>
     /// The matrix database: <c>{systemDataFolder}/{name}.db</c>.

@@ -1,4 +1,3 @@
-using Norvilio.MatrixFramework.Omni;
 using Norvilio.MatrixFramework.Tasks;
 
 namespace Norvilio.MatrixFramework.Automation;

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Norvilio.MatrixFramework.Browser;
+using Norvilio.MatrixFramework.Business;
 using Norvilio.SocialSdk;
 using Welrevel.Extensions.EntityFrameworkCore;
 
@@ -17,6 +18,8 @@ public class MatrixDbContext(DbContextOptions<MatrixDbContext> options) : DbCont
     public DbSet<MatrixProxy> Proxies => Set<MatrixProxy>();
 
     public DbSet<MatrixTag> Tags => Set<MatrixTag>();
+
+    public DbSet<BusinessScope> BusinessScopes => Set<BusinessScope>();
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {

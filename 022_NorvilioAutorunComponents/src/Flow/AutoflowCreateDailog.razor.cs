@@ -37,4 +37,13 @@ public partial class AutoflowCreateDailog
     {
         Platform = platform;
     }
+
+    /// <summary>
+    /// Creates the flow of the picked platform and business and closes with it.
+    /// </summary>
+    private async Task Confirm()
+    {
+        var flow = await FlowManager.CreateAsync(Platform!, Business!);
+        await DialogInstance.CloseAsync(flow);
+    }
 }

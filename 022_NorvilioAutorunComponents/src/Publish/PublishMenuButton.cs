@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using Welrevel.Utils;
 
 namespace Norvilio.Autorun.Components.Publish;
@@ -46,6 +47,12 @@ public partial class PublishMenuButton : ComponentBase
         }));
         builder.CloseComponent();
     }
+
+    /// <summary>
+    /// Publishing a business opens BusinessPublishDialog, which needs the posting area (its
+    /// parameters and the publish runner); until that is in the build this does nothing.
+    /// </summary>
+    private Task Publish(BusinessScope business) => Task.CompletedTask;
 
     private void RenderMenuList(RenderTreeBuilder list)
     {

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Reflection;
 
-namespace Norvilio.MatrixFramework;
+namespace Norvilio.Components;
 
 /// <summary>
 /// The app's version and its interface language as the screens show them.
