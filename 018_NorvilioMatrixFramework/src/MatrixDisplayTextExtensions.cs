@@ -102,4 +102,14 @@ public static class MatrixDisplayTextExtensions
         LockoutReason.OperationRestricted => "操作被平台临时封禁",
         _ => reason.ToString(),
     };
+
+    public static string ToDisplayText(this Flow.RiskSeverity severity) => severity switch
+    {
+        Flow.RiskSeverity.Low => "低",
+        Flow.RiskSeverity.Medium => "中",
+        Flow.RiskSeverity.Suspicious => "可疑",
+        Flow.RiskSeverity.High => "高",
+        Flow.RiskSeverity.Critical => "严重",
+        _ => severity.ToString(),
+    };
 }

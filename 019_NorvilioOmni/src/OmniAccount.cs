@@ -6,6 +6,9 @@ namespace Norvilio.Omni;
 /// </summary>
 public abstract class OmniAccount
 {
+    /// <summary>Whether the account's authorization of the official API still holds.</summary>
+    public bool IsAuthorized { get; set; }
+
     /// <summary>
     /// Fetches the account's insights again; <paramref name="force"/> skips a recent copy.
     /// </summary>

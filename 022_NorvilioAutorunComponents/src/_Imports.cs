@@ -46,7 +46,6 @@ global using Welrevel.GeoNames.Models;
 global using Norvilio.Components;
 
 
-global using Microsoft.AspNetCore.Components.Extensions;
 
 
 //ActionDispatcher

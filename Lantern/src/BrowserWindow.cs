@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Media;
+using Color = Avalonia.Media.Color;
 using Microsoft.Web.WebView2.Core;
 using System;
 using System.Linq;

@@ -1,4 +1,5 @@
 using Avalonia.Threading;
+using Dispatcher = Avalonia.Threading.Dispatcher;
 using Lantern;
 using Microsoft.Web.WebView2.Core;
 using Norvilio.SocialSdk;

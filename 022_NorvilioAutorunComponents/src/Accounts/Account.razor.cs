@@ -57,7 +57,7 @@ public partial class Account : StateComponentBase
     protected override void OnInitialized()
     {
         PlatformSubscribed = Auth.User
-            .GetSubscribedPlatforms(Identity.ServiceCapabilities.MatrixSocialSimulate)
+            .GetSubscribedPlatforms(Norvilio.Identity.ServiceCapabilities.MatrixSocialSimulate)
             .Select(x => x.Id)
             .ToHashSet();
         // With no subscribed platform the page is disabled, and each card is disabled when its

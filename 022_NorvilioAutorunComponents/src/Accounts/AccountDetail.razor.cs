@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Norvilio.Components;
+using Norvilio.Components.Dialogs;
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Automation;

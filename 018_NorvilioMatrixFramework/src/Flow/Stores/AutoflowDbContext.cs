@@ -9,6 +9,8 @@ public class AutoflowDbContext(DbContextOptions<AutoflowDbContext> options) : Db
 {
     public DbSet<Autoflow> Flows => Set<Autoflow>();
 
+    public DbSet<RiskRecord> RiskRecords => Set<RiskRecord>();
+
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<Autoflow>().Ignore(x => x.BusinessScope);

@@ -1,0 +1,4 @@
+// Namespaces the parts import without using anything from them yet.
+namespace Norvilio.MatrixFramework.Generating.Models { }
+namespace Norvilio.MatrixFramework.Logging.Models { }
+namespace Norvilio.MatrixFramework.Imagination { }

@@ -1,0 +1,2 @@
+// Namespaces the parts import without using anything from them yet.
+namespace Welrevel.GeoNames.Models { }

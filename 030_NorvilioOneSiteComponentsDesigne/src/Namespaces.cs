@@ -1,0 +1,3 @@
+// Namespaces the parts import without using anything from them yet.
+namespace Norvilio.OneSite.Components.Designer.Tree { }
+namespace Norvilio.OneSite.Components.Designer.Services { }
