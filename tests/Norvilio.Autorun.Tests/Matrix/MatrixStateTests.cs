@@ -1,6 +1,8 @@
 using Microsoft.Extensions.DependencyInjection;
 using Norvilio.MatrixFramework;
 using Norvilio.SocialSdk;
+using Norvilio.SocialSdk.Automation;
+using SourceGeneration.ActionDispatcher;
 
 namespace Norvilio.Autorun.Tests.Matrix;
 
@@ -13,7 +15,7 @@ public class MatrixStateTests : IDisposable
     internal static async Task<MatrixState> LoadAsync(string folder)
     {
         var services = new ServiceCollection()
-            .AddLogging()
+            .AddLogging().AddActionDispatcher().AddSocailAutomationServices()
             .AddMatrix(o =>
             {
                 o.UserDataDirectory = Path.Combine(folder, "userdata");
@@ -79,6 +81,20 @@ public class MatrixStateTests : IDisposable
         await state.DeleteTagAsync(first);
 
         Assert.All((await LoadAsync(_folder)).Accounts, x => Assert.DoesNotContain(first.Id, x.TagIds));
+    }
+
+    [Fact]
+    public async Task BatchAndSingleEditsSurviveARestart()
+    {
+        var state = await LoadAsync(_folder);
+        var tag = await state.AddTagAsync("t", MatrixTagType.Account);
+        await state.AddAccountsAsync([.. Enumerable.Range(0, 3).Select(i => new MatrixAccount { Platform = SocialPlatform.Demo, Name = $"{i}", CreatedAt = i + 1 })]);
+
+        await state.UpdateAsync(state.Accounts.Take(2), x => (x.WeightLevel, x.TagIds) = (MatrixAccountWeightLevel.Core, [tag.Id]));
+        await state.UpdateAsync(state.Accounts[2], x => x.RemarkName = "r");
+
+        Assert.Equal([(MatrixAccountWeightLevel.Core, "t", null), (MatrixAccountWeightLevel.Core, "t", null), (MatrixAccountWeightLevel.Unknown, null, "r")],
+            (await LoadAsync(_folder)).Accounts.Select(x => (x.WeightLevel, x.Tags.SingleOrDefault()?.Name, x.RemarkName)));
     }
 
     [Fact]
