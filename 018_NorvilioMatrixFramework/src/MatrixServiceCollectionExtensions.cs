@@ -6,6 +6,7 @@ using Norvilio.MatrixFramework.Flow;
 using Norvilio.MatrixFramework.Flow.Stores;
 using Norvilio.MatrixFramework.Stores;
 using Norvilio.MatrixFramework.Tasks;
+using Welrevel.Extensions.Localization;
 
 namespace Norvilio.MatrixFramework;
 
@@ -20,6 +21,7 @@ public static class MatrixServiceCollectionExtensions
         services.AddSingleton<EnvironmentState>();
         services.AddSingleton<BusinessScopeManager>();
         services.AddMatrixTasks();
+        services.AddLocalizationResource("mtx", "Localization.mtx", typeof(MatrixState).Assembly.GetName().Name!);
         return services;
     }
 
