@@ -30,6 +30,8 @@ public static class MatrixVirtualAccounts
                 Platform = SocialPlatform.Demo,
                 RawId = Random.Shared.NextInt64(1_000_000_000, 9_999_999_999).ToString(),
                 Username = $"virtual_{id.ToString("N")[..8]}",
+                // The virtual site keeps its own session: the account's tasks sign in with this.
+                Password = Convert.ToHexString(Guid.NewGuid().ToByteArray())[..12],
                 Name = name,
                 AvatarUrl = $"/avatars/{id}.svg",
                 LoginStatus = SocialLoginStatus.LoggedIn,
