@@ -13,7 +13,8 @@ public enum SocialPlatformId
     X = 5,
     Threads = 6,
     Website = 7,
-    Virtual = 1048576,
+    /// <summary>The built-in demo platform is the general one, which every subscription includes.</summary>
+    Virtual = General,
 }
 
 /// <summary>
@@ -43,7 +44,6 @@ public sealed class SocialPlatform
 
     public SocialAutomationSupports AutomationSupports { get; private init; }
 
-    public static readonly SocialPlatform General = new(SocialPlatformId.General, "通用");
     public static readonly SocialPlatform TikTok = new(SocialPlatformId.TikTok, "TikTok") { AutomationSupports = SocialAutomationSupports.Login };
     public static readonly SocialPlatform Facebook = new(SocialPlatformId.Facebook, "Facebook") { AutomationSupports = SocialAutomationSupports.Login };
     public static readonly SocialPlatform Instagram = new(SocialPlatformId.Instagram, "Instagram") { AutomationSupports = SocialAutomationSupports.Login };
@@ -51,6 +51,7 @@ public sealed class SocialPlatform
     public static readonly SocialPlatform Threads = new(SocialPlatformId.Threads, "Threads") { AutomationSupports = SocialAutomationSupports.Login };
     public static readonly SocialPlatform Website = new(SocialPlatformId.Website, "网站");
     public static readonly SocialPlatform Demo = new(SocialPlatformId.Virtual, "演示");
+    public static readonly SocialPlatform General = Demo;
 
     /// <summary>The platforms of the matrix app (app id 1).</summary>
     public static readonly IReadOnlyList<SocialPlatform> MatrixAll = [General, TikTok, Facebook, Instagram, X, Threads, Website];
@@ -58,8 +59,7 @@ public sealed class SocialPlatform
     /// <summary>The platforms reached through their official APIs (the other apps).</summary>
     public static readonly IReadOnlyList<SocialPlatform> OfficialApiAll = [General, TikTok, Facebook, Instagram, X, Threads];
 
-    private static readonly Dictionary<SocialPlatformId, SocialPlatform> ById =
-        MatrixAll.Append(Demo).ToDictionary(x => x.Id);
+    private static readonly Dictionary<SocialPlatformId, SocialPlatform> ById = MatrixAll.ToDictionary(x => x.Id);
 
     /// <summary>The catalogue entry of the id; an id outside the catalogue gets an entry named after it.</summary>
     public static SocialPlatform GetPlatform(SocialPlatformId id)

@@ -55,7 +55,7 @@ public class AccountPageTests : BunitContext
             new MatrixAccount { Platform = SocialPlatform.TikTok, Name = "Alice", CreatedAt = 1, WeightLevel = MatrixAccountWeightLevel.Core },
             new MatrixAccount { Platform = SocialPlatform.TikTok, Name = "Bob", CreatedAt = 2, TagIds = [tag.Id] },
             new MatrixAccount { Platform = SocialPlatform.TikTok, Name = "alina", CreatedAt = 3, TagIds = [tag.Id] },
-            new MatrixAccount { Platform = SocialPlatform.Demo, Name = "Al demo", CreatedAt = 4 }]);
+            new MatrixAccount { Platform = SocialPlatform.Facebook, Name = "Al demo", CreatedAt = 4 }]);
         var page = Render<Account>();
         string[] Cards() => page.FindComponents<AccountCard>().Select(x => x.Instance.Account.Name!).ToArray();
 
