@@ -81,17 +81,12 @@ public partial class AccountRuleList : ComponentBase
 	/// </summary>
 	private async Task Add()
 	{
-		var result = await DialogService.ShowDialogAsync<AccountMultipleSelectDialog>(options =>
+		var accounts = await DialogService.SelectAccountsAsync(Title, new AccountSelectDialogOptions
 		{
-			options.Header.Title = Title;
-			options.Width = "1000px";
-			options.Parameters.Add(nameof(AccountMultipleSelectDialog.Content), new AccountSelectDialogOptions
-			{
-				PlatformId = PlatformId,
-				DisablePlatformSelect = true,
-			});
+			PlatformId = PlatformId,
+			DisablePlatformSelect = true,
 		});
-		if (!result.Cancelled && result.GetValue<List<MatrixAccount>>() is { Count: > 0 } accounts)
+		if (accounts is { Count: > 0 })
 		{
 			await UsageOptions.AddRuleAccountsAsync(Type, Rule, accounts);
 		}

@@ -87,17 +87,12 @@ public partial class UpdateProfileDialog : ComponentBase
     /// </summary>
     private async Task SelectAccount()
     {
-        var result = await DialogService.ShowDialogAsync<AccountMultipleSelectDialog>(options =>
+        var accounts = await DialogService.SelectAccountsAsync("选择账号", new AccountSelectDialogOptions
         {
-            options.Header.Title = "选择账号";
-            options.Width = "1000px";
-            options.Parameters.Add(nameof(AccountMultipleSelectDialog.Content), new AccountSelectDialogOptions
-            {
-                LoginStatus = SocialLoginStatus.LoggedIn,
-                DisableLoginStatusSelect = true,
-            });
+            LoginStatus = SocialLoginStatus.LoggedIn,
+            DisableLoginStatusSelect = true,
         });
-        if (!result.Cancelled && result.GetValue<List<MatrixAccount>>() is { } accounts)
+        if (accounts != null)
         {
             SelectedAccounts.UnionWith(accounts);
         }
