@@ -76,6 +76,7 @@ internal class Program
 		});
 
 		app.Services.AddObjectStorageComponent();
+		ThumbnaiUrlHelper.BaseAddress = configuration.CdnAddress;
 
 		app.Services.AddSocialDataClient(configuration.ServerAddress);
 

@@ -16,6 +16,9 @@ public class HybridConfiguration
     /// <summary>The object storage server.</summary>
     public string OmniAddress { get; set; } = "http://127.0.0.1:5080";
 
+    /// <summary>The CDN of the stored files (thumbnails and media).</summary>
+    public string CdnAddress { get; set; } = "http://127.0.0.1:5080";
+
     /// <summary>The face recognition server.</summary>
     public string FaceRecognitionAddress { get; set; } = "http://127.0.0.1:5080/api/v3/";
 

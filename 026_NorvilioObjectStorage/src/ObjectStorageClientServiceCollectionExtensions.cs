@@ -29,6 +29,7 @@ public static class ObjectStorageClientServiceCollectionExtensions
         services.AddSingleton<ObjectStorageService>();
         services.AddSingleton<IOssResourceService>(sp => sp.GetRequiredService<ObjectStorageService>());
         services.AddSingleton<IOssUploadService>(sp => sp.GetRequiredService<ObjectStorageService>());
+        services.AddSingleton<ObjectStorageState>();
         return services;
     }
 }

@@ -2,22 +2,25 @@ namespace Norvilio.ObjectStorage
 {
     public static class ThumbnaiUrlHelper
     {
-        private const string Host = "cdn.example";
+        /// <summary>
+        /// The CDN (scheme and host).
+        /// </summary>
+        public static string BaseAddress { get; set; } = "https://cdn.example";
 
         public static string GetProfileAvatar(Guid tenantId, long accountId) =>
-            $"https://{Host}/{tenantId}/avatar/{accountId}/profile.jpg";
+            $"{BaseAddress}/{tenantId}/avatar/{accountId}/profile.jpg";
         public static string GetProfileAvatar(Guid tenantId, long accountId, string channelId) =>
-            $"https://{Host}/{tenantId}/avatar/{accountId}/{channelId}.jpg";
+            $"{BaseAddress}/{tenantId}/avatar/{accountId}/{channelId}.jpg";
         public static string GetChatAvatar(Guid tenantId, long accountId, string chatId) =>
-            $"https://{Host}/{tenantId}/avatar/{accountId}/chat/{chatId}.jpg";
+            $"{BaseAddress}/{tenantId}/avatar/{accountId}/chat/{chatId}.jpg";
         public static string GetThumbnailUrl(Guid tenantId, long resourceId) =>
-            $"https://{Host}/{tenantId}/thumb/{resourceId}.jpg";
+            $"{BaseAddress}/{tenantId}/thumb/{resourceId}.jpg";
         public static string GetPublicThumbnailUrl(long resourceId) =>
-            $"https://{Host}/public/thumb/{resourceId}.jpg";
+            $"{BaseAddress}/public/thumb/{resourceId}.jpg";
 
         public static string GetResourceUrl(Guid tenantId, string hash) =>
-            $"https://{Host}/{tenantId}/media/{hash}";
+            $"{BaseAddress}/{tenantId}/media/{hash}";
         public static string GetPublicResourceUrl(string hash) =>
-            $"https://cdn.example/public/media/{hash}";
+            $"{BaseAddress}/public/media/{hash}";
     }
 }

@@ -104,7 +104,7 @@ public static class IdentityEndpoints
             store.Revoke(user.FindFirstValue("jti")!);
             return Results.Ok();
         }).RequireAuthorization();
-        api.MapGet("/auth/user", (ClaimsPrincipal user, Store store) =>
+        api.MapGet("/auth/user", (ClaimsPrincipal user, Store store, IConfiguration configuration) =>
         {
             var u = store.GetUser(UserId(user));
             // Billing answers unpaid: no subscription, no trial, not internal, whatever the user.
@@ -121,7 +121,7 @@ public static class IdentityEndpoints
                     isTrialed = false,
                     trialEndedAt = 0L,
                     subscriptions = Array.Empty<object>(),
-                    permissions = Array.Empty<string>(),
+                    permissions = ObjectStorage.IsTemplateManager(configuration, u.UserName) ? ["ones:template.managed"] : Array.Empty<string>(),
                 },
                 ["b"] = new Dictionary<string, object?> { ["i"] = Guid.Empty, ["n"] = "LumoFlow" },
                 ["c"] = new { },

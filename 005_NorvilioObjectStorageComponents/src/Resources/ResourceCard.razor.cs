@@ -11,6 +11,7 @@ using Welrevel.Extensions.Blazor;
 using Welrevel.Utils.Extensions;
 using SourceGeneration.ChangeTracking;
 using Norvilio.Components;
+using Norvilio.Components.Dialogs;
 
 namespace Norvilio.ObjectStorage.Components.Resources;
 

@@ -24,6 +24,25 @@ public partial class ResourceCategoryCreateDialog : ComponentBase
     [Inject] private ObjectStorageState State { get; set; } = null!;
     [Inject] private IStringLocalizer Localizer { get; set; } = null!;
 
+    private async Task Create()
+    {
+        IsProcessing = true;
+        Error = null;
+        try
+        {
+            await State.CreateCategoryAsync(Content, Name.Trim());
+            await DialogInstance.CloseAsync();
+        }
+        catch (Exception ex)
+        {
+            Error = ex.Message;
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
+    }
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<FluentDialogBody>(0);

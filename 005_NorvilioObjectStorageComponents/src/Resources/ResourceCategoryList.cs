@@ -85,7 +85,7 @@ public class ResourceCategoryList : StateComponentBase
                 Name = Localizer["label.image"],
                 Count = items.Count(x => x.Content.MediaType == OssMediaType.Image)
             });
-            SelectedMediaType = MediaTypes[0];
+            SelectedMediaType = MediaTypes.FirstOrDefault(x => x.Type == SelectedMediaType?.Type) ?? MediaTypes[0];
         }
         Categories.Clear();
         if (!HiddenAllItem)
@@ -113,7 +113,12 @@ public class ResourceCategoryList : StateComponentBase
                 Count = count
             });
         }
-        SelectedCategory = Categories[0];
+        // The selection stays on its category across changes; when that category is gone, the
+        // first item is selected and reported.
+        var selected = Categories.FirstOrDefault(x => x.Id == SelectedCategory?.Id);
+        if (selected is null && SelectedCategory is not null)
+            _ = SelectedCategoryChanged(Categories[0]);
+        SelectedCategory = selected ?? Categories[0];
     }
 
     [Inject]

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Welrevel.Extensions.Blazor;
+using SourceGeneration.ChangeTracking;
 using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.ObjectStorage.Components.Resources;
@@ -58,6 +59,33 @@ public partial class ResourceMoveDialog : StateComponentBase
             Items = list
                 .Where(x => x.CategoryId == currentCategory)
                 .ToList();
+        }
+    }
+
+    protected override void OnInitialized()
+    {
+        CurrentCategory = Content.SelectedCategoryId;
+        // The category list (without 全部) starts on 未分类 and raises nothing for it.
+        TargetCategory = 0;
+        Watch(State, x => x.GetResources(Content.ResourceType), _ => ReloadResources(), ChangeTrackingScope.Always);
+    }
+
+    private async Task Ok()
+    {
+        IsProcessing = true;
+        Error = null;
+        try
+        {
+            await Content.Action([.. SelectedItems], TargetCategory);
+            await DialogInstance.CloseAsync();
+        }
+        catch (Exception ex)
+        {
+            Error = ex.Message;
+        }
+        finally
+        {
+            IsProcessing = false;
         }
     }
 

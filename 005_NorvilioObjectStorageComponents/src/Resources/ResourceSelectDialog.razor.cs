@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Norvilio.Identity;
+using SourceGeneration.ChangeTracking;
 
 namespace Norvilio.ObjectStorage.Components.Resources;
 
@@ -32,7 +33,7 @@ public partial class ResourceSelectDialog
 
     private void ReloadResources()
     {
-        var data = State.GetResources( Content.ResourceType );
+        IEnumerable<OssResource> data = State.GetResources( Content.ResourceType );
         if ( Content.MediaType.HasValue)
         {
             data = data.Where( x => x.Content.MediaType == Content.MediaType.Value );
@@ -48,6 +49,38 @@ public partial class ResourceSelectDialog
         }
 
         Items = _filter.Apply( data );
+    }
+
+    protected override void OnInitialized()
+    {
+        _filter = new() { CategoryId = Content.SelectedCategoryId };
+        Watch( State, x => x.GetResources( Content.ResourceType ), _ => ReloadResources(), ChangeTrackingScope.Always );
+    }
+
+    /// <summary>
+    /// Runs the caller's action, if any, on the chosen resources, then closes with them.
+    /// </summary>
+    private async Task Ok()
+    {
+        List<OssResource> items = Content.Multiple ? [.. SelectedItems] : [SelectedItem!];
+        if ( Content.Action is not null )
+        {
+            IsProcessing = true;
+            try
+            {
+                await Content.Action( items );
+            }
+            catch ( Exception ex )
+            {
+                Dispatcher.NotifyError( Content.ConfirmButtonText ?? Localizer["action.ok"], ex.Message );
+                return;
+            }
+            finally
+            {
+                IsProcessing = false;
+            }
+        }
+        await DialogInstance.CloseAsync<IEnumerable<OssResource>>( items );
     }
 
     private void SelectedCategoryChanged( ResourceFilter filter )

@@ -33,7 +33,7 @@ public class ResourceUploadDialog : ComponentBase
             body.AddComponentParameter(3, "ContainerClass", "max-h-100");
             body.AddComponentParameter(4, "DisableImport", true);
             body.AddComponentParameter(5, "StorageType",
-                Content.ResourceType == OssResourceStorageType.Image ? ObjectStorageType.Image : ObjectStorageType.Video);
+                Content.ResourceType == OssResourceStorageType.Public ? ObjectStorageType.PublicResource : ObjectStorageType.PersonalResource);
             body.AddComponentParameter(6, "MaxCount", 20);
             body.AddComponentParameter(7, "FileUploaded", EventCallback.Factory.Create<OssMediaFile>(this, OnUploaded));
             body.AddComponentParameter(8, "DisableRemove", true);

@@ -7,6 +7,11 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Welrevel.Extensions.Blazor;
+using Norvilio.Components.Dialogs;
+using SourceGeneration.ChangeTracking;
+using static Norvilio.ObjectStorage.Components.Resources.ResourceSelectDialog;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
+using RuntimeHelpers = Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers;
 
 namespace Norvilio.ObjectStorage.Components.Resources
 {
@@ -51,7 +56,7 @@ namespace Norvilio.ObjectStorage.Components.Resources
                 builder.AddAttribute(10, "class", "flex flex-row items-center justify-between gap-3 h-9 min-h-9 px-6");
                 builder.OpenElement(11, "div");
                 builder.AddAttribute(12, "class", "flex flex-row items-center");
-                if (StorageType == OssResourceStorageType.Owned)
+                if (StorageType == OssResourceStorageType.Personal)
                 {
                     builder.OpenElement(13, "h2");
                     builder.AddAttribute(14, "class", "text-xl font-bold tracking-tight text-text");
@@ -164,6 +169,101 @@ namespace Norvilio.ObjectStorage.Components.Resources
                 builder.CloseElement();
                 builder.CloseElement();
             }
+        }
+
+        /// <summary>
+        /// Public resources can be changed only by users who manage the templates.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            ReadOnly = StorageType == OssResourceStorageType.Public && Auth.User?.HasOneSiteTemplateManagedPermission != true;
+            Watch(State, x => x.GetResources(StorageType), _ => ReloadResources(), ChangeTrackingScope.Always);
+            try
+            {
+                await State.LoadAsync();
+            }
+            catch (Exception ex)
+            {
+                Dispatcher.NotifyError(Localizer["oss:label.resources"], ex.Message);
+            }
+        }
+
+        OssResourceCategory? SelectedCategory => State.GetResourceCategories(StorageType).FirstOrDefault(x => x.Id == _filter.CategoryId);
+
+        Task RenameCategory()
+        {
+            var category = SelectedCategory!;
+            return DialogService.RenameAsync(Localizer["oss:action.category.rename"], category.Name, 20, name => State.RenameCategoryAsync(category, name));
+        }
+
+        Task DeleteCategory()
+        {
+            var category = SelectedCategory!;
+            return DialogService.ConfirmDeleteAsync(Localizer["oss:action.category.delete"],
+                Localizer["oss:action.category.delete.help--name", category.Name], Localizer["action.delete"],
+                () => State.DeleteCategoryAsync(category));
+        }
+
+        Task Move()
+        {
+            return DialogService.ShowDialogAsync<ResourceMoveDialog>(dialog =>
+            {
+                dialog.Header.Title = Localizer["action.move"];
+                dialog.Header.CloseAction.Visible = true;
+                dialog.Modal = true;
+                dialog.Width = "900px";
+                dialog.Parameters.Add(nameof(ResourceMoveDialog.Content), new ResourceMoveDialog.MoveParameters
+                {
+                    ResourceType = StorageType,
+                    SelectedCategoryId = _filter.CategoryId,
+                    Action = State.MoveAsync
+                });
+            });
+        }
+
+        /// <summary>
+        /// Picks the resources to delete in the select dialog.
+        /// </summary>
+        Task BatchDelete()
+        {
+            return DialogService.SelectMediaAsync(Localizer["action.delete.batch"], new SelectParameters
+            {
+                ResourceType = StorageType,
+                Multiple = true,
+                ConfirmButtonText = Localizer["action.delete"],
+                Action = State.DeleteResourcesAsync
+            });
+        }
+
+        Task CreateCategory()
+        {
+            return DialogService.ShowDialogAsync<ResourceCategoryCreateDialog>(dialog =>
+            {
+                dialog.Header.Title = Localizer["oss:action.category.create"];
+                dialog.Header.CloseAction.Visible = true;
+                dialog.Modal = true;
+                dialog.Width = "480px";
+                dialog.Parameters.Add(nameof(ResourceCategoryCreateDialog.Content), StorageType);
+            });
+        }
+
+        /// <summary>
+        /// Uploads into the category shown (全部: 未分类).
+        /// </summary>
+        Task Create()
+        {
+            return DialogService.ShowDialogAsync<ResourceUploadDialog>(dialog =>
+            {
+                dialog.Header.Title = Localizer["action.upload"];
+                dialog.Header.CloseAction.Visible = true;
+                dialog.Modal = true;
+                dialog.Width = "880px";
+                dialog.Parameters.Add(nameof(ResourceUploadDialog.Content), new ResourceUploadDialog.ResourceUploadOptions
+                {
+                    ResourceType = StorageType,
+                    CategoryId = _filter.CategoryId
+                });
+            });
         }
 
         void ReloadResources()

@@ -4,6 +4,7 @@ using Microsoft.FluentUI.AspNetCore.Components;
 using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 using Microsoft.JSInterop;
 using SourceGeneration.ActionDispatcher;
+using static Norvilio.ObjectStorage.Components.Resources.ResourceSelectDialog;
 
 namespace Norvilio.ObjectStorage.Components.Uploader;
 
@@ -72,6 +73,79 @@ public partial class FileUploader : IDisposable
 
     [Inject]
     private IFileUploadService Uploader { get; set; } = null!;
+
+    /// <summary>
+    /// Ties this uploader's picks to its own provider, and its task reports to itself.
+    /// </summary>
+    readonly string ProviderId = Guid.NewGuid().ToString();
+
+    /// <summary>
+    /// Picks files (no more than the free slots) and starts their uploads.
+    /// </summary>
+    async Task CreateTask()
+    {
+        var tasks = await Uploader.PickFilesAsync(StorageType, MaxCount > 1, Accept, ProviderId);
+        foreach (var task in tasks)
+        {
+            if (Tasks.Count >= MaxCount)
+            {
+                await Uploader.RemoveTaskAsync(task);
+                continue;
+            }
+            Tasks.Add(task);
+            Uploader.StartTask(task);
+        }
+        await TasksChanged.InvokeAsync(Tasks);
+    }
+
+    /// <summary>
+    /// Adds resources of the library as files that are already uploaded.
+    /// </summary>
+    async Task Import()
+    {
+        var resources = await DialogService.SelectMediaAsync(Localizer["action.import"], new SelectParameters
+        {
+            ResourceType = StorageType == ObjectStorageType.PublicResource ? OssResourceStorageType.Public : OssResourceStorageType.Personal,
+            Multiple = MaxCount - Tasks.Count > 1,
+            Accept = Accept
+        });
+        foreach (var resource in resources.Take(MaxCount - Tasks.Count))
+        {
+            var url = resource.Content.MediaType == OssMediaType.Video ? resource.GetResourceUrl() : resource.GetThumbnailUrl();
+            Tasks.Add(new FileUploadTask
+            {
+                ProviderId = ProviderId,
+                FileName = resource.Content.FileName,
+                FileSize = resource.Content.Size,
+                MediaType = resource.Content.MediaType,
+                Hash = resource.Content.Hash,
+                ObjectUrl = url,
+                Status = FileUploadTaskStatus.RanToComplation,
+                Progress = 100
+            });
+            var file = new OssMediaFile { Content = resource.Content, PreviewUrl = url };
+            Files.Add(file);
+            await FileUploaded.InvokeAsync(file);
+        }
+        await FilesChanged.InvokeAsync(Files);
+        await TasksChanged.InvokeAsync(Tasks);
+    }
+
+    /// <summary>
+    /// Drops the task (cancelling its upload) and the file it gave, if any.
+    /// </summary>
+    async Task RemoveTask(FileUploadTask task)
+    {
+        Tasks.Remove(task);
+        if (task.Hash != null && Files.FirstOrDefault(x => x.Content.Hash == task.Hash) is { } file)
+        {
+            Files.Remove(file);
+            await FilesChanged.InvokeAsync(Files);
+        }
+        await TasksChanged.InvokeAsync(Tasks);
+        await Uploader.RemoveTaskAsync(task);
+    }
+
     protected override void OnInitialized()
     {
         // Applies only when the parent passes null. An empty string is kept.
@@ -103,6 +177,8 @@ public partial class FileUploader : IDisposable
     /// </summary>
     private void OnTaskChanged(string provider, FileUploadTask task)
     {
+        if (provider != ProviderId)
+            return;
         if (task.Status == FileUploadTaskStatus.RanToComplation)
         {
             // Duration is rounded up to whole seconds, so 12.2 becomes 13.
@@ -124,8 +200,11 @@ public partial class FileUploader : IDisposable
             };
             // This adds to the same list instance the parent passed in, so the parent sees the new
             // file without getting a new reference.
-            Files.Add(m);
-            FileUploaded.InvokeAsync(m);
+            InvokeAsync(() =>
+            {
+                Files.Add(m);
+                return FileUploaded.InvokeAsync(m);
+            });
         }
         else if (task.Status == FileUploadTaskStatus.Faulted)
         {

@@ -6,4 +6,7 @@ public class OssApiResourceCategoryCreationRequest
 {
     [JsonPropertyName("n")]
     public required string Name { get; set; }
+
+    [JsonPropertyName("s")]
+    public OssResourceStorageType StorageType { get; set; }
 }

@@ -6,6 +6,8 @@ public class OssApiResourceCategory
 {
     [JsonPropertyName("i")]
     public long Id { get; set; }
+    [JsonPropertyName("s")]
+    public OssResourceStorageType StorageType { get; set; }
     [JsonPropertyName("n")]
     public required string Name { get; set; }
     [JsonPropertyName("t")]

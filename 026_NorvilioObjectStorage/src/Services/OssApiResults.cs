@@ -9,10 +9,16 @@ public class OssApiId
 }
 
 /// <summary>
-/// The user's personal resources and the public ones, with the user's categories.
+/// The user's personal resources and the public ones, with the categories of both.
 /// </summary>
 public class OssApiResourceResult
 {
+    /// <summary>
+    /// The user's folder on the CDN (personal thumbnails and media).
+    /// </summary>
+    [JsonPropertyName("tn")]
+    public Guid TenantId { get; set; }
+
     [JsonPropertyName("c")]
     public List<OssApiResourceCategory> Categories { get; set; } = [];
 
