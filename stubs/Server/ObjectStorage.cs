@@ -65,8 +65,9 @@ public sealed class ObjectStorage
     /// <summary>Object storage errors (Welrevel ApiErrorCode.ObjectStorageError).</summary>
     const int StorageError = 110;
 
-    /// <summary>A new session; it is already stored when a file with that hash is. Empty files and
-    /// files over the limits of Norvilio.ObjectStorage.OssDefaults are refused.</summary>
+    /// <summary>A new session; it is already stored when a file with that hash is. Empty files, files
+    /// over the limits of Norvilio.ObjectStorage.OssDefaults and, for the library (storage type 1
+    /// personal, 2 public), content it already holds (OssErrorCode.FileHashAreadyExists) are refused.</summary>
     public OssUpload InitUpload(Guid userId, OssUploadInitRequest init)
     {
         if (init.TotalSize <= 0)
@@ -75,6 +76,9 @@ public sealed class ObjectStorage
             throw new ApiErrorException(StorageError, 0, init.MediaType == 1 ? "视频不能超过 200 MB" : "图片不能超过 8 MB");
         lock (_lock)
         {
+            if (init.StorageType is 1 or 2 && _resources.Any(x => x.Hash == init.Hash
+                    && (init.StorageType == 2 ? x.StorageType == Public : x.StorageType != Public && x.UserId == userId)))
+                throw new ApiErrorException(StorageError, 0, "文件已存在");
             var upload = new OssUpload(Guid.NewGuid(), userId, init) { Stored = _files.ContainsKey(init.Hash) };
             _uploads[upload.Id] = upload;
             return upload;
