@@ -182,6 +182,7 @@ public class ResourceCategoryList : StateComponentBase
             builder.AddComponentParameter(12, "Class", "-ml-3");
             builder.AddComponentParameter(13, "Value", SelectedMediaType);
             builder.AddComponentParameter(14, "ValueChanged", EventCallback.Factory.Create<CategoryMediaType>(this, SelectedMediaTypeChanged));
+            builder.AddComponentParameter(14, "OptionValueToString", (Func<CategoryMediaType, string>)(x => x.Type?.ToString() ?? "all"));
             builder.AddAttribute(15, "OptionTemplate", (RenderFragment<CategoryMediaType>)(context =>
                 RenderOption(context.Name, context.Count, SelectedMediaType == context)));
             builder.CloseComponent();
@@ -202,6 +203,7 @@ public class ResourceCategoryList : StateComponentBase
             builder.AddComponentParameter(27, "Value", SelectedCategory);
             builder.AddComponentParameter(28, "Padding", "0");
             builder.AddComponentParameter(29, "ValueChanged", EventCallback.Factory.Create<Category>(this, SelectedCategoryChanged));
+            builder.AddComponentParameter(29, "OptionValueToString", (Func<Category, string>)CategoryValue);
             builder.AddAttribute(30, "OptionTemplate", (RenderFragment<Category>)(context =>
                 RenderOption(context.Name, context.Count, SelectedCategory == context)));
             builder.CloseComponent();
@@ -228,6 +230,7 @@ public class ResourceCategoryList : StateComponentBase
         builder.AddComponentParameter(43, "Items", (IEnumerable<Category>)Categories);
         builder.AddComponentParameter(44, "Value", SelectedCategory);
         builder.AddComponentParameter(45, "ValueChanged", EventCallback.Factory.Create<Category>(this, SelectedCategoryChanged));
+        builder.AddComponentParameter(45, "OptionValueToString", (Func<Category, string>)CategoryValue);
         builder.AddAttribute(46, "OptionTemplate", (RenderFragment<Category>)(context =>
             RenderOption(context.Name, context.Count, SelectedCategory == context)));
         builder.CloseComponent();
@@ -235,10 +238,13 @@ public class ResourceCategoryList : StateComponentBase
         builder.CloseElement();
     }
 
+    static string CategoryValue(Category category) => category.Id?.ToString() ?? "all";
+
     static RenderFragment RenderOption(string name, int count, bool selected) => builder =>
     {
         builder.OpenElement(0, "div");
-        builder.AddAttribute(1, "class", "flex items-center justify-between w-full");
+        // v5's listbox selects an option only when the click lands on the option itself.
+        builder.AddAttribute(1, "class", "flex items-center justify-between w-full pointer-events-none");
         string? cssClass = selected ? "text-accent font-semibold" : null;
         builder.OpenElement(2, "span");
         builder.AddAttribute(3, "class", cssClass);

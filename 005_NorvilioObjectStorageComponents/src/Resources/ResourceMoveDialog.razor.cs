@@ -143,6 +143,7 @@ public partial class ResourceMoveDialog : StateComponentBase
         builder.AddComponentParameter(25, "SelectedItemsExpression",
             (Expression<Func<IEnumerable<OssResource>>>)(() => SelectedItems));
         builder.AddAttribute(26, "OptionTemplate", (RenderFragment<OssResource>)BuildOption);
+        builder.AddComponentParameter(26, "OptionValueToString", (Func<OssResource, string>)(x => x.Id.ToString()));
         builder.CloseComponent();
         builder.CloseElement();
 
@@ -183,7 +184,7 @@ public partial class ResourceMoveDialog : StateComponentBase
     private RenderFragment BuildOption(OssResource context) => builder =>
     {
         builder.OpenElement(27, "div");
-        builder.AddAttribute(28, "class", "flex flex-row gap-3 pl-1 items-center");
+        builder.AddAttribute(28, "class", "flex flex-row gap-3 pl-1 items-center pointer-events-none");
         builder.OpenElement(29, "img");
         builder.AddAttribute(30, "class", "h-10 w-10 min-w-10 object-cover rounded-lg");
         builder.AddAttribute(31, "src", context.GetThumbnailUrl());
