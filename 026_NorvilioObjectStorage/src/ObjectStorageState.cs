@@ -1,3 +1,4 @@
+using Norvilio.Identity;
 using Norvilio.ObjectStorage.Services;
 using SourceGeneration.ChangeTracking;
 
@@ -9,8 +10,25 @@ namespace Norvilio.ObjectStorage;
 /// then accepts it so the screens that watch it follow.
 /// </summary>
 [ChangeTracking]
-public partial class ObjectStorageState(IOssResourceService service)
+public partial class ObjectStorageState
 {
+    readonly IOssResourceService service;
+
+    /// <summary>
+    /// The library is the signed-in user's: signing out forgets it.
+    /// </summary>
+    public ObjectStorageState(IOssResourceService service, AuthState auth)
+    {
+        this.service = service;
+        auth.OnSignedOut += () =>
+        {
+            LoadState = LoadState.Initial;
+            Resources = [];
+            Categories = [];
+            AcceptChanges();
+        };
+    }
+
     /// <summary>
     /// The user's folder on the CDN, as the server tells it.
     /// </summary>

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
