@@ -1,5 +1,5 @@
 // Stand-in for the maker's server (ServerAddress): sign-in, user and brand info, the event bus hub,
-// notifications, avatar assets, object storage (ObjectStorage.cs) and social data, with state kept in memory. Billing always answers unpaid.
+// notifications, avatar assets, object storage (ObjectStorage.cs) and social data, the AI service (AI.cs), with state kept in memory. Billing always answers unpaid.
 using Microsoft.AspNetCore.Authentication;
 using StandIn.Server;
 
@@ -37,6 +37,7 @@ namespace StandIn.Server
             AssetEndpoints.Map(api);
             ObjectStorageEndpoints.Map(app, api);
             SocialDataEndpoints.Map(api);
+            api.MapAI();
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
