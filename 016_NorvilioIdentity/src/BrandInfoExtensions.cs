@@ -4,7 +4,7 @@ public static class BrandInfoExtensions
 {
     public static string GetShareUrl(this AuthState state)
     {
-        return $"https://{state.Brand.Domain}/s/{state.User.ShareCode}";
+        return $"https://{state.Brand.Domain ?? "default-brand.example"}/s/{state.User.ShareCode}";
     }
     public static string GetPrivacyUrl(this BrandInfo brand)
     {

@@ -52,6 +52,8 @@ public class LogLevelFilterButton : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<FluentMenu>(0);
+        // Menu stays open after a toggle, so several levels can be ticked in one visit.
+        builder.AddComponentParameter(19, "PersistOnItemClick", true);
         builder.AddComponentParameter(1, "ChildContent", (RenderFragment)(menu =>
         {
             menu.OpenComponent<FluentMenuButton>(2);
@@ -71,9 +73,6 @@ public class LogLevelFilterButton : ComponentBase
                 {
                     list.OpenComponent<FluentMenuItem>(12);
                     list.AddComponentParameter(13, "Role", MenuItemRole.MenuItemCheckbox);
-                    // Menu stays open after a toggle, so several levels can be ticked in one
-                    // visit.
-                    list.AddComponentParameter(14, "KeepOpen", true);
                     list.AddComponentParameter(15, "Checked", Value.Contains(level));
                     list.AddComponentParameter(16, "CheckedChanged",
                         EventCallback.Factory.Create<bool?>(this, x => OnMenuItemClick(level, x.GetValueOrDefault())));
