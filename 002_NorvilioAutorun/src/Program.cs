@@ -11,6 +11,7 @@ using Norvilio.MatrixFramework.Posting;
 using Norvilio.Notifications;
 using Norvilio.ObjectStorage;
 using Norvilio.ObjectStorage.Components;
+using Norvilio.Omni;
 using Norvilio.OneSite;
 using Norvilio.Recognition;
 using Norvilio.SocialSdk.Automation;
@@ -76,6 +77,11 @@ internal class Program
 		});
 
 		app.Services.AddObjectStorageComponent();
+
+		app.Services.AddOmniClient(options =>
+		{
+			options.BaseAddress = configuration.OmniAddress;
+		});
 
 		app.Services.AddSocialDataClient(configuration.ServerAddress);
 

@@ -54,6 +54,25 @@ public static class MatrixOmniExtensions
     }
 
     /// <summary>
+    /// Reads the user's Omni accounts again and binds each matrix account to its own: the one its
+    /// OmniId names, else the one of its platform with its raw id, which it is then linked to.
+    /// </summary>
+    public static async Task RefreshOmniAccountsAsync(this MatrixState state, CancellationToken cancellationToken = default)
+    {
+        var omni = state.OmniState;
+        await omni.LoadAccountsAsync(cancellationToken).ConfigureAwait(false);
+        foreach (var account in state.Accounts)
+        {
+            var omniAccount = omni.Accounts.FirstOrDefault(x => account.OmniId != 0
+                ? x.Id == account.OmniId
+                : x.Platform.Id.ToString() == account.Platform.Id.ToString() && x.RawId == account.RawId);
+            if (omniAccount is not null && account.OmniId == 0)
+                await state.UpdateAsync(account, x => x.OmniId = omniAccount.Id, cancellationToken).ConfigureAwait(false);
+            account.SetOmniAccount(omniAccount);
+        }
+    }
+
+    /// <summary>
     /// Set the OmniAccount in MatrixAccount properties
     /// </summary>
     /// <param name="account">The MatrixAccount instance</param>

@@ -46,7 +46,7 @@ namespace Norvilio.Omni
                     AutomaticDecompression = System.Net.DecompressionMethods.All,
                 });
             }
-            services.AddLocalizationResource(HttpClientName, "Localization.omni", "Norvilio.Omni");
+            services.AddLocalizationResource(HttpClientName, "Localization.omni", typeof(OmniState).Assembly.GetName().Name!);
             services.AddEventBusOmniMessage();
             services.AddSingleton<Welrevel.Extensions.Exceptions.IApiErrorHandler, OmniApiErrorHandler>();
             services.AddSingleton<Norvilio.Omni.Services.IOmniAIService, Norvilio.Omni.Services.OmniAIService>();

@@ -97,13 +97,19 @@ public sealed class SocialOfficialApiPlatform
 
     public string Name { get; }
 
-    public static readonly SocialOfficialApiPlatform TikTok = new(SocialOfficialApiPlatformId.TikTok, "TikTok");
-    public static readonly SocialOfficialApiPlatform TikTokBusiness = new(SocialOfficialApiPlatformId.TikTokBusiness, "TikTok Business");
-    public static readonly SocialOfficialApiPlatform Facebook = new(SocialOfficialApiPlatformId.Facebook, "Facebook");
-    public static readonly SocialOfficialApiPlatform Instagram = new(SocialOfficialApiPlatformId.Instagram, "Instagram");
-    public static readonly SocialOfficialApiPlatform Threads = new(SocialOfficialApiPlatformId.Threads, "Threads");
-    public static readonly SocialOfficialApiPlatform YouTube = new(SocialOfficialApiPlatformId.YouTube, "YouTube");
-    public static readonly SocialOfficialApiPlatform X = new(SocialOfficialApiPlatformId.X, "X");
+    /// <summary>The counts the platform's API reports for a user, and for a post.</summary>
+    public SocialInsights UserInsights { get; private init; }
+    public SocialInsights PostInsights { get; private init; }
+
+    private const SocialInsights Counts = SocialInsights.PostViews | SocialInsights.PostLikes | SocialInsights.PostComments;
+
+    public static readonly SocialOfficialApiPlatform TikTok = new(SocialOfficialApiPlatformId.TikTok, "TikTok") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts | SocialInsights.PostShares };
+    public static readonly SocialOfficialApiPlatform TikTokBusiness = new(SocialOfficialApiPlatformId.TikTokBusiness, "TikTok Business") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts | SocialInsights.PostShares };
+    public static readonly SocialOfficialApiPlatform Facebook = new(SocialOfficialApiPlatformId.Facebook, "Facebook") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts | SocialInsights.PostShares };
+    public static readonly SocialOfficialApiPlatform Instagram = new(SocialOfficialApiPlatformId.Instagram, "Instagram") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts | SocialInsights.PostShares | SocialInsights.PostSaves };
+    public static readonly SocialOfficialApiPlatform Threads = new(SocialOfficialApiPlatformId.Threads, "Threads") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts | SocialInsights.PostShares };
+    public static readonly SocialOfficialApiPlatform YouTube = new(SocialOfficialApiPlatformId.YouTube, "YouTube") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts };
+    public static readonly SocialOfficialApiPlatform X = new(SocialOfficialApiPlatformId.X, "X") { UserInsights = SocialInsights.UserFollowers, PostInsights = Counts | SocialInsights.PostShares | SocialInsights.PostSaves };
     public static readonly SocialOfficialApiPlatform TelegramBot = new(SocialOfficialApiPlatformId.TelegramBot, "Telegram Bot");
 
     public static readonly SocialOfficialApiPlatform[] All = [TikTok, TikTokBusiness, Facebook, Instagram, Threads, YouTube, X, TelegramBot];

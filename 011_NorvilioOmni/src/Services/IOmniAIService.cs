@@ -13,5 +13,5 @@ public interface IOmniAIService
     /// <param name="request">消息内容</param>
     /// <param name="cancellationToken">取消令牌</param>
     /// <returns>翻译流</returns>
-    IAsyncEnumerable<AIChatCompletionUpdate> TranslateStreamingAsync(OmniTranslateRequest request, CancellationToken cancellationToken = default);
+    IAsyncEnumerable<AIChatCompletionUpdate> TranslateStreamingAsync(TranslateRequest request, CancellationToken cancellationToken = default);
 }

@@ -10,7 +10,7 @@ namespace Norvilio.Omni.Services;
 internal class OmniAIService(IHttpClientFactory httpClientFactory, AuthState state) : OmniApiServiceBase(httpClientFactory, state), IOmniAIService
 {
     /// <inheritdoc />
-    public async IAsyncEnumerable<AIChatCompletionUpdate> TranslateStreamingAsync(OmniTranslateRequest model, [EnumeratorCancellation] CancellationToken cancellationToken = default)
+    public async IAsyncEnumerable<AIChatCompletionUpdate> TranslateStreamingAsync(TranslateRequest model, [EnumeratorCancellation] CancellationToken cancellationToken = default)
     {
         // Text with nothing meaningful to translate is echoed back as a single update, so no
         // request is sent.

@@ -21,4 +21,12 @@ public sealed class OmniBotService(IHttpClientFactory httpClientFactory, AuthSta
         return await response.ReadFromApiNotNullResultAsync<OmniApiId>(cancellationToken)
                              .ConfigureAwait(false);
     }
+
+    /// <inheritdoc/>
+    public Task UpdateAsync(OmniApiBotUpdateRequest request, CancellationToken cancellationToken)
+        => SendAsync(client => client.PutAsJsonAsync("bot", request, cancellationToken), cancellationToken);
+
+    /// <inheritdoc/>
+    public Task DeleteAsync(long botId)
+        => SendAsync(client => client.DeleteAsync($"bot/{botId}"));
 }

@@ -24,4 +24,10 @@ internal class OmniPostScheduler(
         var result = await response.ReadFromApiNotNullResultAsync<OmniApiId>(cancellationToken).ConfigureAwait(false);
         return result;
     }
+
+    /// <summary>
+    /// Cancels the post's schedule; with <paramref name="delete"/> the post goes too.
+    /// </summary>
+    public Task CancelAsync(long postId, bool delete, CancellationToken cancellationToken = default)
+        => SendAsync(client => client.DeleteAsync($"core/post/schedule/{postId}?delete={delete}", cancellationToken), cancellationToken);
 }

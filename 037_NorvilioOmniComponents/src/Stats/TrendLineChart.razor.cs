@@ -31,9 +31,10 @@ namespace Norvilio.Omni.Components.Stats
             // redraws.
             if (firstRender && Values.Count >= 2)
             {
-                // Load external JS module
+                // Load the component's JS module, served beside it (one app, so under its path in the
+                // project rather than under _content/)
                 trendLineModule = await JSRuntime.InvokeAsync<IJSObjectReference>(
-                    "import", "/_content/Norvilio.Omni.Components/Stats/TrendLineChart.razor.js"
+                    "import", "/037_NorvilioOmniComponents/src/Stats/TrendLineChart.razor.js"
                 );
 
                 // Call draw function
