@@ -27,13 +27,13 @@ public partial class OmniState(IOmniQueryService query, IOmniCoreService core, I
     }
 
     /// <summary>
-    /// Reads the accounts, quick replies and stats the first time; later calls keep them.
+    /// Reads the quick replies and stats the first time; later calls keep them. The accounts are read
+    /// with the matrix's (MatrixOmniExtensions.RefreshOmniAccountsAsync).
     /// </summary>
     public async Task EnsureLoadedAsync()
     {
         if (_loaded)
             return;
-        await LoadAccountsAsync().ConfigureAwait(false);
         QuickReplies = (await quickReplies.GetAllAsync(default).ConfigureAwait(false))
             .Select(x => new OmniQuickReply(this) { Id = x.Id, Text = x.Text ?? "" }).ToList();
         Stats = new OmniStats(await stats.GetStatsAsync().ConfigureAwait(false));
