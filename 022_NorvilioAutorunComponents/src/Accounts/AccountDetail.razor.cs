@@ -48,12 +48,12 @@ public partial class AccountDetail : StateComponentBase
         if (long.TryParse(Id, out var omniId))
         {
             Watch(State, x => x.Accounts.FirstOrDefault(c => c.OmniId == omniId), x => Account = x,
-                changeTrackingScope: ChangeTrackingScope.CurrentInstanceOnly);
+                changeTrackingScope: ChangeTrackingScope.Cascading);
         }
         else if (Guid.TryParse(Id, out var id))
         {
             Watch(State, x => x.Accounts.FirstOrDefault(c => c.Id == id), x => Account = x,
-                changeTrackingScope: ChangeTrackingScope.CurrentInstanceOnly);
+                changeTrackingScope: ChangeTrackingScope.Cascading);
         }
        
         // Unavailable is set only here. It is not recomputed when the watched Account changes

@@ -40,6 +40,7 @@ public class AccountTaskJobsTests : BunitContext
         var state = await LoadAsync();
         await state.AddAccountsAsync([new MatrixAccount { Platform = SocialPlatform.Demo, Username = "demo", Password = "pw" }]);
         var account = state.Accounts[0];
+        var detail = Render<AccountDetail>(p => p.Add(x => x.Id, account.Id.ToString()));
 
         account.ExecuteLoginTask();
         await WaitAsync(state);
@@ -50,7 +51,8 @@ public class AccountTaskJobsTests : BunitContext
         var blocks = state.Services.GetRequiredService<TraceConsole>().Entries.ToList();
         Assert.Equal(2, blocks.Count);
         Assert.All(blocks, x => Assert.Equal(TraceStatus.Completed, x.Status));
-        var detail = Render<AccountDetail>(p => p.Add(x => x.Id, account.Id.ToString()));
+        // The open detail follows the account: the name the sign-in read.
+        detail.WaitForAssertion(() => Assert.Equal(account.Name, detail.Find(".text-xl").TextContent));
         await detail.InvokeAsync(() => detail.FindComponent<FluentTabs>().Instance.ActiveTabIdChanged.InvokeAsync("log"));
         detail.WaitForAssertion(() => Assert.Equal(blocks.Select(x => x.Label).Order(),
             detail.FindComponent<TaskLogView>().FindAll(".font-semibold").Select(x => x.TextContent).Order()));
