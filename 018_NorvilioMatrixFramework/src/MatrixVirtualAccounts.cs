@@ -35,6 +35,8 @@ public static class MatrixVirtualAccounts
                 Name = name,
                 AvatarUrl = $"/avatars/{id}.svg",
                 LoginStatus = SocialLoginStatus.LoggedIn,
+                // The virtual site starts with this user, signed in under this name.
+                ExtensionData = { ["virtual.name"] = name },
             });
         }
         await state.AddAccountsAsync(accounts).ConfigureAwait(false);

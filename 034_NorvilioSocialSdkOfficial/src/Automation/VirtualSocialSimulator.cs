@@ -9,7 +9,7 @@ namespace Norvilio.SocialSdk.Automation;
 /// The simulator of the built-in virtual platform. Its site is a page the simulator serves itself
 /// to the account's browser (no request leaves the machine); the site keeps its users in the
 /// page's local storage, so each browser environment has its own. Users are made up from the
-/// user name at their first sign-in.
+/// user name at their first sign-in, except a generated virtual account's, which the site starts with, signed in.
 /// </summary>
 internal sealed class VirtualSocialSimulator(ISimulationContext context) : ISocialSimulator
 {
@@ -123,6 +123,11 @@ internal sealed class VirtualSocialSimulator(ISimulationContext context) : ISoci
         }
 
         await Browser.NavigateAsync(SiteUrl, cancellationToken).ConfigureAwait(false);
+        // A generated virtual account is signed in from the start: the site first meets it as its signed-in user.
+        if (context.ExtensionData.TryGetValue("virtual.name", out var name) && context.AccountCredential is { } credential)
+        {
+            await Browser.EvaluateAsync<object?>($"virtualSocial.seed({JsonSerializer.Serialize(new { id = credential.RawId, username = credential.Username, password = credential.Password, name })})").ConfigureAwait(false);
+        }
     }
 
     private static UnofficialUserInfo? ToUserInfo(JsonElement user)
@@ -187,6 +192,14 @@ internal sealed class VirtualSocialSimulator(ISimulationContext context) : ISoci
             return all[user.username];
           },
           logout() { localStorage.removeItem('vs-session'); render(); },
+          seed(user) {
+            const all = users();
+            if (all[user.username]) return;
+            all[user.username] = { ...user, id: +user.id, bio: '', avatar: '', authorized: false };
+            save(all);
+            localStorage.setItem('vs-session', user.username);
+            render();
+          },
         };
         function render() {
           const u = virtualSocial.user();

@@ -28,6 +28,7 @@ public class VirtualAccountTaskTests : IDisposable
             {
                 o.UserDataDirectory = Path.Combine(_folder, "userdata");
                 o.ScreenshotDirectory = Path.Combine(_folder, "screenshots");
+                o.AvatarDirectory = Path.Combine(_folder, "avatars");
             })
             .AddMatrixDbContext(_folder)
             .AddSocailAutomationServices()
@@ -72,6 +73,16 @@ public class VirtualAccountTaskTests : IDisposable
         Assert.Equal(MatrixTaskStatus.Failed, failed.Status);
         Assert.True(state.Accounts[1].HasError);
         Assert.Contains("失败", state.Accounts[1].TaskStatusText);
+
+        // A generated virtual account and its site agree from the start: signed in, under the account's name.
+        await state.CreateVirtualAccountsAsync(1);
+        var generated = state.Accounts.Single(x => x.Username!.StartsWith("virtual_"));
+        var name = generated.Name;
+        foreach (var task in new MatrixTask[] { new SocialSimulateLoginStatusRefreshTask(generated), new SocialSimulateLoginTask(generated, false) })
+        {
+            await RunAsync(task);
+            Assert.Equal((SocialLoginStatus.LoggedIn, name), (generated.LoginStatus, generated.Name));
+        }
 
         await using var log = await services.GetRequiredService<IDbContextFactory<MatrixLogDbContext>>().CreateDbContextAsync();
         Assert.Equal(8, await log.TaskLogs.CountAsync(x => x.AccountId == account.Id));
