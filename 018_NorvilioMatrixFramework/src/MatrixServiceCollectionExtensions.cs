@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
 using Norvilio.Components;
 using Norvilio.MatrixFramework.Business;
@@ -33,7 +34,7 @@ public static class MatrixServiceCollectionExtensions
     public static IServiceCollection AddMatrixFlowDbContext(this IServiceCollection services, string systemDataFolder, Func<string?> userDataFolder)
     {
         Directory.CreateDirectory(systemDataFolder);
-        return services.AddDbContextFactory<AutoflowDbContext>(options => options.UseSqlite($"Data Source={Path.Combine(systemDataFolder, "flow.db")}"));
+        return services.AddDbContextFactory<AutoflowDbContext>(options => options.UseSqlite($"Data Source={Path.Combine(systemDataFolder, "flow.db")}").ConfigureWarnings(w => w.Ignore(SqliteEventId.FormatWarning)));
     }
 
     /// <summary>
@@ -44,6 +45,8 @@ public static class MatrixServiceCollectionExtensions
         Directory.CreateDirectory(systemDataFolder);
         var path = Path.Combine(systemDataFolder, $"{name}.db");
         services.AddMatrixTaskDbContexts(systemDataFolder);
-        return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}"));
+        // DbContextMigratior reads the declared column types through the SQLite scaffolder, which also guesses a type
+        // from the values (TEXT holding digits, e.g. an account's RawId, "should be decimal"); the declared types are the model's.
+        return services.AddDbContextFactory<MatrixDbContext>(options => options.UseSqlite($"Data Source={path}").ConfigureWarnings(w => w.Ignore(SqliteEventId.FormatWarning)));
     }
 }
