@@ -123,7 +123,7 @@ public static class IdentityEndpoints
                     subscriptions = Array.Empty<object>(),
                     permissions = Array.Empty<string>(),
                 },
-                ["b"] = new Dictionary<string, object?> { ["i"] = Guid.Empty, ["n"] = "LumoFlow" },
+                ["b"] = new Dictionary<string, object?> { ["i"] = Guid.Empty, ["n"] = "Norvilio" },
                 ["c"] = new { },
             });
         }).RequireAuthorization();

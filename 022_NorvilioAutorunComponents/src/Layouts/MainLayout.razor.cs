@@ -294,7 +294,7 @@ namespace Norvilio.Autorun.Components.Layouts
             // In that case the brand name replaces it.
             if (!AuthState.Brand.IsAgent || AuthState.Brand.Name == null)
             {
-                builder.AddMarkupContent(11, "<h1 class=\"font-bold ml-2 text-black text-lg\">Lumo<span style=\"color:var(--color-accent)\">Flow</span> 矩阵</h1>");
+                builder.AddMarkupContent(11, "<h1 class=\"font-bold ml-2 text-black text-lg\">Norvilio 矩阵</h1>");
             }
             else
             {
