@@ -47,7 +47,7 @@ public class CoreWebView2Environment
         var args = $"{Environment.GetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS")} {options?.AdditionalBrowserArguments}"
             .Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
         var headless = args.RemoveAll(a => a.StartsWith("--headless")) > 0;
-        args.AddRange(["--no-sandbox", "--disable-gpu", "--disable-background-networking", "--disable-component-update", "--disable-sync", "--no-first-run", "--disable-quic"]);
+        args.AddRange(["--no-sandbox", "--disable-gpu", "--disable-background-networking", "--disable-component-update", "--disable-sync", "--no-first-run", "--disable-quic", "--remote-debugging-pipe"]);
 
         var browser = await Puppeteer.LaunchAsync(new LaunchOptions
         {
@@ -56,8 +56,10 @@ public class CoreWebView2Environment
             UserDataDir = userDataFolder is null ? null : Path.Combine(userDataFolder, "EBWebView"),
             DefaultViewport = null,
             Args = [.. args],
+            // Over a pipe (also beside a --remote-debugging-port of the flags), chromium ends with the process that
+            // started it, however that process ends.
+            Pipe = true,
         });
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => browser.Process?.Kill();
         return new CoreWebView2Environment(browser);
     }
 
