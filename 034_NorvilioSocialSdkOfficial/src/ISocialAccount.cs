@@ -1,7 +1,7 @@
 namespace Norvilio.SocialSdk;
 
 /// <summary>
-/// A platform account that an event message (SocialEventMessage) is about.
+/// An account on a social platform that a notice (<c>SocialEventMessage</c>) is about.
 /// </summary>
 public interface ISocialAccount
 {
