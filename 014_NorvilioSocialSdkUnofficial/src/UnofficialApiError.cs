@@ -8,6 +8,10 @@ public enum UnofficialApiErrorCode
     NotSupported,
     OperationRateLimit,
     AccountCookieInvalid,
+    /// <summary>
+    /// A page or reply whose data could not be read.
+    /// </summary>
+    InvalidContent,
 }
 
 public record UnofficialApiError(UnofficialApiErrorCode Code, string? Message = null);

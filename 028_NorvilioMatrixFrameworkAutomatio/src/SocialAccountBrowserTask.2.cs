@@ -1,4 +1,6 @@
 using System.Text.RegularExpressions;
+using Microsoft.Extensions.DependencyInjection;
+using Norvilio.MatrixFramework.Browser;
 using Norvilio.MatrixFramework.Tasks;
 using Norvilio.SocialSdk;
 using Norvilio.SocialSdk.Unofficial;
@@ -14,6 +16,24 @@ public abstract partial class SocialAccountBrowserTask
     {
         await TryOpenBrowserAsync().ConfigureAwait(false);
         return CreateSimulator();
+    }
+
+    /// <summary>
+    /// The signed-in user (or null: signed out). On a platform with a web API client (TikTok, X) the page goes to
+    /// the platform's home page and the user is read from it, or else asked from the API with the account's
+    /// cookies; elsewhere the platform's simulator tells.
+    /// </summary>
+    protected async Task<UnofficialUserInfo?> GetLoginUserAsync()
+    {
+        if (Account.Platform.Id is not (SocialPlatformId.TikTok or SocialPlatformId.X))
+        {
+            return await (await OpenSimulatorAsync().ConfigureAwait(false)).GetLoginUserAsync(Cancellation).ConfigureAwait(false);
+        }
+
+        await (await TryOpenBrowserAsync().ConfigureAwait(false)).NavigateAsync(MatrixBrowser.GetHomeUrl(Account.Platform)!, Cancellation).ConfigureAwait(false);
+        var api = Services.GetRequiredService<UnofficialApiClientFactory>()
+            .Create(Account.Platform.Id, Browser.Proxy is { } proxy ? Account.State.ProxyCore.GetProxyServer(proxy) : null);
+        return await GetUserInfoAsync(api).ConfigureAwait(false);
     }
 
     /// <summary>

@@ -16,7 +16,6 @@ public class SocialSimulateLoginStatusRefreshTask : SocialAccountBrowserTask
 
     protected override async Task ExecuteAsync()
     {
-        var simulator = await OpenSimulatorAsync().ConfigureAwait(false);
-        await UpdateAccountAsync(await simulator.GetLoginUserAsync(Cancellation).ConfigureAwait(false)).ConfigureAwait(false);
+        await UpdateAccountAsync(await GetLoginUserAsync().ConfigureAwait(false)).ConfigureAwait(false);
     }
 }

@@ -24,6 +24,7 @@ namespace StandIn.Server
             builder.Services.AddAuthorization();
             builder.Services.AddSignalR();
             builder.Services.AddSingleton<ObjectStorage>();
+            builder.AddSocial();
             builder.Services.AddCors(cors => cors.AddPolicy(ObjectStorageEndpoints.CorsPolicy,
                 policy => policy.AllowAnyOrigin().AllowAnyMethod().AllowAnyHeader()));
 
@@ -37,6 +38,7 @@ namespace StandIn.Server
             AssetEndpoints.Map(api);
             ObjectStorageEndpoints.Map(app, api);
             SocialDataEndpoints.Map(api);
+            app.MapSocial(api);
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
