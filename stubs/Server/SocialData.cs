@@ -1,6 +1,5 @@
 // Stand-in for the maker's social data service under /api/v1/socialdata/ (Norvilio.SocialSdk.Unofficial
-// SocialDataClient): Facebook location ids kept by key, in memory. tiktok/region is not mapped: no user's
-// region is known here, and the client reads the 404 as unknown.
+// SocialDataClient): Facebook location ids kept by key, in memory. tiktok/region is mapped in Social.cs.
 using System.Collections.Concurrent;
 using System.Text.Json.Serialization;
 
