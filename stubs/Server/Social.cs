@@ -198,16 +198,27 @@ public sealed class SocialSites
 
         var target = head.Split(' ')[1];
         var host = target[..target.LastIndexOf(':')];
-        await connection.Transport.Output.WriteAsync("HTTP/1.1 200 Connection Established\r\n\r\n"u8.ToArray());
         var client = new DuplexStream(connection.Transport.Input.AsStream(), connection.Transport.Output.AsStream());
         if (PlatformOf(host) is null)
         {
             using var upstream = new TcpClient();
-            await upstream.ConnectAsync(host, int.Parse(target[(target.LastIndexOf(':') + 1)..]));
+            try
+            {
+                await upstream.ConnectAsync(host, int.Parse(target[(target.LastIndexOf(':') + 1)..]));
+            }
+            catch (SocketException)
+            {
+                await connection.Transport.Output.WriteAsync("HTTP/1.1 502 Bad Gateway\r\nContent-Length: 0\r\n\r\n"u8.ToArray());
+                return;
+            }
+
+            await connection.Transport.Output.WriteAsync("HTTP/1.1 200 Connection Established\r\n\r\n"u8.ToArray());
             await using var stream = upstream.GetStream();
             await Task.WhenAny(client.CopyToAsync(stream), stream.CopyToAsync(client));
             return;
         }
+
+        await connection.Transport.Output.WriteAsync("HTTP/1.1 200 Connection Established\r\n\r\n"u8.ToArray());
 
         var tls = new SslStream(client);
         try
