@@ -65,7 +65,7 @@ public class SocialPlatformTests(SocialPlatformFixture fixture) : IClassFixture<
     IUnofficialApiClient Client(SocialPlatformId platform) => Services.GetRequiredService<UnofficialApiClientFactory>().Create(platform);
 
     [Fact]
-    public async Task TikTokStatusRefreshReadsTheSignedInUserFromTheHomePage()
+    public async Task TikTokStatusRefreshReadsTheSignedInUserFromTheHomePageOrElseTheApi()
     {
         var services = fixture.AddClients(new ServiceCollection()).AddLogging().AddActionDispatcher().AddSocailAutomationServices()
             .AddMatrix(o => o.UserDataDirectory = Path.Combine(fixture.Folder, "userdata"))
@@ -86,6 +86,12 @@ public class SocialPlatformTests(SocialPlatformFixture fixture) : IClassFixture<
         await page.NavigateAsync("https://www.tiktok.com/logout");
         await state.TaskState.ExecuteAsync(new SocialSimulateLoginStatusRefreshTask(account));
         Assert.Equal(SocialLoginStatus.Expired, account.LoginStatus);
+
+        // Cookies imported into the account while its page shows nobody: the API answers with them.
+        var cookie = (await fixture.SignInAsync("www.tiktok.com", "eve", "Eve Ono")).Split('=', 2);
+        await account.Browser.ImportCookiesAsync([new MatrixCookie { Name = cookie[0], Value = cookie[1], Domain = "www.tiktok.com" }]);
+        await state.TaskState.ExecuteAsync(new SocialSimulateLoginStatusRefreshTask(account));
+        Assert.Equal((SocialLoginStatus.LoggedIn, "Eve Ono"), (account.LoginStatus, account.Name));
     }
 
     [Fact]
