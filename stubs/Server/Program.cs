@@ -25,6 +25,7 @@ namespace StandIn.Server
             builder.Services.AddSignalR();
             builder.Services.AddSingleton<ObjectStorage>();
             builder.Services.AddSingleton<OmniStore>();
+            builder.AddSocial();
             builder.Services.AddCors(cors => cors.AddPolicy(ObjectStorageEndpoints.CorsPolicy,
                 policy => policy.AllowAnyOrigin().AllowAnyMethod().AllowAnyHeader()));
 
@@ -40,6 +41,7 @@ namespace StandIn.Server
             SocialDataEndpoints.Map(api);
             api.MapAI();
             OmniEndpoints.Map(api);
+            app.MapSocial(api);
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
