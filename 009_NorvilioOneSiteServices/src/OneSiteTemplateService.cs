@@ -14,6 +14,7 @@ internal sealed class OneSiteTemplateService : IOneSiteTemplateService, IOneSite
 {
     readonly IHttpClientFactory _httpClientFactory;
     readonly AuthState _state;
+    readonly OneSiteService _templates;
 
     public OneSiteTemplateService(
         IHttpClientFactory httpClientFactory,
@@ -21,6 +22,7 @@ internal sealed class OneSiteTemplateService : IOneSiteTemplateService, IOneSite
     {
         _httpClientFactory = httpClientFactory;
         _state = state;
+        _templates = new OneSiteService(httpClientFactory, state, "site/template");
     }
 
     HttpClient CreateHttpClient()
@@ -33,8 +35,9 @@ internal sealed class OneSiteTemplateService : IOneSiteTemplateService, IOneSite
                 new AuthenticationHeaderValue("Bearer", _state.AccessToken);
         }
 
-        http.DefaultRequestHeaders.AcceptLanguage.Add(
-            new StringWithQualityHeaderValue(Thread.CurrentThread.CurrentUICulture.Name));
+        // The invariant culture has no name to send.
+        if (Thread.CurrentThread.CurrentUICulture.Name is { Length: > 0 } language)
+            http.DefaultRequestHeaders.AcceptLanguage.Add(new StringWithQualityHeaderValue(language));
 
         return http;
     }
@@ -66,4 +69,19 @@ internal sealed class OneSiteTemplateService : IOneSiteTemplateService, IOneSite
         return await response.ReadFromApiNotNullResultAsync<List<OneSiteApiSiteItem>>(cancellationToken)
             .ConfigureAwait(false);
     }
+
+    public Task<long> CreateAsync(OneSiteApiCreateRequest request, CancellationToken cancellationToken)
+        => _templates.CreateAsync(request, cancellationToken);
+
+    public Task UpdateAsync(OneSiteApiUpdateRequest request, CancellationToken cancellationToken)
+        => _templates.UpdateAsync(request, cancellationToken);
+
+    public Task SetLiveAsync(OneSiteApiSetLiveRequest request, CancellationToken cancellationToken)
+        => _templates.SetLiveAsync(request, cancellationToken);
+
+    public Task UpdateAsync(long siteId, System.Text.Json.Nodes.JsonObject site, CancellationToken cancellationToken)
+        => _templates.UpdateAsync(siteId, site, cancellationToken);
+
+    public Task DeleteAsync(long siteId)
+        => _templates.DeleteAsync(siteId);
 }

@@ -19,4 +19,14 @@ public class OneSiteMediaLink
 	public OssMediaType MediaType { get; set; }
 
 	public OneSiteMediaLink Clone() => (OneSiteMediaLink)MemberwiseClone();
+
+	/// <summary>The stored resource's address on the CDN (the tenant's, or the public one), else the outside address.</summary>
+	public string? GetResourceUrl(Guid tenantId)
+	{
+		if (Key is null)
+			return ExternalUrl;
+		return StorageType == OssResourceStorageType.Public
+			? ThumbnaiUrlHelper.GetPublicResourceUrl(Key)
+			: ThumbnaiUrlHelper.GetResourceUrl(tenantId, Key);
+	}
 }

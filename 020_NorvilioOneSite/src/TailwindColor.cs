@@ -309,7 +309,7 @@ public class TailwindColor(string family, int shade, string value)
         if (arr.Length == 2 && int.TryParse(arr[1], out int shade))
         {
             string family = arr[0];
-            var tailwindColor = Colors.FirstOrDefault(c => c.Family == family && c.Shade == shade);
+            var tailwindColor = Colors.Append(White).Append(Black).Append(Transparent).FirstOrDefault(c => c.Family == family && c.Shade == shade);
             if (tailwindColor != null)
                 return tailwindColor;
         }

@@ -13,7 +13,7 @@ public class ButtonRenderer : ComponentBase
     private string GetButtonClass()
     {
         var b = ClassBuilder.Create();
-        if (Button.Style == ButtonStyle.Solid)
+        if (Button.Style == ButtonStyle.Button)
         {
             b.Append("cta-btn shadow-sm");
             if (Button.PrimaryColor)

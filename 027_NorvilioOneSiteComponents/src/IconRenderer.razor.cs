@@ -17,13 +17,13 @@ public class IconRenderer : ComponentBase
     private string GetIconClass()
     {
         var b = ClassBuilder.Create(Class)
-            .Append(((this.Size ??= OneSiteSize.medium) switch
+            .Append(((this.Size ??= OneSiteSize.Md) switch
             {
-                OneSiteSize.xsmall => "h-4",
-                OneSiteSize.small => "h-8",
-                OneSiteSize.medium => "h-12",
-                OneSiteSize.large => "h-16",
-                OneSiteSize.xlarge => "h-20",
+                OneSiteSize.Xs => "h-4",
+                OneSiteSize.Sm => "h-8",
+                OneSiteSize.Md => "h-12",
+                OneSiteSize.Lg => "h-16",
+                OneSiteSize.Xl => "h-20",
                 _ => null!
             })!)
             ;

@@ -25,12 +25,12 @@ public class MediaRenderer : ComponentBase
         {
             b.Append((this.Size.Value switch
             {
-                OneSiteSize.auto => "max-w-fit",
-                OneSiteSize.xsmall => "max-w-xl",
-                OneSiteSize.small => "max-w-2xl",
-                OneSiteSize.medium => "max-w-3xl",
-                OneSiteSize.large => "max-w-4xl",
-                OneSiteSize.xlarge => "max-w-5xl",
+                OneSiteSize.Auto => "max-w-fit",
+                OneSiteSize.Xs => "max-w-xl",
+                OneSiteSize.Sm => "max-w-2xl",
+                OneSiteSize.Md => "max-w-3xl",
+                OneSiteSize.Lg => "max-w-4xl",
+                OneSiteSize.Xl => "max-w-5xl",
                 _ => null
             })!);
         }

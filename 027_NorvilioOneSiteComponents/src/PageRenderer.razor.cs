@@ -20,12 +20,12 @@ public class PageRenderer : ComponentBase
     {
         return this.Page.MaxWidth switch
         {
-            OneSiteSize.xsmall => "var(--container-4xl)",
-            OneSiteSize.small => "var(--container-5xl)",
-            OneSiteSize.medium => "var(--container-6xl)",
-            OneSiteSize.large => "var(--container-7xl)",
-            OneSiteSize.xlarge => "var(--container-8xl)",
-            OneSiteSize.auto => "var(--container-6xl)",
+            OneSiteSize.Xs => "var(--container-4xl)",
+            OneSiteSize.Sm => "var(--container-5xl)",
+            OneSiteSize.Md => "var(--container-6xl)",
+            OneSiteSize.Lg => "var(--container-7xl)",
+            OneSiteSize.Xl => "var(--container-8xl)",
+            OneSiteSize.Auto => "var(--container-6xl)",
             _ => "100%"
         };
     }

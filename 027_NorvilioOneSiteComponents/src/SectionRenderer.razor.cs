@@ -36,11 +36,9 @@ public class SectionRenderer : ComponentBase
 
     protected override void OnInitialized()
     {
-        if (RenderState.DesignMode)
-        {
-            NewMenuButtonId = RenderState.NextId();
-            MenuContext = new NewContentMenuContext(Section, NewMenuButtonId);
-        }
+        // Made in preview too: the section keeps it when the designer switches back to design.
+        NewMenuButtonId = RenderState.NextId();
+        MenuContext = new NewContentMenuContext(Section, NewMenuButtonId);
     }
 
     protected override void OnParametersSet()
@@ -195,7 +193,7 @@ public class SectionRenderer : ComponentBase
         if (Section.IsFluid())
         {
             return ClassBuilder.Create(IsDarkBackground(Section))
-                .Append(Section.VerticalAlign switch { OneSiteAlign.Center => "justify-center", OneSiteAlign.Right => "justify-end", _ => null })
+                .Append(Section.VerticalAlign switch { OneSiteAlign.Center => "justify-center", OneSiteAlign.End => "justify-end", _ => null })
                 .Append(ToSectionHeightClass(Section.MinHeight))
                 .ToString();
         }
@@ -225,8 +223,8 @@ public class SectionRenderer : ComponentBase
         else
         {
             builder.Append("section-card")
-                .Append(Section.VerticalAlign switch { OneSiteAlign.Center => "justify-center", OneSiteAlign.Right => "justify-end", _ => null });
-            if (Section.MinHeight != OneSiteSize.Default)
+                .Append(Section.VerticalAlign switch { OneSiteAlign.Center => "justify-center", OneSiteAlign.End => "justify-end", _ => null });
+            if (Section.MinHeight != OneSiteSize.Auto)
             {
                 builder.Append(ToSectionHeightClass(Section.MinHeight));
             }
@@ -238,12 +236,12 @@ public class SectionRenderer : ComponentBase
     {
         return size switch
         {
-            OneSiteSize.FullScreen => "h-dvh",
-            OneSiteSize.Small => "min-h-60",
-            OneSiteSize.Medium => "min-h-90",
-            OneSiteSize.Large => "min-h-120",
-            OneSiteSize.XLarge => "min-h-150",
-            OneSiteSize.XXLarge => "min-h-180",
+            OneSiteSize.Full => "h-dvh",
+            OneSiteSize.Xs => "min-h-60",
+            OneSiteSize.Sm => "min-h-90",
+            OneSiteSize.Md => "min-h-120",
+            OneSiteSize.Lg => "min-h-150",
+            OneSiteSize.Xl => "min-h-180",
             _ => null
         };
     }
@@ -289,7 +287,7 @@ public class SectionRenderer : ComponentBase
         {
             builder.Append("h-center");
         }
-        else if (content.HorizontalAlign == OneSiteAlign.Right)
+        else if (content.HorizontalAlign == OneSiteAlign.End)
         {
             builder.Append("h-end");
         }
@@ -297,7 +295,7 @@ public class SectionRenderer : ComponentBase
         {
             builder.Append("justify-center");
         }
-        else if (content.VerticalAlign == OneSiteAlign.Right)
+        else if (content.VerticalAlign == OneSiteAlign.End)
         {
             builder.Append("justify-end");
         }

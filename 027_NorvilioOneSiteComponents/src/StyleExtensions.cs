@@ -12,15 +12,15 @@ internal static class StyleExtensions
     {
         return aspect_ratio switch
         {
-            OneSiteAspectRatio._1by1 => "1 / 1",
-            OneSiteAspectRatio._2by3 => "2 / 3",
-            OneSiteAspectRatio._3by4 => "3 / 4",
-            OneSiteAspectRatio._9by16 => "9 / 16",
-            OneSiteAspectRatio._9by21 => "9 / 21",
-            OneSiteAspectRatio._3by2 => "3 / 2",
-            OneSiteAspectRatio._4by3 => "4 / 3",
-            OneSiteAspectRatio._16by9 => "16 / 9",
-            OneSiteAspectRatio._21by9 => "21 / 9",
+            OneSiteAspectRatio.Ratio_1_1 => "1 / 1",
+            OneSiteAspectRatio.Ratio_2_3 => "2 / 3",
+            OneSiteAspectRatio.Ratio_3_4 => "3 / 4",
+            OneSiteAspectRatio.Ratio_9_16 => "9 / 16",
+            OneSiteAspectRatio.Ratio_9_21 => "9 / 21",
+            OneSiteAspectRatio.Ratio_3_2 => "3 / 2",
+            OneSiteAspectRatio.Ratio_4_3 => "4 / 3",
+            OneSiteAspectRatio.Ratio_16_9 => "16 / 9",
+            OneSiteAspectRatio.Ratio_21_9 => "21 / 9",
             _ => "auto"
         };
     }

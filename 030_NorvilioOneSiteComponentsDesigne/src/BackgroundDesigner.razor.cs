@@ -15,4 +15,11 @@ public partial class BackgroundDesigner : ComponentBase
     
     [Inject]
     IStringLocalizer Localizer { get; set; }
+
+    async Task Select()
+    {
+        var result = await DialogService.ShowDialogAsync<Shared.ColorDialog>(options => options.Width = "760px");
+        if (!result.Cancelled)
+            Value.Color = result.GetValue<TailwindColor>();
+    }
 }

@@ -5,5 +5,6 @@ namespace Norvilio.OneSite.Components.Designer;
 
 class EmptyLayout : LayoutComponentBase
 {
-	
+	protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+		=> builder.AddContent(0, Body);
 }

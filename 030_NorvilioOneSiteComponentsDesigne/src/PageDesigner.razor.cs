@@ -32,6 +32,27 @@ public partial class PageDesigner : IDisposable
 
     bool HasChange => ((IChangeTracking)Site).IsChanged;
 
+    protected override async Task OnInitializedAsync()
+    {
+        Site = await Define.GetSiteAsync();
+        Page = Site.Pages[0];
+        Page.Site = Site;
+        RenderState = new RenderState
+        {
+            Site = Site,
+            Page = Page,
+            TenantId = Define.TenantId,
+            DesignMode = true,
+            IsTemplate = Define.IsTemplate
+        };
+        RenderState.SelectedComponentChanged += StateHasChanged;
+        RenderState.OnComponentAdded += AddTo;
+        RenderState.OnComponentRemoved += Remove;
+        RenderState.OnMoveUp += MoveUp;
+        RenderState.OnMoveDown += MoveDown;
+        Site.Changed += StateHasChanged;
+    }
+
     public void Dispose()
     {
         Site.Changed -= StateHasChanged;
@@ -39,6 +60,8 @@ public partial class PageDesigner : IDisposable
     }
 
     #region 操作方法
+    Task Save() => Define.SaveSiteAsync(Site);
+
     void Exit()
     {
         Navigation.NavigateTo("/onesite");

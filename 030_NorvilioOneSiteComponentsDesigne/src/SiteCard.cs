@@ -2,6 +2,7 @@ namespace Norvilio.OneSite.Components.Designer;
 
 using Norvilio.Components;
 using Norvilio.Components.Actions;
+using Norvilio.Components.Dialogs;
 using Norvilio.OneSite.Components.Designer.Dialogs;
 using Norvilio.Identity;
 using Microsoft.AspNetCore.Components;
@@ -66,7 +67,7 @@ public partial class SiteCard: StateComponentBase
             options.Header.Title = Localizer["action.edit"];
             options.Width = "600px";
             options.Modal = true;
-            options.Parameters.Add(nameof(SiteCreateDialog.Content), Site);
+            options.Parameters.Add(nameof(SiteEditDialog.Content), Site);
         });
     }
 

@@ -124,8 +124,8 @@ class TemplateFactory
                     new Norvilio.OneSite.Contents.GridContent()
                     {
                         Template = MediaGridContentTemplate,
-                        AspectRatio = OneSiteAspectRatio.Square,
-                        GridType = GridType.Carousel,
+                        AspectRatio = OneSiteAspectRatio.Ratio_1_1,
+                        GridType = GridType.Gallery,
                         Items = [CreateGridItem(MediaGridContentTemplate), CreateGridItem(MediaGridContentTemplate), CreateGridItem(MediaGridContentTemplate)]
                     }
                 ]
@@ -157,9 +157,9 @@ class TemplateFactory
                 Background = new Background()
                 {
                     Color = "var(--color-slate-800)",
-                    ThemeMode = BackgroundThemeMode.ForceDark
+                    ThemeMode = BackgroundThemeMode.ManualDark
                 },
-                Style = SectionStyle.Dark,
+                Style = SectionStyle.Card,
                 Contents =
                 [
                     new Norvilio.OneSite.Contents.HeaderContent()
@@ -172,13 +172,13 @@ class TemplateFactory
                                 Text = "开始",
                                 Link = "#",
                                 PrimaryColor = true,
-                                Style = ButtonStyle.Bold
+                                Style = ButtonStyle.Button
                             },
                             new Norvilio.OneSite.Button()
                             {
                                 Text = "了解更多",
                                 Link = "#",
-                                Style = ButtonStyle.Soft
+                                Style = ButtonStyle.Link
                             }
                         ]
                     }
@@ -251,7 +251,7 @@ class TemplateFactory
     {
         return new MediaContent()
         {
-            AspectRatio = OneSiteAspectRatio.Square
+            AspectRatio = OneSiteAspectRatio.Ratio_1_1
         };
     }
 
@@ -284,7 +284,7 @@ class TemplateFactory
     {
         var content = new GridContent();
         content.Template = templateName;
-        content.AspectRatio = OneSiteAspectRatio.Square;
+        content.AspectRatio = OneSiteAspectRatio.Ratio_1_1;
         content.GridType = GridType.Grid;
         content.Items = [CreateGridItem(templateName), CreateGridItem(templateName), CreateGridItem(templateName)];
         return content;

@@ -9,6 +9,28 @@ public partial class GridContent : SectionContent, IGrid
 	[JsonPropertyName("items"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
 	public partial ChangeTrackingList<GridItem> Items { get; set; } = [];
 
+	/// <summary>Items per row, 1 to 6.</summary>
+	[JsonPropertyName("cols")]
+	public partial int GridColumns { get; set; } = 3;
+
+	[JsonPropertyName("type"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+	public partial GridType GridType { get; set; }
+
+	[JsonPropertyName("item-style"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+	public partial GridItemStyles ItemStyle { get; set; }
+
+	[JsonPropertyName("item-background"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+	public partial Background? ItemBackground { get; set; }
+
+	[JsonPropertyName("image-type"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+	public partial GridItemImageType ImageType { get; set; }
+
+	[JsonPropertyName("image-size"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+	public partial OneSiteSize ImageSize { get; set; }
+
+	[JsonPropertyName("aspect"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
+	public partial OneSiteAspectRatio AspectRatio { get; set; }
+
 	public void Remove(IGridItem item)
 	{
 		if (item is GridItem gridItem)

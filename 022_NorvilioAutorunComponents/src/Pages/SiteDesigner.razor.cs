@@ -30,6 +30,11 @@ public class SiteDesigner : StateComponentBase
 	[Inject]
 	private IStringLocalizer Localizer { get; set; } = null!;
 
+	protected override async Task OnInitializedAsync()
+	{
+		Define = await State.GetAsync(Id, Template);
+	}
+
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		// Nothing renders while Define is null, so PageDesigner never receives a null definition.

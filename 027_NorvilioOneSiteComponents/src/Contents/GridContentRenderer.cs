@@ -28,6 +28,12 @@ public class GridContentRenderer : ComponentBase
         _id = RenderState.NextId();
     }
 
+    protected override void OnParametersSet()
+    {
+        _gridItemClass = GetGridItemClass();
+        _imageType = Content.ImageType;
+    }
+
     string GetGridClass() => $"ones-grid ones-grid-cols-{Content.GridColumns}";
     string GetGridItemClass()
     {
@@ -54,11 +60,11 @@ public class GridContentRenderer : ComponentBase
         ClassBuilder cb = ClassBuilder.Create("mb-6");
         cb.Append(Content.ImageSize switch
         {
-            OneSiteSize.Small => "h-4",
-            OneSiteSize.Middle => "h-8",
-            OneSiteSize.Big => "h-12",
-            OneSiteSize.Huge => "h-16",
-            OneSiteSize.Extreme => "h-20",
+            OneSiteSize.Xs => "h-4",
+            OneSiteSize.Sm => "h-8",
+            OneSiteSize.Md => "h-12",
+            OneSiteSize.Lg => "h-16",
+            OneSiteSize.Xl => "h-20",
             _ => null
         });
         return cb.ToString();
@@ -66,7 +72,7 @@ public class GridContentRenderer : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        if (Content.GridType == GridType.Horizontal)
+        if (Content.GridType == GridType.Gallery)
         {
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "id", _id);
@@ -232,7 +238,7 @@ public class GridContentRenderer : ComponentBase
             builder.CloseElement();
         }
 
-        if (!RenderState.DesignMode && Content.GridType == GridType.Horizontal)
+        if (!RenderState.DesignMode && Content.GridType == GridType.Gallery)
         {
             builder.OpenElement(63, "script");
             builder.AddAttribute(64, "type", "module");

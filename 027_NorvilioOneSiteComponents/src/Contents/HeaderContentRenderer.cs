@@ -15,7 +15,7 @@ public class HeaderContentRenderer : ComponentBase
 
     string GetHorizontalAlignClass() => Content.HorizontalAlign switch
     {
-        OneSiteAlign.Middle => "h-center",
+        OneSiteAlign.Center => "h-center",
         OneSiteAlign.End => "h-end",
         _ => null
     };

@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using Welrevel.Extensions.Blazor.Frameworks.Core;
 
 namespace Norvilio.OneSite.Components.Designer.Dialogs;
@@ -106,6 +107,25 @@ public partial class SiteCreateDialog : ComponentBase
         builder.CloseComponent();
 
         builder.CloseElement();
+    }
+
+    async Task Create()
+    {
+        IsProcessing = true;
+        Error = null;
+        try
+        {
+            await State.CreateAsync(Name.Trim(), Description, Content.NewTemplate, Content.TemplateId);
+            await DialogInstance.CloseAsync();
+        }
+        catch (Exception ex)
+        {
+            Error = ex.Message;
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
     }
 
     public class SiteCreateOptions

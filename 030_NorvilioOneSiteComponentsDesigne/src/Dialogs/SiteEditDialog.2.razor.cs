@@ -1,5 +1,6 @@
 using Norvilio.Components;
 using Norvilio.OneSite;
+using Norvilio.OneSite.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 
@@ -46,6 +47,34 @@ public partial class SiteEditDialog
         CustomDomain = Content.Path is null && Content.Domain is not null;
     }
 
+
+    private async Task Create()
+    {
+        IsProcessing = true;
+        Error = null;
+        try
+        {
+            await Content!.UpdateAsync(new OneSiteApiUpdateRequest
+            {
+                Name = Name!.Trim(),
+                Description = Description,
+                Path = CustomDomain ? null : Path,
+                Domain = CustomDomain ? Domain : null,
+                CertName = CustomDomain ? CertName : null,
+                CertPass = CustomDomain ? CertPass : null,
+                Cert = CustomDomain && CertFile is not null ? await System.IO.File.ReadAllBytesAsync(CertFile.FullName) : null,
+            });
+            await DialogInstance!.CloseAsync();
+        }
+        catch (Exception ex)
+        {
+            Error = ex.Message;
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
+    }
 
     private void OnFileUploaded(Microsoft.FluentUI.AspNetCore.Components.FluentInputFileEventArgs e)
     {

@@ -15,11 +15,11 @@ public partial class ContentLayoutEditView : ComponentBase
     {
         return Content.ColSpan switch
         {
-            3 => GridColumnWidth.Quarter,
-            4 => GridColumnWidth.Third,
-            6 => GridColumnWidth.Half,
+            3 => GridColumnWidth.OneFourth,
+            4 => GridColumnWidth.OneThird,
+            6 => GridColumnWidth.OneHalf,
             8 => GridColumnWidth.TwoThirds,
-            9 => GridColumnWidth.ThreeQuarters,
+            9 => GridColumnWidth.ThreeFourths,
             _ => GridColumnWidth.Full,
         };
     }
@@ -27,14 +27,14 @@ public partial class ContentLayoutEditView : ComponentBase
     private void OnWidthChanged(GridColumnWidth value)
     {
         Width = value;
-        Content.ColSpan = value switch
+        Content.ColSpan = (byte)(value switch
         {
-            GridColumnWidth.Half => 6,
-            GridColumnWidth.Third => 4,
-            GridColumnWidth.Quarter => 3,
+            GridColumnWidth.OneHalf => 6,
+            GridColumnWidth.OneThird => 4,
+            GridColumnWidth.OneFourth => 3,
             GridColumnWidth.TwoThirds => 8,
-            GridColumnWidth.ThreeQuarters => 9,
+            GridColumnWidth.ThreeFourths => 9,
             _ => 12,
-        };
+        });
     }
 }

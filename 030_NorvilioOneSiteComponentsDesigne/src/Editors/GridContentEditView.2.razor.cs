@@ -20,7 +20,7 @@ public partial class GridContentEditView : ComponentBase
         }
         this.Content.ItemBackground ??= new Background();
         this.Content.ItemBackground.Color = color;
-        this.Content.ItemBackground.ThemeMode = color.IsDark() ? BackgroundThemeMode.Dark : BackgroundThemeMode.Light;
+        this.Content.ItemBackground.ThemeMode = color.IsDark() ? BackgroundThemeMode.ManualDark : BackgroundThemeMode.ManualLight;
     }
 
     [Inject]

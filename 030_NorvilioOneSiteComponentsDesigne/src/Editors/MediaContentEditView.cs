@@ -56,35 +56,35 @@ __builder3.AddMarkupContent(24, "自动");
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(25, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(26);
-            __builder2.AddComponentParameter(27, "Value", OneSiteSize.XS);
+            __builder2.AddComponentParameter(27, "Value", OneSiteSize.Xs);
             __builder2.AddComponentParameter(28, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(29, "加小");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(30, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(31);
-            __builder2.AddComponentParameter(32, "Value", OneSiteSize.SM);
+            __builder2.AddComponentParameter(32, "Value", OneSiteSize.Sm);
             __builder2.AddComponentParameter(33, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(34, "小");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(35, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(36);
-            __builder2.AddComponentParameter(37, "Value", OneSiteSize.MD);
+            __builder2.AddComponentParameter(37, "Value", OneSiteSize.Md);
             __builder2.AddComponentParameter(38, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(39, "中");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(40, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(41);
-            __builder2.AddComponentParameter(42, "Value", OneSiteSize.LG);
+            __builder2.AddComponentParameter(42, "Value", OneSiteSize.Lg);
             __builder2.AddComponentParameter(43, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(44, "大");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(45, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(46);
-            __builder2.AddComponentParameter(47, "Value", OneSiteSize.XL);
+            __builder2.AddComponentParameter(47, "Value", OneSiteSize.Xl);
             __builder2.AddComponentParameter(48, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(49, "加大");
             }));

@@ -29,14 +29,14 @@ public class PageEditView : ComponentBase
         Title = Page.Title?.Get(RenderState!.Language);
         MaxWidth = Page.MaxWidth;
         if (MaxWidth == OneSiteSize.Auto)
-            MaxWidth = OneSiteSize.MD;
+            MaxWidth = OneSiteSize.Md;
     }
 
     void MaxWidthChanged(OneSiteSize width)
     {
         MaxWidth = width;
         if (MaxWidth == OneSiteSize.Auto)
-            MaxWidth = OneSiteSize.MD;
+            MaxWidth = OneSiteSize.Md;
         Page.MaxWidth = MaxWidth;
     }
 
@@ -53,7 +53,7 @@ public class PageEditView : ComponentBase
     void BackgroundColorChanged(TailwindColor value)
     {
         Page.Background.Color = value;
-        Page.Background.ThemeMode = value == null ? BackgroundThemeMode.Auto : value.IsDark() ? BackgroundThemeMode.Dark : BackgroundThemeMode.Light;
+        Page.Background.ThemeMode = value == null ? BackgroundThemeMode.Inherit : value.IsDark() ? BackgroundThemeMode.ManualDark : BackgroundThemeMode.ManualLight;
     }
 
     [Inject]
@@ -92,35 +92,35 @@ __builder.AddMarkupContent(17, "\r\n\r\n    ");
         __builder.AddComponentParameter(24, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<OneSiteSize>(this, (OneSiteSize v) => MaxWidthChanged(v)));
         __builder.AddAttribute(25, "ChildContent", (RenderFragment)((__builder2) => {
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(26);
-            __builder2.AddComponentParameter(27, "Value", OneSiteSize.XS);
+            __builder2.AddComponentParameter(27, "Value", OneSiteSize.Xs);
             __builder2.AddComponentParameter(28, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(29, "极窄");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(30, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(31);
-            __builder2.AddComponentParameter(32, "Value", OneSiteSize.SM);
+            __builder2.AddComponentParameter(32, "Value", OneSiteSize.Sm);
             __builder2.AddComponentParameter(33, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(34, "窄");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(35, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(36);
-            __builder2.AddComponentParameter(37, "Value", OneSiteSize.MD);
+            __builder2.AddComponentParameter(37, "Value", OneSiteSize.Md);
             __builder2.AddComponentParameter(38, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(39, "常规");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(40, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(41);
-            __builder2.AddComponentParameter(42, "Value", OneSiteSize.LG);
+            __builder2.AddComponentParameter(42, "Value", OneSiteSize.Lg);
             __builder2.AddComponentParameter(43, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(44, "宽");
             }));
             __builder2.CloseComponent();
 __builder2.AddMarkupContent(45, "\r\n            ");
             __builder2.OpenComponent<FluentOption<OneSiteSize>>(46);
-            __builder2.AddComponentParameter(47, "Value", OneSiteSize.XL);
+            __builder2.AddComponentParameter(47, "Value", OneSiteSize.Xl);
             __builder2.AddComponentParameter(48, "ChildContent", (RenderFragment)((__builder3) => {
 __builder3.AddMarkupContent(49, "超宽");
             }));

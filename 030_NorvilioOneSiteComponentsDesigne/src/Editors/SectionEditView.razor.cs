@@ -15,7 +15,7 @@ public partial class SectionEditView : ComponentBase
     private bool IsAddColorOverlay = false;
     private bool IsAddGridOverlay = false;
 
-    private BackgroundThemeMode ThemeMode = BackgroundThemeMode.Auto;
+    private BackgroundThemeMode ThemeMode = BackgroundThemeMode.Inherit;
 
     private bool? IsDark = null;
 
@@ -26,8 +26,8 @@ public partial class SectionEditView : ComponentBase
         IsAddGridOverlay = this.Section.Background.OverlayLayers.Contains(BackgroundOverlay.GridOverlay);
         IsDark = this.Section.Background.ThemeMode switch
         {
-            BackgroundThemeMode.Light => false,
-            BackgroundThemeMode.Dark => true,
+            BackgroundThemeMode.ManualLight => false,
+            BackgroundThemeMode.ManualDark => true,
             _ => null,
         };
     }
@@ -41,16 +41,16 @@ public partial class SectionEditView : ComponentBase
             {
                 if (Section.Background.Color is null)
                 {
-                    Section.Background.ThemeMode = BackgroundThemeMode.Auto;
+                    Section.Background.ThemeMode = BackgroundThemeMode.Inherit;
                 }
                 else
                 {
-                    Section.Background.ThemeMode = Section.Background.Color.IsDark() ? BackgroundThemeMode.DarkBackgroundColor : BackgroundThemeMode.LightBackgroundColor;
+                    Section.Background.ThemeMode = Section.Background.Color.IsDark() ? BackgroundThemeMode.AutoDark : BackgroundThemeMode.AutoLight;
                 }
             }
             else
             {
-                Section.Background.ThemeMode = IsDark ?? false ? BackgroundThemeMode.Dark : BackgroundThemeMode.Light;
+                Section.Background.ThemeMode = IsDark ?? false ? BackgroundThemeMode.ManualDark : BackgroundThemeMode.ManualLight;
             }
         }
     }
@@ -58,15 +58,15 @@ public partial class SectionEditView : ComponentBase
     void BackgroundColorChanged(TailwindColor value)
     {
         Section.Background.Color = value;
-        if (Section.Background.ThemeMode != BackgroundThemeMode.Dark && Section.Background.ThemeMode != BackgroundThemeMode.Light)
+        if (Section.Background.ThemeMode != BackgroundThemeMode.ManualDark && Section.Background.ThemeMode != BackgroundThemeMode.ManualLight)
         {
             if (value is null)
             {
-                Section.Background.ThemeMode = BackgroundThemeMode.Auto;
+                Section.Background.ThemeMode = BackgroundThemeMode.Inherit;
             }
             else
             {
-                Section.Background.ThemeMode = value.IsDark() ? BackgroundThemeMode.DarkBackgroundColor : BackgroundThemeMode.LightBackgroundColor;
+                Section.Background.ThemeMode = value.IsDark() ? BackgroundThemeMode.AutoDark : BackgroundThemeMode.AutoLight;
             }
         }
     }

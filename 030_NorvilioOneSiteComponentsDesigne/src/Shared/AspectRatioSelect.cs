@@ -40,16 +40,16 @@ namespace Norvilio.OneSite.Components.Designer.Shared {
             builder.AddComponentParameter(5, "Value", Value);
             builder.AddComponentParameter(6, "ValueChanged", EventCallback.Factory.Create<OneSiteAspectRatio>(this, OnValueChanged));
             builder.AddAttribute(7, "ChildContent", (RenderFragment)(options => {
-                AddOption(options, 8, OneSiteAspectRatio.Original, "实际大小");
-                AddOption(options, 13, OneSiteAspectRatio.Ratio1x1, "1 : 1");
-                AddOption(options, 18, OneSiteAspectRatio.Ratio3x2, "3 : 2");
-                AddOption(options, 23, OneSiteAspectRatio.Ratio4x3, "4 : 3");
-                AddOption(options, 28, OneSiteAspectRatio.Ratio16x9, "16 : 9");
-                AddOption(options, 33, OneSiteAspectRatio.Ratio21x9, "21 : 9");
-                AddOption(options, 38, OneSiteAspectRatio.Ratio2x3, "2 : 3");
-                AddOption(options, 43, OneSiteAspectRatio.Ratio3x4, "3 : 4");
-                AddOption(options, 48, OneSiteAspectRatio.Ratio9x16, "9 : 16");
-                AddOption(options, 53, OneSiteAspectRatio.Ratio9x21, "9 : 21");
+                AddOption(options, 8, OneSiteAspectRatio.Auto, "实际大小");
+                AddOption(options, 13, OneSiteAspectRatio.Ratio_1_1, "1 : 1");
+                AddOption(options, 18, OneSiteAspectRatio.Ratio_3_2, "3 : 2");
+                AddOption(options, 23, OneSiteAspectRatio.Ratio_4_3, "4 : 3");
+                AddOption(options, 28, OneSiteAspectRatio.Ratio_16_9, "16 : 9");
+                AddOption(options, 33, OneSiteAspectRatio.Ratio_21_9, "21 : 9");
+                AddOption(options, 38, OneSiteAspectRatio.Ratio_2_3, "2 : 3");
+                AddOption(options, 43, OneSiteAspectRatio.Ratio_3_4, "3 : 4");
+                AddOption(options, 48, OneSiteAspectRatio.Ratio_9_16, "9 : 16");
+                AddOption(options, 53, OneSiteAspectRatio.Ratio_9_21, "9 : 21");
             }));
             builder.CloseComponent();
         }

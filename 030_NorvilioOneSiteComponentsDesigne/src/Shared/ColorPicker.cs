@@ -27,7 +27,7 @@ namespace Norvilio.OneSite.Components.Designer.Shared {
         public EventCallback<TailwindColor?> ValueChanged { get; set; }
 
         string? GetStyle() {
-            if (Value is null || Value.Family == "transparent") {
+            if (Value is null || Value.IsTransparent()) {
                 return null;
             }
             if (Value.Shade > 500) {
@@ -37,6 +37,17 @@ namespace Norvilio.OneSite.Components.Designer.Shared {
         }
 
         [Inject] IDialogService DialogService { get; set; } = null!;
+
+        async Task Select() {
+            var result = await DialogService.ShowDialogAsync<ColorDialog>(options => {
+                options.Header.Title = Label;
+                options.Width = "760px";
+            });
+            if (!result.Cancelled) {
+                Value = result.GetValue<TailwindColor>();
+                await ValueChanged.InvokeAsync(Value);
+            }
+        }
 
         [Inject]
         IStringLocalizer Localizer { get; set; } = null!;

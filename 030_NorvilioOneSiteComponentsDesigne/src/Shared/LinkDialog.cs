@@ -24,6 +24,14 @@ namespace Norvilio.OneSite.Components.Designer.Shared {
         [Inject]
         IStringLocalizer Localizer { get; set; } = null!;
 
+        Task Confirm() {
+            if (!Uri.TryCreate(Link?.Trim(), UriKind.Absolute, out var uri) || uri.Scheme is not ("http" or "https")) {
+                Error = "请输入 http:// 或 https:// 开头的链接";
+                return Task.CompletedTask;
+            }
+            return DialogInstance.CloseAsync(uri.ToString());
+        }
+
         protected override void BuildRenderTree(RenderTreeBuilder builder) {
             builder.OpenComponent<FluentDialogBody>(0);
             builder.AddComponentParameter(1, "Style", "min-height:0");

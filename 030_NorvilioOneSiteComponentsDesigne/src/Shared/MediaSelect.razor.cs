@@ -6,6 +6,8 @@ using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular;
 using Norvilio.Identity;
 using Norvilio.Identity.Client;
 using Norvilio.ObjectStorage;
+using Norvilio.ObjectStorage.Components;
+using Norvilio.ObjectStorage.Components.Resources;
 using Norvilio.OneSite;
 
 namespace Norvilio.OneSite.Components.Designer.Shared
@@ -52,6 +54,36 @@ namespace Norvilio.OneSite.Components.Designer.Shared
             {
                 Link = Value.ExternalUrl;
             }
+        }
+
+        /// <summary>A resource of the library: the public one for a template, else the user's own.</summary>
+        private async Task Import()
+        {
+            var storageType = RenderState?.IsTemplate == true ? OssResourceStorageType.Public : OssResourceStorageType.Personal;
+            var resources = await DialogService.SelectMediaAsync(Label ?? "媒体库导入", new ResourceSelectDialog.SelectParameters
+            {
+                ResourceType = storageType,
+                MediaType = MediaType,
+            });
+            if (resources.FirstOrDefault() is not { } resource)
+                return;
+            Media = resource;
+            Value = new OneSiteMediaLink { Key = resource.Content.Hash, StorageType = storageType, MediaType = resource.Content.MediaType };
+            await ValueChanged.InvokeAsync(Value);
+        }
+
+        private async Task AddLink()
+        {
+            var result = await DialogService.ShowDialogAsync<LinkDialog>(options =>
+            {
+                options.Header.Title = "外部链接";
+                options.Width = "480px";
+            });
+            if (result.Cancelled || result.GetValue<string>() is not { } link)
+                return;
+            Link = link;
+            Value = new OneSiteMediaLink { ExternalUrl = link, MediaType = MediaType ?? OssMediaType.Image };
+            await ValueChanged.InvokeAsync(Value);
         }
 
         private Task Remove()
