@@ -37,6 +37,7 @@ namespace StandIn.Server
             AssetEndpoints.Map(api);
             ObjectStorageEndpoints.Map(app, api);
             SocialDataEndpoints.Map(api);
+            api.MapOneSite();
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
