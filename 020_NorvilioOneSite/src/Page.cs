@@ -16,8 +16,9 @@ public partial class Page
 	[JsonPropertyName("title"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
 	public partial LocalizationText? Title { get; set; }
 
+	/// <summary>Slate 900 until one is chosen (the colour the renderers assume), so opening a page changes nothing.</summary>
 	[JsonPropertyName("primary"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-	public partial TailwindColor? PrimaryColor { get; set; }
+	public partial TailwindColor? PrimaryColor { get; set; } = "var(--color-slate-900)";
 
 	[JsonPropertyName("width"), JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
 	public partial OneSiteSize MaxWidth { get; set; }

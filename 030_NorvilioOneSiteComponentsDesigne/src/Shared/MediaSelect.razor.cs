@@ -41,6 +41,10 @@ namespace Norvilio.OneSite.Components.Designer.Shared
         private OssResource Media;
         private string Link;
 
+        /// <summary>The library is read once: the chosen resource's picture and the import dialog come from it.</summary>
+        protected override Task OnInitializedAsync()
+            => State.GetLoadState(OssResourceStorageType.Personal) == LoadState.Initial ? State.LoadAsync() : Task.CompletedTask;
+
         protected override void OnParametersSet()
         {
             Media = null;
