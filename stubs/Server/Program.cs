@@ -42,6 +42,7 @@ namespace StandIn.Server
             api.MapAI();
             OmniEndpoints.Map(api);
             app.MapSocial(api);
+            api.MapOneSite();
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;
         }
