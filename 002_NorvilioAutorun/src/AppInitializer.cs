@@ -3,6 +3,7 @@ using Norvilio.Identity;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Business;
 using Norvilio.MatrixFramework.Flow;
+using Norvilio.MatrixFramework.Posting.Schedule;
 using Microsoft.Extensions.Hosting;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,13 +15,14 @@ namespace Norvilio.Autorun;
 /// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
 internal class AppInitializer(AuthState authState, HybridConfiguration configuration, MatrixState matrixState,
-    BusinessScopeManager businessScopes, AutoflowManager flows) : IHostedService
+    BusinessScopeManager businessScopes, AutoflowManager flows, PostingScheduleManager postingSchedules) : IHostedService
 {
     public async Task StartAsync(CancellationToken cancellationToken)
     {
         await matrixState.LoadAsync(cancellationToken);
         await businessScopes.LoadAsync(cancellationToken);
         await flows.LoadAsync(cancellationToken);
+        await postingSchedules.LoadAsync(cancellationToken);
         // The sign-in (its refresh token) is kept across restarts; signing out forgets it.
         authState.OnSignedIn += SaveCredentials;
         authState.OnSignedOut += SaveCredentials;

@@ -38,6 +38,7 @@ public static class MatrixDisplayTextExtensions
         MatrixOperationType.PersonalLetter => "私信",
         MatrixOperationType.PersonalLetter_Success => "私信成功",
         MatrixOperationType.PersonalLetter_Failure => "私信失败",
+        MatrixOperationType.PublishPost => "发布内容",
         _ => type.ToString(),
     };
 

@@ -62,4 +62,6 @@ public enum MatrixOperationType
     SendMessage = PersonalLetter,
     PersonalLetter_Success = 66,
     PersonalLetter_Failure = 67,
+
+    PublishPost = 80,
 }

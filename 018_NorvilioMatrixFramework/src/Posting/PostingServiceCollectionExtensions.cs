@@ -1,13 +1,20 @@
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Norvilio.MatrixFramework.Posting.Schedule;
+using Norvilio.MatrixFramework.Posting.Stores;
 
 namespace Norvilio.MatrixFramework.Posting;
 
-/// <summary>
-/// The posting area's registrations; each registers what the area has so far.
-/// </summary>
 public static class PostingServiceCollectionExtensions
 {
-    public static IServiceCollection AddMatrixPosting(this IServiceCollection services) => services;
+    public static IServiceCollection AddMatrixPosting(this IServiceCollection services) => services.AddSingleton<PostingScheduleManager>();
 
-    public static IServiceCollection AddMatrixPostingDbContext(this IServiceCollection services, string systemDataFolder) => services;
+    /// <summary>
+    /// The posting database: <c>{systemDataFolder}/posting.db</c>.
+    /// </summary>
+    public static IServiceCollection AddMatrixPostingDbContext(this IServiceCollection services, string systemDataFolder)
+    {
+        Directory.CreateDirectory(systemDataFolder);
+        return services.AddDbContextFactory<PostingDbContext>(options => options.UseSqlite($"Data Source={Path.Combine(systemDataFolder, "posting.db")}"));
+    }
 }

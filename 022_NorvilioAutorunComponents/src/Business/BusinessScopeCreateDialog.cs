@@ -36,6 +36,36 @@ public partial class BusinessScopeCreateDialog : ComponentBase
         OptimizeDescription = null;
     }
 
+    /// <summary>
+    /// Asks the AI for a clearer description of the business; it is shown to apply or not.
+    /// </summary>
+    async Task Optimize()
+    {
+        Optimizing = true;
+        try
+        {
+            OptimizeDescription = (await AI.OptimizeBusinessDescriptionAsync(new BusinessDescriptionOptimizeRequest
+            {
+                Description = Description!,
+                Mode = (BusinessMode)(Type ?? BusinessType.B2C),
+            }, default)).Value;
+        }
+        finally
+        {
+            Optimizing = false;
+        }
+    }
+
+    /// <summary>
+    /// Creates the business (a consumer one unless a type is picked) and opens it.
+    /// </summary>
+    async Task Confirm()
+    {
+        var business = await State.CreateAsync(Name.Trim(), Type ?? BusinessType.B2C, Description!.Trim());
+        await DialogInstance.CloseAsync(business);
+        Navigation.NavigateTo($"/business/{business.Id}");
+    }
+
     [Inject]
     NavigationManager Navigation { get; init; } = null!;
     [Inject]

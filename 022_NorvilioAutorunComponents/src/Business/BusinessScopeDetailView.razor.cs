@@ -2,11 +2,13 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using Norvilio.Autorun.Components;
 using Norvilio.Autorun.Components.Layouts;
 using Norvilio.MatrixFramework.Business;
 using Welrevel.GeoNames;
 using System.Globalization;
+using Norvilio.Components.Dialogs;
 
 namespace Norvilio.Autorun.Components.Business;
 
@@ -107,6 +109,40 @@ public partial class BusinessScopeDetailView : ComponentBase
     Task DeleteBusinessAsync()
     {
         return Business.DeleteAsync();
+    }
+
+    Task Delete() => DialogService.ConfirmDeleteAsync("删除业务", $"确定要删除业务 {Business.Name} 吗？", Localizer["action.delete"], async () =>
+    {
+        await DeleteBusinessAsync();
+        Navigation.NavigateTo("/business");
+    });
+
+    Task SetDescription() => DialogService.ShowDialogAsync<BusinessScopeEditDialog>(ConfigureDescriptionDialog);
+
+    /// <summary>
+    /// The picker edits the page's Regions; on OK they become the business's regions (and their
+    /// languages its languages), on cancel the page takes the business's regions again.
+    /// </summary>
+    async Task SetRegion()
+    {
+        var result = await DialogService.ShowDialogAsync<RegionSelectDialog>(ConfigureRegionDialog);
+        if (!result.Cancelled)
+        {
+            await Business.SetRegionsAsync(Regions);
+        }
+        Regions = [.. Business.Regions];
+    }
+
+    /// <summary>
+    /// The picker edits the business's languages on OK; they are saved then.
+    /// </summary>
+    async Task SetLang()
+    {
+        var result = await DialogService.ShowDialogAsync<LanguageSelectDialog>(ConfigureLanguageDialog);
+        if (!result.Cancelled)
+        {
+            await Business.SetLanguagesAsync(Business.Languages);
+        }
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -229,7 +265,7 @@ public partial class BusinessScopeDetailView : ComponentBase
                 builder.AddContent(4, RenderMainTab);
                 break;
             case "tab-template-dm":
-                AddTemplateView(builder, 10, TextTemplateType.DirectMessage);
+                AddTemplateView(builder, 10, TextTemplateType.Message);
                 break;
             case "tab-template-comment":
                 AddTemplateView(builder, 20, TextTemplateType.Comment);

@@ -43,6 +43,29 @@ public partial class BusinessScopeEditDialog
         // while this is non-null.
         OptimizeDescription = null;
     }
+
+    private async Task Optimize()
+    {
+        Optimizing = true;
+        try
+        {
+            OptimizeDescription = (await AI.OptimizeBusinessDescriptionAsync(new BusinessDescriptionOptimizeRequest
+            {
+                Description = Description,
+                Mode = (BusinessMode)Content.BusinessType,
+            }, default)).Value;
+        }
+        finally
+        {
+            Optimizing = false;
+        }
+    }
+
+    private async Task Confirm()
+    {
+        await Content.UpdateAsync(Name.Trim(), Description.Trim());
+        await DialogInstance.CloseAsync();
+    }
 }
 
 #pragma warning disable IDE1006

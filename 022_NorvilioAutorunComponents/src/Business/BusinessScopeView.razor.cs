@@ -1,4 +1,3 @@
-using Norvilio.EventBus.Client;
 using Lantern.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Norvilio.Components;

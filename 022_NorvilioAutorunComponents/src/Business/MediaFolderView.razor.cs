@@ -1,3 +1,5 @@
+using Avalonia.Controls;
+using Avalonia.Platform.Storage;
 using Lantern;
 using Lantern.DependencyInjection;
 using Lantern.Update;
@@ -36,6 +38,27 @@ namespace Norvilio.Autorun.Components.Business
                 ImageCount = mediaCount.ImageCount,
                 VideoCount = mediaCount.VideoCount,
             });
+        }
+
+        /// <summary>
+        /// Binds a folder picked on the desktop to the business.
+        /// </summary>
+        private async Task AddFolder()
+        {
+            var folders = await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(()
+                => ((TopLevel)App.MainWindow).StorageProvider.OpenFolderPickerAsync(new FolderPickerOpenOptions { AllowMultiple = true }));
+            foreach (var path in folders.Select(x => x.Path.LocalPath))
+            {
+                await Business.AddMediaFolderAsync(path);
+            }
+            Folders.Clear();
+            OnInitialized();
+        }
+
+        private async Task RemoveFolder(FolderItem folder)
+        {
+            await Business.RemoveMediaFolderAsync(folder.Id);
+            Folders.Remove(folder);
         }
 
         private void OpenFolder(string folder)

@@ -41,6 +41,33 @@ public partial class TextTemplateCreateDialog : IDisposable
         Text = Result;
     }
 
+    async Task Translate()
+    {
+        _cts?.Cancel();
+        _cts = new CancellationTokenSource();
+        IsProcessing = true;
+        try
+        {
+            Result = (await AI!.TranslateAsync(new TranslateRequest { Text = Text!, Lang = Lang }, _cts.Token)).Value;
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
+    }
+
+    /// <summary>
+    /// Adds a template of the dialog's type with the text as its default version, in the picked
+    /// language when the text is the applied translation, else in the language the AI detects.
+    /// </summary>
+    async Task Confirm()
+    {
+        Adding = true;
+        var lang = Text == Result ? Lang : (await AI!.LanguageDetectAsync(new LanguageDetectRequest { Text = Text })).Value;
+        await Content!.Business.AddTextTemplateAsync(Content.TemplateType, Text!.Trim(), LocaleLanguage.GetCulture(string.IsNullOrEmpty(lang) ? Lang : lang));
+        await DialogInstance!.CloseAsync();
+    }
+
     Task Cancel() => DialogInstance!.CancelAsync();
     /// <summary>
     /// Cancels any pending work tied to _cts when the dialog is disposed.

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.Autorun.Components.Business;
 
@@ -47,7 +48,7 @@ public partial class TextTemplateDetailDialog : ComponentBase, IDisposable
     {
         // Only languages with no translation yet are offered. Matching is by LCID, so two cultures
         // that share an LCID count as the same language.
-        Languages = LocaleLanguage.TopLanguages
+        Languages = LocaleLanguage.CommonLanguages
             .Where(lang => !Content.Translations.Any(x => x.Language.LCID == lang.LCID))
             .ToList();
 
@@ -65,6 +66,36 @@ public partial class TextTemplateDetailDialog : ComponentBase, IDisposable
     {
         Text = Result;
         Result = null;
+    }
+
+    async Task Translate()
+    {
+        _cts?.Cancel();
+        _cts = new CancellationTokenSource();
+        IsProcessing = true;
+        try
+        {
+            Result = (await AI.TranslateAsync(new TranslateRequest { Text = Text!, Lang = Lang }, _cts.Token)).Value;
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
+    }
+
+    Task Delete(TextTemplateTranslation translation) => Content.DeleteTranslationAsync(translation);
+
+    /// <summary>
+    /// Adds the text as the version in the picked language and clears the box for the next one.
+    /// </summary>
+    async Task Add()
+    {
+        Adding = true;
+        await Content.AddTranslationAsync(CultureInfo.GetCultureInfo(Lang), Text!.Trim());
+        Adding = false;
+        Text = null;
+        Result = null;
+        ReloadLanguages();
     }
 
     Task SetDefault(TextTemplateTranslation template)

@@ -21,11 +21,24 @@ public partial class TextTemplateImportDialog : ComponentBase
     }
     
     private string? Text;
+
+    /// <summary>
+    /// Adds one template per non-blank line, in the language the AI detects in the text.
+    /// </summary>
+    private async Task Confirm()
+    {
+        Adding = true;
+        var lang = (await AI.LanguageDetectAsync(new LanguageDetectRequest { Text = Text })).Value;
+        await Content!.Business.AddTextTemplatesAsync(Content.TemplateType, Text!.Split('\n'), LocaleLanguage.GetCulture(string.IsNullOrEmpty(lang) ? "en-US" : lang));
+        await DialogInstance!.CloseAsync();
+    }
     
     private bool Adding;
     
     [Inject]
     private IDialogService DialogService { get; set; } = null!;
+    [Inject]
+    private Norvilio.AI.IAIService AI { get; set; } = null!;
     [Inject]
     private MatrixState State { get; set; } = null!;
     [Inject]
@@ -50,7 +63,7 @@ public partial class TextTemplateImportDialog : ComponentBase
                 // enables while the user is still typing.
                 __builder2.AddComponentParameter(7, "Immediate", true);
                 __builder2.AddComponentParameter(8, "Height", "315px");
-                __builder2.AddComponentParameter(9, "Appearance", new Microsoft.FluentUI.AspNetCore.Components.TextAreaAppearance?(Microsoft.FluentUI.AspNetCore.Components.TextAreaAppearance.Filled));
+                __builder2.AddComponentParameter(9, "Appearance", new Microsoft.FluentUI.AspNetCore.Components.TextAreaAppearance?(Microsoft.FluentUI.AspNetCore.Components.TextAreaAppearance.FilledDarker));
                 __builder2.AddComponentParameter(10, "Value", Text);
                 __builder2.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.Create<string>((object) this, EventCallback.Factory.CreateInferred<string>((object) this, (Action<string>) ((__value) => this.Text = __value), this.Text)));
                 // Input components need this expression alongside Value and ValueChanged to

@@ -1,4 +1,5 @@
 using Norvilio.Components;
+using Norvilio.Components.Dialogs;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Business;
 using Microsoft.AspNetCore.Components;
@@ -27,6 +28,13 @@ public partial class TextTemplateView : StateComponentBase
 
     [Inject]
     IStringLocalizer Localizer { get; set; } = null!;
+
+    Task Import() => DialogService.ShowDialogAsync<TextTemplateImportDialog>(ConfigureImportDialog);
+
+    Task AddTextTemplate() => DialogService.ShowDialogAsync<TextTemplateCreateDialog>(ConfigureAddDialog);
+
+    Task ShowTextTemplateDetail(TextTemplate template)
+        => DialogService.ShowDialogAsync<TextTemplateDetailDialog>(options => ConfigureDetailDialog(options, template));
 
     async Task ClearTemplate()
     {

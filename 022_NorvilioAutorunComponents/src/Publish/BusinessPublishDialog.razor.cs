@@ -1,8 +1,10 @@
+using Norvilio.Autorun.Components.Accounts;
 using Norvilio.Components;
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Business;
 using Norvilio.MatrixFramework.Posting;
+using Norvilio.MatrixFramework.Tasks;
 using Norvilio.SocialSdk;
 using Norvilio.SocialSdk.Automation;
 using Lantern;
@@ -163,6 +165,46 @@ public partial class BusinessPublishDialog : ComponentBase
 
     List<string> Errors = new();
 
+    private async Task SelectAccount()
+    {
+        var accounts = await DialogService.SelectAccountsAsync("选择账号", new AccountSelectDialogOptions
+        {
+            LoginStatus = SocialLoginStatus.LoggedIn,
+            DisableLoginStatusSelect = true,
+        });
+        if (accounts != null)
+        {
+            SelectedAccounts.UnionWith(accounts);
+        }
+    }
+
+    /// <summary>
+    /// The dialog's choices as parameters: the subscribed platforms' modes and the text source.
+    /// In edit mode they are the dialog's result; otherwise the accounts start posting now.
+    /// </summary>
+    private async Task Publish()
+    {
+        var parameters = new PostPublishParameters
+        {
+            Accounts = SelectedAccounts.Select(x => x.Id).ToHashSet(),
+            UseFileNameForText = UseFileNameForText,
+            DisableComment = DisableComment,
+        };
+        foreach (var (platform, options) in new[] { (SocialPlatformId.Facebook, FacebookPublishOptions), (SocialPlatformId.Instagram, InstagramPublishOptions), (SocialPlatformId.TikTok, TikTokPublishOptions) })
+        {
+            if (Subscriptions.Contains(platform))
+            {
+                parameters.Options[platform] = options;
+            }
+        }
+
+        if (!Content.IsEditMode && parameters.CreateTask(Business, SelectedAccounts) is { } task)
+        {
+            Matrix.TaskState.Execute(task);
+        }
+        await DialogInstance.CloseAsync(parameters);
+    }
+
     /// <summary>
     /// True disables the publish button, and it is re-evaluated on every render. Publishing needs a
     /// business, at least one account, at least one mode other than None, and some text, image or
@@ -209,10 +251,10 @@ public partial class BusinessPublishDialog : ComponentBase
                 }
             }
 
-            // An account whose platform id equals 1048576 counts as a target even though it has no
-            // publish options menu and no mode check. It adds one to the count however many such
+            // An account of the virtual platform counts as a target even though it has no publish
+            // options menu and no mode check. It adds one to the count however many such
             // accounts are selected.
-            if(SelectedAccounts.Any(x => (long)x.Platform.Id == 1048576))
+            if(SelectedAccounts.Any(x => x.Platform.Id == SocialPlatformId.Virtual))
             {
                 PlatformCount++;
             }

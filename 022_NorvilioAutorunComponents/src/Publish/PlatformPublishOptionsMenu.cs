@@ -1,28 +1,10 @@
 using Norvilio.AI;
-using Norvilio.AI.Gemini;
-using Norvilio.AI.Huawei;
 using Norvilio.Autorun.Matrix.Accounts;
-using Norvilio.Autorun.Matrix.Generation.Services;
 using Norvilio.Autorun.Matrix.Generation.Topics;
-using Norvilio.Autorun.Matrix.Posting.Pages;
-using Norvilio.Autorun.Matrix.Posting.Services;
-using Norvilio.Autorun.Models;
-using Norvilio.Autorun.Services;
-using Norvilio.Autorun.Stores;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Business;
-using Norvilio.MatrixFramework.Generating.Stores;
-using Norvilio.MatrixFramework.Logging;
 using Norvilio.MatrixFramework.Posting;
 using Norvilio.MatrixFramework.Posting.Stores;
-using Norvilio.MatrixFramework.Workflow;
-using Norvilio.MatrixFramework.Workflow.Services;
-using Norvilio.MatrixFramework.Workflow.Stores;
-using Norvilio.Notifications.Client;
-using Norvilio.OneSite.Client.Aggregations.Stores;
-using Norvilio.OneSite.Client.Models;
-using Norvilio.OneSite.Client.Products.Stores;
-using Norvilio.ServiceModel;
 using Norvilio.SocialSdk;
 using Norvilio.SocialSdk.Automation;
 using Norvilio.SocialSdk.Unofficial;
@@ -91,6 +73,16 @@ public partial class PlatformPublishOptionsMenu
             return;
         }
     }
+    /// <summary>
+    /// Checking an item picks its mode; unchecking the picked one goes back to not posting.
+    /// </summary>
+    private Task Set(PostPublishMode mode, bool isChecked)
+    {
+        Value = isChecked ? mode : PostPublishMode.Default;
+        ModifyValue = Value;
+        return ValueChanged.InvokeAsync(Value);
+    }
+
     protected override void OnParametersSet()
     {
         // The checkbox items read their checked state from ModifyValue, so every parameter update

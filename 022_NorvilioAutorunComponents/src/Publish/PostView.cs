@@ -1,28 +1,10 @@
 using Norvilio.AI;
-using Norvilio.AI.Gemini;
-using Norvilio.AI.Huawei;
 using Norvilio.Autorun.Matrix.Accounts;
-using Norvilio.Autorun.Matrix.Generation.Services;
 using Norvilio.Autorun.Matrix.Generation.Topics;
-using Norvilio.Autorun.Matrix.Posting.Pages;
-using Norvilio.Autorun.Matrix.Posting.Services;
-using Norvilio.Autorun.Models;
-using Norvilio.Autorun.Services;
-using Norvilio.Autorun.Stores;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Business;
-using Norvilio.MatrixFramework.Generating.Stores;
-using Norvilio.MatrixFramework.Logging;
 using Norvilio.MatrixFramework.Posting;
 using Norvilio.MatrixFramework.Posting.Stores;
-using Norvilio.MatrixFramework.Workflow;
-using Norvilio.MatrixFramework.Workflow.Services;
-using Norvilio.MatrixFramework.Workflow.Stores;
-using Norvilio.Notifications.Client;
-using Norvilio.OneSite.Client.Aggregations.Stores;
-using Norvilio.OneSite.Client.Models;
-using Norvilio.OneSite.Client.Products.Stores;
-using Norvilio.ServiceModel;
 using Norvilio.SocialSdk;
 using Norvilio.SocialSdk.Automation;
 using Norvilio.SocialSdk.Unofficial;
@@ -32,7 +14,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using Microsoft.EntityFrameworkCore;
 using Norvilio.Autorun.Components.Accounts;
-using Norvilio.MatrixFramework.Omni;
 using Norvilio.MatrixFramework.Automation;
 using Norvilio.Autorun.Components.Layouts;
 
@@ -54,5 +35,15 @@ public partial class PostView
     /// with the error message as a tooltip, plus a note when ScheduleTaskId is above zero.
     /// </summary>
     private List<PostPublishRecord> Posts = new List<PostPublishRecord>();
+
+    /// <summary>
+    /// Reads the records, newest first.
+    /// </summary>
+    protected override async Task OnInitializedAsync()
+    {
+        await using var db = await DbFactory.CreateDbContextAsync();
+        await db.Database.EnsureCreatedAsync();
+        Posts = await db.Records.AsNoTracking().OrderByDescending(x => x.Id).ToListAsync();
+    }
 }
 }

@@ -49,10 +49,19 @@ public partial class PublishMenuButton : ComponentBase
     }
 
     /// <summary>
-    /// Publishing a business opens BusinessPublishDialog, which needs the posting area (its
-    /// parameters and the publish runner); until that is in the build this does nothing.
+    /// Opens the publish dialog of the business with fresh parameters.
     /// </summary>
-    private Task Publish(BusinessScope business) => Task.CompletedTask;
+    private Task Publish(BusinessScope business) => DialogService.ShowDialogAsync<BusinessPublishDialog>(options =>
+    {
+        options.Modal = true;
+        options.Width = "950px";
+        options.Parameters.Add(nameof(BusinessPublishDialog.Content), new BusinessPublishDialogOptions
+        {
+            Business = business,
+            PublishParameters = null,
+            IsEditMode = false,
+        });
+    });
 
     private void RenderMenuList(RenderTreeBuilder list)
     {

@@ -73,6 +73,7 @@ public partial class ScheduleTaskBaseView
             EndTime = ToMinute(endLocalTime);
         }
         MaxOccurrences = Trigger.MaxOccurrences;
+        EnableOccurrence = MaxOccurrences > 0;
         if (Trigger is DailyTrigger dailyTrigger)
         {
             IntervalDays = dailyTrigger.IntervalDays;
@@ -102,6 +103,7 @@ public partial class ScheduleTaskBaseView
         // Only the minutes are loaded; zero, negative or null keeps the default of 120.
         if (MaxDuration != null && MaxDuration.Value > TimeSpan.Zero)
         {
+            EnableMaxDuration = true;
             MaxDurationMinutes = (int)MaxDuration.Value.TotalMinutes;
         }
         // A null MaxRandomDelay compares false here, so the delay stays off.

@@ -31,6 +31,8 @@ public partial class ScheduledPublishTaskCard : StateComponentBase
     [Inject]
     IStringLocalizer Localizer { get; set; }
 
+    Task Open() => DialogService.ShowDialogAsync<ScheduledPublishTaskDialog>(ConfigureDialog);
+
     private void ConfigureDialog(DialogOptions options)
     {
         options.Header.Title = "修改发布计划";

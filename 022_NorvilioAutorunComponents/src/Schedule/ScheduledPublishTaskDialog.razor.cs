@@ -10,6 +10,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using SourceGeneration.ChangeTracking;
 using SourceGeneration.ActionDispatcher;
+using Norvilio.Components.Dialogs;
 using System;
 using System.Threading.Tasks;
 
@@ -31,6 +32,9 @@ public partial class ScheduledPublishTaskDialog : ComponentBase
 
     [Inject]
     AutoflowManager FlowState { get; set; }
+
+    [Inject]
+    PostingScheduleManager Postings { get; set; }
 
     [Inject]
     MatrixTaskScheduler Scheduler { get; set; }
@@ -92,7 +96,7 @@ public partial class ScheduledPublishTaskDialog : ComponentBase
     {
         await Content.DeleteAsync();
         // 确认
-        await DialogInstance.SetDialogResult(DialogResult.Ok<BusinessScope>(null));
+        await DialogInstance.CloseAsync();
 
         _ = DialogService.ToastSuccessAsync(Localizer[LocalizedKeys.Common.Deleted]);
     }
@@ -126,7 +130,7 @@ public partial class ScheduledPublishTaskDialog : ComponentBase
         });
 
         // 确认
-        await DialogInstance.SetDialogResult(DialogResult.Ok(SelectedBusiness));
+        await DialogInstance.CloseAsync(SelectedBusiness);
 
         _ = DialogService.ToastSuccessAsync(Localizer[LocalizedKeys.Publication.PublicationEnabled]);
     }
@@ -138,32 +142,56 @@ public partial class ScheduledPublishTaskDialog : ComponentBase
             x.IsDisabled = true;
         });
         // 确认
-        await DialogInstance.SetDialogResult(DialogResult.Ok(SelectedBusiness));
+        await DialogInstance.CloseAsync(SelectedBusiness);
 
         _ = DialogService.ToastSuccessAsync(Localizer[LocalizedKeys.Publication.PublicationPaused]);
     }
 
+    /// <summary>
+    /// The business's publish dialog in edit mode sets the parameters.
+    /// </summary>
     public async Task ShowStartParametersDialog()
     {
-        var options = new DialogParameters();
-        options.Modal = true;
-        options.ShowTitle = false;
-        options.PreventDismissOnOverlayClick = true;
-        options.PreventScroll = true;
-        options.Width = "950px";
-
-        var task = await DialogService.ShowDialogAsync<PostPublishingParameterDialog>(new 
+        var result = await DialogService.ShowDialogAsync<BusinessPublishDialog>(options =>
         {
-            Context = SelectedBusiness,
-            StartParameters = StartParameters
-        }, options);
-
-        var result = await task.Result;
+            options.Modal = true;
+            options.Width = "950px";
+            options.Parameters.Add(nameof(BusinessPublishDialog.Content), new BusinessPublishDialogOptions
+            {
+                Business = SelectedBusiness,
+                PublishParameters = StartParameters,
+                IsEditMode = true,
+            });
+        });
 
         // A cancelled parameter dialog leaves the current parameters unchanged.
         if(result.Cancelled == false)
         {
-            StartParameters = (PostPublishParameters)result.Data;
+            StartParameters = result.GetValue<PostPublishParameters>();
         }
+    }
+
+    /// <summary>
+    /// Saves the plan (a new one, or the changes of the one opened) with the trigger as set.
+    /// </summary>
+    private async Task Confirm()
+    {
+        var trigger = BaseRef.GetTrigger()!;
+        if (Content is null)
+        {
+            await Postings.AddAsync(SelectedBusiness, StartParameters, trigger, MaxDuration, MaxRandomDelay);
+        }
+        else
+        {
+            await Content.Update(x =>
+            {
+                x.BusinessScope = SelectedBusiness;
+                x.StartParameters = StartParameters;
+                x.Trigger = trigger;
+                x.MaxDuration = MaxDuration;
+                x.MaxRandomDelay = MaxRandomDelay;
+            });
+        }
+        await DialogInstance.CloseAsync(SelectedBusiness);
     }
 }

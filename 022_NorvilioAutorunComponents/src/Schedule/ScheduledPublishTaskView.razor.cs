@@ -3,7 +3,6 @@ using System.Linq;
 using Norvilio.Autorun.Components.Layouts;
 using Norvilio.Autorun.Components.Publish;
 using Norvilio.Components;
-using Norvilio.MatrixFramework.Components.Parts;
 using Norvilio.MatrixFramework.Posting.Schedule;
 using Norvilio.MatrixFramework.Tasks;
 using Microsoft.AspNetCore.Components;
@@ -30,6 +29,13 @@ public partial class ScheduledPublishTaskView(): StateComponentBase
   [Inject] private IDialogService DialogService {get; set;} = null!;
 
   [Inject] private IStringLocalizer Localizer {get; set;} = null!;
+
+  Task Add() => DialogService.ShowDialogAsync<ScheduledPublishTaskDialog>(options =>
+  {
+    options.Header.Title = "创建发布计划";
+    options.Modal = true;
+    options.Width = "850px";
+  });
 
   /// <summary>
   /// Starts empty so the markup's Count checks never see null.

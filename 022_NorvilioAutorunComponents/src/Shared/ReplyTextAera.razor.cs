@@ -1,5 +1,4 @@
 using Norvilio.MatrixFramework;
-using Norvilio.MatrixFramework.Components.Shared;
 using Norvilio.MatrixFramework.Posting;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

@@ -26,7 +26,7 @@ public partial class TranslateDialog : ComponentBase, IDisposable
 
     /// <summary>
     /// Fills in a target language only when the caller left Lang null. A Chinese UI defaults to
-    /// en-US and any other UI defaults to zh-CN, so the default always points away from the user's
+    /// en-US and any other UI defaults to zh-Hans, so the default always points away from the user's
     /// own language. Content must be set, because it is dereferenced here.
     /// </summary>
     protected override void OnInitialized()
@@ -35,14 +35,14 @@ public partial class TranslateDialog : ComponentBase, IDisposable
         {
             var ui = CultureInfo.CurrentUICulture.Name;
             // Matches "zh" exactly or any "zh-" culture, so "zh-TW" gives en-US and "fr-FR" gives
-            // zh-CN.
+            // zh-Hans.
             if (ui == "zh" || ui.StartsWith("zh-"))
             {
                 Content.Lang = "en-US";
             }
             else
             {
-                Content.Lang = "zh-CN";
+                Content.Lang = "zh-Hans";
             }
         }
     }
@@ -53,6 +53,21 @@ public partial class TranslateDialog : ComponentBase, IDisposable
     /// Stays null until a translation is set. The result section and the Apply button depend on it.
     /// </summary>
     private string Result;
+
+    private async Task Translate()
+    {
+        _cts?.Cancel();
+        _cts = new CancellationTokenSource();
+        IsProcessing = true;
+        try
+        {
+            Result = (await AI.TranslateAsync(Content, _cts.Token)).Value;
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
+    }
 
     private Task Apply()
     {

@@ -33,4 +33,10 @@ public interface ISocialSimulator
     /// Sets the avatar from the file, or a generated one (by the tags) when there is no file.
     /// </summary>
     Task UpdateAvatarAsync(string? filename, IReadOnlySet<string>? tags, CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Publishes a post of the text and the media files (read now) as the signed-in user; the
+    /// comments are turned off where the platform allows it.
+    /// </summary>
+    Task PublishPostAsync(string? text, IReadOnlyList<string> files, bool disableComment, CancellationToken cancellationToken);
 }

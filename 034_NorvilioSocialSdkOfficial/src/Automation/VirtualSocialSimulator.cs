@@ -86,6 +86,38 @@ internal sealed class VirtualSocialSimulator(ISimulationContext context) : ISoci
         await UpdateAsync(new { avatar }, cancellationToken).ConfigureAwait(false);
     }
 
+    /// <summary>
+    /// The post is kept by the site with the files' names and sizes (the files are read here, so a
+    /// missing one fails the post).
+    /// </summary>
+    public async Task PublishPostAsync(string? text, IReadOnlyList<string> files, bool disableComment, CancellationToken cancellationToken)
+    {
+        var media = files.Select(file =>
+        {
+            var info = new FileInfo(file);
+            if (!info.Exists)
+            {
+                throw new SimulateException(SimulateErrorCode.FileNotFound, $"素材文件不存在：{file}");
+            }
+
+            return new { name = info.Name, size = info.Length, video = info.Extension.Equals(".mp4", StringComparison.OrdinalIgnoreCase) };
+        }).ToList();
+        if (await LoginAsync(cancellationToken).ConfigureAwait(false) == null)
+        {
+            throw new SimulateException(SimulateErrorCode.NotLoggedIn, "账号未登录");
+        }
+
+        var post = await Browser.EvaluateAsync<JsonElement>(
+            $"virtualSocial.post({JsonSerializer.Serialize(new { text, media, disableComment })})").ConfigureAwait(false);
+        if (post.ValueKind != JsonValueKind.Object)
+        {
+            throw new SimulateException(SimulateErrorCode.NotLoggedIn, "账号未登录");
+        }
+
+        context.Tracer?.Info($"已发布帖子 {post.GetProperty("id").GetInt64()}");
+        await context.ScreenshotAsync(cancellationToken).ConfigureAwait(false);
+    }
+
     private Lantern.AsService.BrowserSimulator Browser
         => context.Browser ?? throw new InvalidOperationException("浏览器环境未打开");
 
@@ -186,19 +218,35 @@ internal sealed class VirtualSocialSimulator(ISimulationContext context) : ISoci
             render();
             return all[user.username];
           },
+          post(p) {
+            const user = this.user();
+            if (!user) return null;
+            const all = users();
+            const item = { id: Date.now(), ...p, createdAt: new Date().toISOString() };
+            (all[user.username].posts ??= []).unshift(item);
+            save(all);
+            render();
+            return item;
+          },
           logout() { localStorage.removeItem('vs-session'); render(); },
         };
         function render() {
           const u = virtualSocial.user();
           const app = document.getElementById('app');
           app.innerHTML = u
-            ? `<div id="profile"><img id="avatar" width="64" height="64"><h1 id="name"></h1><div id="username"></div><p id="bio"></p></div>`
+            ? `<div id="profile"><img id="avatar" width="64" height="64"><h1 id="name"></h1><div id="username"></div><p id="bio"></p><div id="posts"></div></div>`
             : `<form id="login"><h1>Virtual Social</h1><input id="user"><input id="password" type="password"><button>Sign in</button></form>`;
           if (u) {
             document.getElementById('avatar').src = u.avatar;
             document.getElementById('name').textContent = u.name;
             document.getElementById('username').textContent = '@' + u.username;
             document.getElementById('bio').textContent = u.bio;
+            for (const p of u.posts ?? []) {
+              const div = document.createElement('div');
+              div.className = 'post';
+              div.textContent = [p.text, ...p.media.map(m => (m.video ? '[video] ' : '[image] ') + m.name)].filter(x => x).join('\n');
+              document.getElementById('posts').append(div);
+            }
           } else {
             document.getElementById('login').onsubmit = e => { e.preventDefault(); virtualSocial.login(user.value, password.value); };
           }
