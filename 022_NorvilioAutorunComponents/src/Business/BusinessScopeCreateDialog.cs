@@ -46,8 +46,8 @@ public partial class BusinessScopeCreateDialog : ComponentBase
         {
             OptimizeDescription = (await AI.OptimizeBusinessDescriptionAsync(new BusinessDescriptionOptimizeRequest
             {
-                Description = Description!,
-                Mode = (BusinessMode)(Type ?? BusinessType.B2C),
+                TopicDescription = Description!,
+                BusinessMode = (BusinessMode)(Type ?? BusinessType.B2C),
             }, default)).Value;
         }
         finally

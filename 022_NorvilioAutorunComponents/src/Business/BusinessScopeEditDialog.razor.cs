@@ -51,8 +51,8 @@ public partial class BusinessScopeEditDialog
         {
             OptimizeDescription = (await AI.OptimizeBusinessDescriptionAsync(new BusinessDescriptionOptimizeRequest
             {
-                Description = Description,
-                Mode = (BusinessMode)Content.BusinessType,
+                TopicDescription = Description,
+                BusinessMode = (BusinessMode)Content.BusinessType,
             }, default)).Value;
         }
         finally
