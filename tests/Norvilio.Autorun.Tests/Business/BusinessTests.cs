@@ -262,6 +262,14 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         Assert.True(record.Success, record.ErrorMessage);
         Assert.Equal((plan.Id, "Bright lights"), (record.ScheduleTaskId, record.TextContent));
 
+        var dialogs = (IRenderedComponent<IComponent>)Render<FluentDialogProvider>();
+        var card = view.FindComponent<FluentCard>();
+        _ = card.InvokeAsync(() => card.Instance.OnClick.InvokeAsync());
+        dialogs.WaitForState(() => dialogs.FindComponents<ScheduledPublishTaskDialog>().Count > 0);
+        await Click(dialogs, "暂停计划");
+        Assert.True(plan.IsDisabled);
+        view.WaitForState(() => view.Markup.Contains("已禁用或过期"));
+
         var restarted = new ServiceCollection().AddLogging().AddActionDispatcher()
             .AddMatrix(o => o.UserDataDirectory = Path.Combine(_folder, "userdata"))
             .AddMatrixDbContext(_folder).AddMatrixPosting().AddMatrixPostingDbContext(_folder).BuildServiceProvider();
@@ -269,7 +277,7 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         await restarted.GetRequiredService<BusinessScopeManager>().LoadAsync();
         await restarted.GetRequiredService<PostingScheduleManager>().LoadAsync();
         var again = Assert.IsType<PostingScheduledTask>(Assert.Single(restarted.GetRequiredService<MatrixTaskScheduler>().ScheduledTasks));
-        Assert.Equal((1, 5d, scope.Id), (again.ExecutedCount, ((IntervalTrigger)again.Trigger).Interval.TotalMinutes, again.BusinessScope.Id));
+        Assert.Equal((1, 5d, scope.Id, true), (again.ExecutedCount, ((IntervalTrigger)again.Trigger).Interval.TotalMinutes, again.BusinessScope.Id, again.IsDisabled));
         Assert.Equal([accounts[0].Id], again.StartParameters.Accounts);
     }
 
