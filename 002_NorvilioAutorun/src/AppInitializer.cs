@@ -5,6 +5,7 @@ using Norvilio.MatrixFramework.Business;
 using Norvilio.MatrixFramework.Flow;
 using Norvilio.Omni;
 using Microsoft.Extensions.Logging;
+using Norvilio.MatrixFramework.Posting.Schedule;
 using Microsoft.Extensions.Hosting;
 using System.Threading;
 using System.Threading.Tasks;
@@ -16,7 +17,8 @@ namespace Norvilio.Autorun;
 /// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
 internal class AppInitializer(AuthState authState, HybridConfiguration configuration, MatrixState matrixState,
-    BusinessScopeManager businessScopes, AutoflowManager flows, OmniState omni, ILogger<AppInitializer> logger) : IHostedService
+    BusinessScopeManager businessScopes, AutoflowManager flows, OmniState omni, ILogger<AppInitializer> logger,
+    PostingScheduleManager postingSchedules) : IHostedService
 {
     public async Task StartAsync(CancellationToken cancellationToken)
     {
@@ -24,6 +26,7 @@ internal class AppInitializer(AuthState authState, HybridConfiguration configura
         await businessScopes.LoadAsync(cancellationToken);
         await flows.LoadAsync(cancellationToken);
         matrixState.SetOmniState(omni);
+        await postingSchedules.LoadAsync(cancellationToken);
         // The sign-in (its refresh token) is kept across restarts; signing out forgets it.
         authState.OnSignedIn += SaveCredentials;
         authState.OnSignedIn += RefreshOmniAccounts;
