@@ -7,6 +7,8 @@ public class RiskRecord
 {
     public int Id { get; set; }
 
+    public long FlowId { get; set; }
+
     public Guid? AccountId { get; set; }
 
     public MatrixOperationType OperationType { get; set; }

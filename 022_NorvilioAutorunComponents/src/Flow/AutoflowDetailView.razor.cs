@@ -83,6 +83,11 @@ public partial class AutoflowDetailView : StateComponentBase
     /// </summary>
     Task Delete() => Task.Run(() => Flow.DeleteAsync());
 
+    /// <summary>
+    /// Starting a run (the start dialogs and the flow engine) is not in the build yet.
+    /// </summary>
+    Task Start() => Task.CompletedTask;
+
     void Stop()
     {
         Flow.Stop();

@@ -38,6 +38,21 @@ public partial class AutoflowListView : StateComponentBase
         }, ChangeTrackingScope.Growth);
     }
     
+    /// <summary>
+    /// Opens the create dialog and selects the flow it created.
+    /// </summary>
+    private async Task Add()
+    {
+        var result = await DialogService.ShowDialogAsync<AutoflowCreateDailog>(options =>
+        {
+            options.Header.Title = "创建运营流程";
+            options.Modal = true;
+            options.Width = "800px";
+        });
+        if (!result.Cancelled && result.GetValue<Autoflow>() is { } flow)
+            await Select(flow);
+    }
+
     private Task Select(Autoflow autoflow)
     {
         SelectedItem = autoflow;

@@ -36,6 +36,20 @@ public partial class FilterModeMenu : ComponentBase
         ModifyValue = Value;
     }
 
+    /// <summary>
+    /// A radio item reports both its check and its uncheck; only the check picks the mode.
+    /// </summary>
+    private Task Set(FilterMode mode, bool check)
+    {
+        if (!check || mode == Value)
+        {
+            return Task.CompletedTask;
+        }
+
+        ModifyValue = mode;
+        return ValueChanged.InvokeAsync(mode);
+    }
+
     [Inject]
     IStringLocalizer Localizer { get; set; } = default!;
 

@@ -49,6 +49,26 @@ public partial class GenderConditionMenu : ComponentBase
         }
     }
 
+    /// <summary>
+    /// A radio item reports both its check and its uncheck; only the check picks the index
+    /// (0: none, 1/2: male/female, 3/4: the same strictly).
+    /// </summary>
+    private Task Set(int index, bool check)
+    {
+        if (!check || index == CheckedIndex)
+        {
+            return Task.CompletedTask;
+        }
+
+        CheckedIndex = index;
+        return ValueChanged.InvokeAsync(index switch
+        {
+            0 => default,
+            1 or 2 => new GenderCondition(FilterMode.Filter, index == 1 ? Gender.Male : Gender.Female),
+            _ => new GenderCondition(FilterMode.Strict, index == 3 ? Gender.Male : Gender.Female),
+        });
+    }
+
     [Inject]
     IStringLocalizer Localizer { get; set; } = default!;
 

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.Autorun.Components.Shared;
 
@@ -48,6 +49,24 @@ public partial class MaxValueConditionMenu : ComponentBase
     {
         MaxValue = Value.Value;
         Strict = Value.Mode == FilterMode.Strict;
+    }
+
+    /// <summary>
+    /// Turns the condition off and closes the menu.
+    /// </summary>
+    private Task Reset()
+    {
+        Open = false;
+        return ValueChanged.InvokeAsync(default);
+    }
+
+    /// <summary>
+    /// Applies the drafts; a value of 0 turns the condition off.
+    /// </summary>
+    private Task Confirm()
+    {
+        Open = false;
+        return ValueChanged.InvokeAsync(MaxValue == 0 ? default : new MaxValueCondition(Strict ? FilterMode.Strict : FilterMode.Filter, MaxValue));
     }
 
     private void SetMaxValue(int value)

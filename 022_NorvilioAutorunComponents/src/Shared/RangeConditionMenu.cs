@@ -254,6 +254,25 @@ namespace Norvilio.Autorun.Components.Shared
         /// as a service. Otherwise rendering fails. A missing key such as "action.reset" shows the
         /// key itself as the button text.
         /// </summary>
+        /// <summary>
+        /// Turns the condition off and closes the menu.
+        /// </summary>
+        private Task Reset()
+        {
+            Open = false;
+            return ValueChanged.InvokeAsync(default);
+        }
+
+        /// <summary>
+        /// Applies the drafts; 0 with no maximum turns the condition off.
+        /// </summary>
+        private Task Confirm()
+        {
+            Open = false;
+            var range = new MatrixFramework.IntegerRange(Min, Max);
+            return ValueChanged.InvokeAsync(range.IsEmpty ? default : new RangeCondition(Strict ? FilterMode.Strict : FilterMode.Include, range));
+        }
+
         [Inject]
         private IStringLocalizer Localizer { get; set; } = default!;
     }

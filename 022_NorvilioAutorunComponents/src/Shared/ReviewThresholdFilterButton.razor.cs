@@ -1,4 +1,5 @@
 using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Flow;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -61,6 +62,30 @@ public partial class ReviewThresholdFilterButton : ComponentBase
         {
             Min = value;
         }
+    }
+
+    /// <summary>
+    /// Every score waits for review (0-100).
+    /// </summary>
+    private Task AwaysReview() => SetAsync(new IntegerRange(0, 100));
+
+    /// <summary>
+    /// Everyone passes without AI (an empty range).
+    /// </summary>
+    private Task DirectPass() => SetAsync(default);
+
+    /// <summary>
+    /// The default band.
+    /// </summary>
+    private Task Reset() => SetAsync(AutoflowGroupFilterOptions.DefaultReviewThreshold);
+
+    private Task Confirm() => SetAsync(new IntegerRange(Min, Max));
+
+    private Task SetAsync(IntegerRange value)
+    {
+        Min = value.Min;
+        Max = value.Max ?? 100;
+        return ValueChanged.InvokeAsync(value);
     }
 
     [Inject]

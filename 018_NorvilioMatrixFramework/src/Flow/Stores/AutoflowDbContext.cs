@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using Welrevel.Extensions.EntityFrameworkCore;
 
 namespace Norvilio.MatrixFramework.Flow.Stores;
 
@@ -9,10 +10,16 @@ public class AutoflowDbContext(DbContextOptions<AutoflowDbContext> options) : Db
 {
     public DbSet<Autoflow> Flows => Set<Autoflow>();
 
+    public DbSet<AutoflowSearchTerm> SearchTerms => Set<AutoflowSearchTerm>();
+
     public DbSet<RiskRecord> RiskRecords => Set<RiskRecord>();
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
-        modelBuilder.Entity<Autoflow>().Ignore(x => x.BusinessScope);
+        modelBuilder.Entity<Autoflow>(entity =>
+        {
+            entity.Ignore(x => x.BusinessScope);
+            entity.Property(x => x.Options).HasJsonConversion(true);
+        });
     }
 }

@@ -186,9 +186,9 @@ public partial class AutoflowSettingsView : ComponentBase
             {
                 AddTab(tabs, 23, "tid-group", "小组筛选");
             }
-            // The customer filter tab exists only in B2B scope. In B2C the concurrency tab
-            // likewise shows no separate consumer limit.
-            if (Flow.BusinessScope.BusinessType == BusinessType.B2B)
+            // The customer filter tab exists only in B2C scope, whose flows reach consumers
+            // through peers. In B2B the concurrency tab likewise shows no separate consumer limit.
+            if (Flow.BusinessScope.BusinessType == BusinessType.B2C)
             {
                 AddTab(tabs, 26, "tid-consumer", "客户筛选");
             }
@@ -450,7 +450,7 @@ public partial class AutoflowSettingsView : ComponentBase
                 builder.AddMarkupContent(249, " ");
                 builder.OpenElement(250, "a");
                 builder.AddAttribute(251, "class", "ml-2 text-accent underline underline-offset-3");
-                builder.AddAttribute(252, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenEnv));
+                builder.AddAttribute(252, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DialogService.ShowDialogAsync<MatrixFramework.Components.Browser.BrowserManageDialog>(OpenEnv)));
                 builder.AddMarkupContent(253, "修改矩阵并发设置");
                 builder.CloseElement();
                 builder.CloseElement();
@@ -459,11 +459,11 @@ public partial class AutoflowSettingsView : ComponentBase
 
                 builder.OpenElement(256, "div");
                 builder.AddAttribute(257, "class", "body divide-y-1 divide-gray-200");
-                // In B2C only one filter setting is shown, labelled as customer filtering but
+                // In B2B only one filter setting is shown, labelled as customer filtering but
                 // stored in MaxBusinessFilterConcurrent. MaxConsumerFilterConcurrent is not
                 // editable in that scope. In every other scope, business filtering and consumer
                 // filtering each get their own limit.
-                if (Flow.BusinessScope.BusinessType == BusinessType.B2C)
+                if (Flow.BusinessScope.BusinessType == BusinessType.B2B)
                 {
                     AddConcurrentProperty(258, "客户筛选 : 最大线程数", Flow.Options.ConcurrentOptions.MaxBusinessFilterConcurrent, 10,
                         (x, v) => x.ConcurrentOptions.MaxBusinessFilterConcurrent = v,

@@ -48,6 +48,17 @@ public partial class SearchTermCreateDialog : ComponentBase
     /// While set, the text area is disabled and the confirm button shows its loading state.
     /// </summary>
     private bool IsProcessing;
+
+    /// <summary>
+    /// Adds the terms of the text, one a line or between commas, in the chosen language, and closes.
+    /// </summary>
+    private async Task Confirm()
+    {
+        IsProcessing = true;
+        var terms = Text!.Split(['\n', '\r', ',', '，'], StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        await Content.Flow.AddSearchTermsAsync(Content.TermType, terms, Lang);
+        await DialogInstance.CloseAsync();
+    }
 }
 
 partial class SearchTermCreateDialog
@@ -86,7 +97,7 @@ partial class SearchTermCreateDialog
                   Text
             );
             __builder2.AddComponentParameter(16, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Text = __value, Text)));
-            __builder2.AddComponentParameter(17, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredValueExpression(this, () => Text));
+            __builder2.AddComponentParameter(17, "ValueExpression", (System.Linq.Expressions.Expression<System.Func<string?>>)(() => Text));
             __builder2.CloseComponent();
             __builder2.CloseElement();
             __builder2.CloseElement();
@@ -107,7 +118,7 @@ partial class SearchTermCreateDialog
                   Lang
             );
             __builder2.AddComponentParameter(27, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lang = __value, Lang)));
-            __builder2.AddComponentParameter(28, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredValueExpression(this, () => Lang));
+            __builder2.AddComponentParameter(28, "ValueExpression", (System.Linq.Expressions.Expression<System.Func<string?>>)(() => Lang));
             __builder2.AddAttribute(29, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                      // Adds one option per entry of LocaleLanguage.CommonLanguages. Each option
                      // shows DisplayName and stores Name.

@@ -56,6 +56,12 @@ public partial class SearchTermList
         }
     }
 
+    /// <summary>
+    /// Copies this list's terms of the language, one a line.
+    /// </summary>
+    private Task Copy(string language) => Js.InvokeVoidAsync("navigator.clipboard.writeText", string.Join("\n", Flow.SearchTerms
+        .Where(x => x.Type == TermType && x.IsDisabled == DisabledItems && x.Language == language).Select(x => x.ToDisplayText()))).AsTask();
+
     [Inject] IJSRuntime Js { get; set; } = null!;
     [Inject] IStringLocalizer Localizer { get; set; } = null!;
 }

@@ -12,7 +12,7 @@ using Microsoft.JSInterop;
 using Welrevel.Extensions;
 using Welrevel.Extensions.Blazor;
 using SourceGeneration.ChangeTracking;
-using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.Autorun.Components.Flow.Settings;
 
@@ -38,6 +38,9 @@ public partial class SearchTermView : StateComponentBase
 
     [Inject]
     private IStringLocalizer Localizer { get; set; }
+
+    [Inject]
+    private IAIService AI { get; set; }
 
     private bool Unavailable;
 
@@ -67,6 +70,14 @@ public partial class SearchTermView : StateComponentBase
     {
         Flow.StopSearchTermsGenerate();
     }
+
+    /// <summary>
+    /// Copies the enabled terms of this view's type, one a line.
+    /// </summary>
+    private Task Copy() => Js.InvokeVoidAsync("navigator.clipboard.writeText",
+        string.Join("\n", Flow.SearchTerms.Where(x => x.Type == TermType && !x.IsDisabled).Select(x => x.ToDisplayText()))).AsTask();
+
+    private Task GenerateKeywords() => Flow.GenerateSearchTermsAsync(AI, TermType);
 
     private void AddKeyword(DialogOptions options)
     {
@@ -128,7 +139,7 @@ public partial class SearchTermView : StateComponentBase
         builder.OpenComponent<FluentButton>(19);
         builder.AddComponentParameter(20, "Appearance", ButtonAppearance.Subtle);
         builder.AddComponentParameter(21, "IconStart", new Icons.Regular.Size20.Add());
-        builder.AddComponentParameter(22, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddKeyword)));
+        builder.AddComponentParameter(22, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DialogService.ShowDialogAsync<SearchTermCreateDialog>(AddKeyword)));
         builder.AddAttribute(23, "ChildContent", (RenderFragment)(b => b.AddContent(24, (string)Localizer["action.add"])));
         builder.CloseComponent();
 
