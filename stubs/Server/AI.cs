@@ -79,11 +79,16 @@ public static class AIEndpoints
         }
     }
 
-    /// <summary>The description's phrases in the asked languages (all, when none is asked), each once.</summary>
+    /// <summary>
+    /// The description's phrases, each once, with its language: the asked one of the same language
+    /// (e.g. "en-US" for English), else the detected one.
+    /// </summary>
     static IAsyncEnumerable<AIUpdate> SearchTermsAsync(AIDescriptionRequest request, CancellationToken cancellationToken) =>
-        StreamAsync(Phrases(request.Text ?? "")
-            .Select(x => new AIUpdate(null, x, DetectLanguage(x)))
-            .Where(x => request.Languages is not { Length: > 0 } || request.Languages.Contains(x.Language)), cancellationToken);
+        StreamAsync(Phrases(request.Text ?? "").Select(x =>
+        {
+            var language = DetectLanguage(x);
+            return new AIUpdate(null, x, request.Languages?.FirstOrDefault(l => l.Split('-')[0] == language) ?? language);
+        }), cancellationToken);
 
     /// <summary>The parts of a text between punctuation marks and "and"/"和", trimmed, each once.</summary>
     public static List<string> Phrases(string text) =>
