@@ -25,7 +25,15 @@ namespace Norvilio.Recognition
         public required string Image { get; init; }
     }
 
-    public class FaceRecognizeResult;
+    /// <summary>
+    /// 头像中的人脸：性别与年龄，无人脸时为空
+    /// </summary>
+    public class FaceRecognizeResult
+    {
+        public Norvilio.SocialSdk.Gender? Gender { get; set; }
+
+        public int? Age { get; set; }
+    }
 
     public class SpeechRecognizeRequest;
 

@@ -3,3 +3,4 @@ namespace Norvilio.MatrixFramework.Generating.Models { }
 namespace Norvilio.MatrixFramework.Logging.Models { }
 namespace Norvilio.MatrixFramework.Imagination { }
 namespace Norvilio.MatrixFramework.Media { }
+namespace Norvilio.MatrixFramework.Platform { }

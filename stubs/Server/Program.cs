@@ -39,6 +39,7 @@ namespace StandIn.Server
             ObjectStorageEndpoints.Map(app, api);
             SocialDataEndpoints.Map(api);
             api.MapAI();
+            app.MapFace();
             OmniEndpoints.Map(api);
             api.MapHub<EventBusHub>("/connect").RequireAuthorization();
             return app;

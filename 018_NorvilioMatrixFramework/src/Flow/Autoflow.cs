@@ -54,6 +54,7 @@ public partial class Autoflow
             return;
         Status = AutoflowStatus.Stopping;
         Manager.AcceptChanges();
+        _ = RunningTask?.CancelAsync();
     }
 
     public Task DeleteAsync() => Manager.DeleteAsync(this);

@@ -21,6 +21,8 @@ public partial class AutoflowManager(IDbContextFactory<AutoflowDbContext> dbFact
     /// </summary>
     public Autoflow? CurrentFlow { get; set; }
 
+    internal IDbContextFactory<AutoflowDbContext> DbFactory => dbFactory;
+
     /// <summary>
     /// Creates or updates the database and reads the flows of the loaded businesses with their
     /// search terms and the lockouts that have not ended.

@@ -28,7 +28,7 @@ public partial class AutoflowCounterView : ComponentBase, IDisposable
     protected override void OnInitialized()
     {
         // Read once, so a later change to Flow does not swap labels or the consumer stage.
-        ToC = this.Flow.BusinessScope.BusinessType == BusinessType.Consumer;
+        ToC = this.Flow.BusinessScope.BusinessType == BusinessType.B2C;
         Counter = this.Flow.Counter;
         Counter.Updated += SafeStateHasChanged;
     }

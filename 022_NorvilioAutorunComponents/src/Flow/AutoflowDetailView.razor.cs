@@ -11,6 +11,7 @@ using Norvilio.MatrixFramework.Flow;
 using Norvilio.MatrixFramework.Flow.Stores;
 using Lantern;
 using Microsoft.AspNetCore.Components;
+using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Welrevel.Extensions.Blazor;
 
@@ -84,9 +85,19 @@ public partial class AutoflowDetailView : StateComponentBase
     Task Delete() => Task.Run(() => Flow.DeleteAsync());
 
     /// <summary>
-    /// Starting a run (the start dialogs and the flow engine) is not in the build yet.
+    /// Opens the start dialog of the flow's business type, which starts the run.
     /// </summary>
-    Task Start() => Task.CompletedTask;
+    Task Start() => Flow.BusinessScope.BusinessType == BusinessType.B2B
+        ? DialogService.ShowDialogAsync<AutoflowStartB2BDialog>(StartDialogOptions)
+        : DialogService.ShowDialogAsync<AutoflowStartB2CDialog>(StartDialogOptions);
+
+    void StartDialogOptions(DialogOptions options)
+    {
+        options.Header.Title = "启动 AI 自动化任务";
+        options.Modal = true;
+        options.Width = "1000px";
+        options.Parameters.Add("Content", new AutoflowStartDialogOptions { Flow = Flow });
+    }
 
     void Stop()
     {
