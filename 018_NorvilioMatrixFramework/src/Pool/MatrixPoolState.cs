@@ -34,10 +34,13 @@ public class MatrixPoolState(MatrixState matrix, IDbContextFactory<MatrixUsageDb
     internal MatrixUsageDbContext CreateDbContext()
     {
         var db = usageDbFactory.CreateDbContext();
-        if (!_created)
+        lock (_saving)
         {
-            db.Database.EnsureCreated();
-            _created = true;
+            if (!_created)
+            {
+                db.Database.EnsureCreated();
+                _created = true;
+            }
         }
 
         return db;

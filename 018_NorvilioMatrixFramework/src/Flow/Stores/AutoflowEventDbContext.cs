@@ -27,7 +27,9 @@ public class AutoflowEventDbContext(DbContextOptions<AutoflowEventDbContext> opt
     {
         modelBuilder.Entity<SocialContactEntity>().Property(x => x.Id).ValueGeneratedNever();
         modelBuilder.Entity<BusinessFilterStateEntity>().HasKey(x => x.ContactId);
+        modelBuilder.Entity<BusinessFilterStateEntity>().HasOne(x => x.Contact).WithMany().HasForeignKey(x => x.ContactId);
         modelBuilder.Entity<ConsumerFilterStateEntity>().HasKey(x => x.ContactId);
+        modelBuilder.Entity<ConsumerFilterStateEntity>().HasOne(x => x.Contact).WithMany().HasForeignKey(x => x.ContactId);
         modelBuilder.Entity<AutoflowReport>().Property(x => x.Id).ValueGeneratedNever();
         modelBuilder.Entity<AutoflowEventLog>().HasIndex(x => x.TaskId);
     }
