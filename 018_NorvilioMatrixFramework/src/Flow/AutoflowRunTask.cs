@@ -33,6 +33,8 @@ public sealed class AutoflowRunTask(Autoflow flow, AutoflowStartParameters param
 
     public AutoflowStartParameters Parameters => parameters;
 
+    public override AutoflowNodeKind Nodes => parameters.GetNodeKinds();
+
     public override string Name => $"{Flow.BusinessScope.Name} ({Flow.Platform.Name})";
 
     public override MatrixTaskType Type => MatrixTaskType.Composite;

@@ -8,4 +8,7 @@ namespace Norvilio.MatrixFramework.Flow;
 public abstract class AutoflowTask(Autoflow flow) : MatrixTask
 {
     public Autoflow Flow { get; } = flow;
+
+    /// <summary>The nodes the run goes through.</summary>
+    public virtual AutoflowNodeKind Nodes => AutoflowNodeKind.None;
 }

@@ -1,3 +1,4 @@
+using Norvilio.Autorun.Components.Flows;
 using System.Linq.Expressions;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Flow;
@@ -30,6 +31,13 @@ public class AutoflowReportList : StateComponentBase
     /// pages will overlap or skip rows.
     /// </summary>
     private PaginationState Pagination = new PaginationState() { ItemsPerPage = 20 };
+
+    protected override void OnInitialized()
+    {
+        ItemsProvider = LoadItemsAsync;
+        Pagination.TotalItemCountChanged += Pagination_TotalItemCountChanged;
+        SubscribeAction<MatrixTaskStatusChangedEvent>(TaskManager_Received, false);
+    }
 
     private Task Open(FluentDataGridRow<ReportItem> row)
     {

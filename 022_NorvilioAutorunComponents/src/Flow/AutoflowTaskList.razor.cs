@@ -105,6 +105,21 @@ public class AutoflowTaskList : StateComponentBase
 
     private List<TaskItem> Tasks = [];
 
+    /// <summary>
+    /// Lists the flow's runs that ran the node, newest first, and follows the runs that start.
+    /// </summary>
+    protected override async Task OnInitializedAsync()
+    {
+        SubscribeAction<MatrixTaskStatusChangedEvent>(OnTaskStatusChanged, false);
+        await using var db = Flow.CreateEventDbContext();
+        var reports = await db.Reports.AsNoTracking().OrderByDescending(x => x.StartedAt).ToListAsync();
+        Tasks = [.. reports.Where(x => NodeKind == AutoflowNodeKind.None || (x.Nodes & NodeKind) != 0).Select(x => new TaskItem
+        {
+            Id = x.Id, StartedAt = x.StartedAt, EndedAt = x.EndedAt, Nodes = x.Nodes, Code = x.Nodes.ToDisplayCode(),
+            NodeText = x.Nodes.ToDisplayFullText(Flow.BusinessScope.BusinessType), Running = x.EndedAt == 0 && Flow.RunningTask?.Id == x.Id,
+        })];
+    }
+
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
         __builder.OpenElement(0, "div");

@@ -14,11 +14,23 @@ using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 
 [Route("/flow/{Id:long}")]
+[Route("/flow/{Id:long}/report/{ReportId:long}")]
 [Layout(typeof(MainLayout))]
 [Authorize]
 public class Flow : ComponentBase
 {
 	[Parameter] public long Id { get; set; }
+
+	/// <summary>A run's report to open over the flow (the finish toast's address).</summary>
+	[Parameter] public long? ReportId { get; set; }
+
+	protected override Task OnAfterRenderAsync(bool firstRender)
+	{
+		if (ReportId is not { } reportId)
+			return Task.CompletedTask;
+		ReportId = null;
+		return Norvilio.Autorun.Components.Flows.FlowDialogServiceExtensions.ShowFlowReportDialogAsync(DialogService, Id, reportId);
+	}
 
 	/// <summary>
 	/// Selection follows the route id. It is reassigned only when the ids differ, so an already

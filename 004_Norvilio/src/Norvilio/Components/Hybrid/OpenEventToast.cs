@@ -23,6 +23,20 @@ public partial class OpenEventToast : ComponentBase
     }
     [Inject]
     private Microsoft.Extensions.Localization.IStringLocalizer Loc { get; set; }
+    [Inject]
+    private NavigationManager Navigation { get; set; }
+
+    /// <summary>
+    /// Opens the message's address in the app (a flow report's "/flow/{id}/report/{id}" opens
+    /// that report) and closes the toast; a message without one only closes it.
+    /// </summary>
+    private async Task Open()
+    {
+        if (Url != null)
+            Navigation.NavigateTo(Url);
+        if (ToastInstance != null)
+            await ToastInstance.CloseAsync();
+    }
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenElement(0, "div");
