@@ -29,7 +29,14 @@ public partial class Autoflow
     /// The flow's own database, <c>flow-{Id}.db</c> beside flow.db; created on first use.
     /// </summary>
     [NotMapped]
-    public IDbContextFactory<AutoflowEventDbContext> DataDbFactory => _dataDbFactory ??= CreateDataDbFactory();
+    public IDbContextFactory<AutoflowEventDbContext> DataDbFactory
+    {
+        get
+        {
+            lock (Counter)
+                return _dataDbFactory ??= CreateDataDbFactory();
+        }
+    }
 
     public AutoflowEventDbContext CreateEventDbContext() => DataDbFactory.CreateDbContext();
 

@@ -95,6 +95,11 @@ public class AutoflowRunTests : BunitContext, IAsyncLifetime
         Assert.All(consumers, x => Assert.NotNull(x.Contact.Gender));
         Assert.All(consumers.Where(x => x.FilterStatus == FilterStatus.Allow), x => Assert.Equal(Gender.Female, x.Contact.Gender));
         Assert.Contains(consumers, x => x.Contact.Gender == Gender.Male && x.FilterStatus == FilterStatus.Deny);
+
+        // The finish toast's argument, /flow/{id}/report/{id}, opens the run's report.
+        Render<Norvilio.Autorun.Components.Pages.Flow>(p => p.Add(x => x.Id, flow.Id).Add(x => x.ReportId, report.Id));
+        dialogs.WaitForAssertion(() => Assert.Contains("第 1 次运行", dialogs.Markup));
+        Assert.Contains($"<div>{report.SearchCount}</div>", dialogs.Markup);
     }
 
     [Fact]
@@ -113,7 +118,8 @@ public class AutoflowRunTests : BunitContext, IAsyncLifetime
             parameters.ContactTouch.Types = TouchType.Follow;
             var scheduler = Services.GetRequiredService<MatrixTaskScheduler>();
             var task = flow.Start(scheduler, parameters)!;
-            await scheduler.ExecuteAsync(task);
+            while (flow.Status != AutoflowStatus.Off)
+                await Task.Delay(50);
             Assert.Null(task.Exception);
         }
         finally
