@@ -4,3 +4,4 @@ namespace Norvilio.Autorun.Components.Flow.CustomTask { }
 namespace Norvilio.Autorun.Components.Flow.DataView { }
 namespace Norvilio.Autorun.Components.Flow.Home { }
 namespace Norvilio.Autorun.Components.Flow.StatView { }
+namespace Norvilio.Autorun.Components.Flow.Components { }

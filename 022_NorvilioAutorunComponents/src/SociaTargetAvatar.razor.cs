@@ -44,19 +44,19 @@ public class SociaTargetAvatar : ComponentBase
             // the link styling and makes Click do nothing.
             Url = Target?.GetProfileUrl(PlatformId);
         }
-        if (Size == Size.XXS)
+        if (Size == Size.ExtraExtraSmall)
         {
             ImgClass = "w-4 h-4 min-w-4";
         }
-        else if (Size == Size.XS)
+        else if (Size == Size.ExtraSmall)
         {
             ImgClass = "w-5 h-5 min-w-5";
         }
-        else if (Size == Size.M)
+        else if (Size == Size.Medium)
         {
             ImgClass = "w-8 h-8 min-w-8";
         }
-        else if (Size == Size.L)
+        else if (Size == Size.Large)
         {
             ImgClass = "w-10 h-10 min-w-10";
         }

@@ -280,6 +280,7 @@ public sealed class AutoflowRunTask(Autoflow flow, AutoflowStartParameters param
                         LockoutAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
                         LockoutEndAt = DateTimeOffset.UtcNow.Add(_pool.UsageOptions.LockoutSettings.GetDuration(LockoutReason.TouchRateLimit)).ToUnixTimeSeconds(),
                     });
+                    _ = Services.GetService<SourceGeneration.ActionDispatcher.IActionDispatcher>()?.Notify(new AutoflowRiskTriggerEvent(Flow));
                     _report.RiskCount++;
                 }
                 var status = error == TouchErrorCode.None ? TouchStatus.Succeeded : TouchStatus.Failed;
@@ -406,6 +407,7 @@ public sealed class AutoflowRunTask(Autoflow flow, AutoflowStartParameters param
             TaskId = Id, NodeKind = node, OperationType = operation, TargetType = TargetType.Default, TargetRole = role, TargetId = contact.Id,
             Name = contact.Name, Username = contact.Username, AvatarUrl = contact.AvatarUrl, CreatedAt = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
         };
+        log.SetProfile(contact);
         set(log);
         lock (_events) _events.Add(log);
     }

@@ -8,4 +8,5 @@ public enum AutoflowStatus
     Off,
     Active,
     Stopping,
+    Ready = Off,
 }

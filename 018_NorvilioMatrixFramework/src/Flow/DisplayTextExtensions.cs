@@ -2,7 +2,7 @@ using Norvilio.MatrixFramework.Business;
 
 namespace Norvilio.MatrixFramework.Flow;
 
-public static class DisplayTextExtensions
+public static partial class DisplayTextExtensions
 {
     /// <summary>
     /// Whom a flow of the business searches and filters first: peers (B2C, whose followers are

@@ -24,6 +24,18 @@ public enum AutoflowUserFields
     Region = 1 << 11,
     Language = 1 << 12,
     LastActive = 1 << 13,
+    CanMessage = 1 << 14,
+    Category = 1 << 15,
+    // The names the data views use for the same fields.
+    PostCount = Post,
+    FollowerCount = Follower,
+    FollowingCount = Following,
+    FriendCount = Friend,
+    LastActiveAt = LastActive,
+    FaceAnalysis = GenderFromAvatar,
+    Age = AgeFromAvatar,
+    AgeRange = AgeFromAvatar,
+    Birthday = AgeFromAvatar,
 }
 
 /// <summary>

@@ -31,6 +31,7 @@ public enum RiskSeverity
     Low,
     Medium,
     Suspicious,
+    Fatal = Suspicious,
     High,
     Critical,
 }

@@ -215,6 +215,18 @@ public class MatrixAccountPool
             });
     }
 
+    /// <summary>Ends the account's lockout of the operation (or of the pool with no account).</summary>
+    public void Unlock(Guid? account, MatrixOperationType operation)
+    {
+        lock (_lock)
+        {
+            if (account == null)
+                _lockoutEnd = default;
+            else
+                _operationLockouts.Remove((account.Value, operation));
+        }
+    }
+
     public UsageAccountSnapshot GetUsageSnapshot()
     {
         var now = DateTimeOffset.Now;

@@ -1,4 +1,5 @@
 using Norvilio.MatrixFramework;
+using Norvilio.MatrixFramework.Flow;
 using Norvilio.MatrixFramework.Flow.Stores;
 using Norvilio.SocialSdk;
 using Norvilio.SocialSdk.Unofficial;

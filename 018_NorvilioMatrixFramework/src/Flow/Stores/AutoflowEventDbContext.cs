@@ -119,7 +119,7 @@ public class AutoflowReport
 /// <summary>
 /// One event of a node on one target (a search hit, a filter decision, an intercept, a touch).
 /// </summary>
-public class AutoflowEventLog : ISocialTarget
+public partial class AutoflowEventLog : ISocialTarget
 {
     public long Id { get; set; }
     public long? TaskId { get; set; }

@@ -14,6 +14,7 @@ using Microsoft.Extensions.Localization;
 using Lantern;
 using Welrevel.Extensions;
 using System.Linq.Expressions;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.Autorun.Components.Flow.DataView;
 
@@ -291,7 +292,7 @@ public partial class ContactDataView : ComponentBase, IDisposable
         // target, a reply node, another role or another status than the open tab.
         var filter = events.Any(
             x => x.TargetType == TargetType.User
-                 || x.NodeKind == NodeType.OperationReply
+                 || x.NodeKind == AutoflowNodeKind.Touch
                  || x.TargetRole != TargetRole
                  || x.FilterStatus != FilterStatus
         );
@@ -503,7 +504,7 @@ public partial class ContactDataView : ComponentBase, IDisposable
                 sortBy: GridSort<SocialContact>.ByAscending(x => x.FilterScore));
             AddPropertyColumn(builder, 50, x => x.InterceptExecuteCount, "截流", width: "70px",
                 sortBy: GridSort<SocialContact>.ByAscending(x => x.InterceptExecuteCount));
-            if (Flow.BusinessScope.BusinessType == BusinessType.ToC)
+            if (Flow.BusinessScope.BusinessType == BusinessType.B2C)
             {
                 AddPropertyColumn(builder, 60, x => x.TouchExecuteCount, "触达", width: "70px",
                     sortBy: GridSort<SocialContact>.ByAscending(x => x.TouchExecuteCount));
@@ -518,7 +519,7 @@ public partial class ContactDataView : ComponentBase, IDisposable
         // The direct-message column needs a filtered status, a consumer target (by role or
         // business type) and platform support for the field.
         if (FilterStatus != FilterStatus.NotYet
-            && (TargetRole == TargetRole.ToC || Flow.BusinessScope.BusinessType == BusinessType.ToC)
+            && (TargetRole == TargetRole.ToC || Flow.BusinessScope.BusinessType == BusinessType.B2C)
             && PlatformSupports.FilterFields.HasFlag(AutoflowUserFields.CanMessage))
         {
             AddPropertyColumn(builder, 80, x => x.CanMessage.ToDisplayText(), "强私", width: "64px",

@@ -18,6 +18,7 @@ namespace Norvilio.Autorun.Components.Flow.DataView
     using Microsoft.FluentUI.AspNetCore.Components;
     using System.Collections.Generic;
     using System.Linq;
+    using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
     public partial class ContactDetailDialog : ComponentBase
     {
@@ -225,7 +226,7 @@ namespace Norvilio.Autorun.Components.Flow.DataView
 
                     // The operation text is computed for every event, but only Collect, Extend and
                     // Touch rows display it.
-                    var operationText = Norvilio.MatrixFramework.DisplayTextExtensions.ToDisplayText(entry.OperationType);
+                    var operationText = Norvilio.MatrixFramework.MatrixDisplayTextExtensions.ToDisplayText(entry.OperationType);
 
                     if (entry.NodeKind == AutoflowNodeKind.Collect)
                     {

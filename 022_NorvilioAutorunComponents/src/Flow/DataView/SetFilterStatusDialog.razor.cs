@@ -38,9 +38,14 @@ namespace Norvilio.Autorun.Components.Flow.DataView
         /// <summary>
         /// Status! relies on the Confirm button staying disabled until an option is picked.
         /// </summary>
-        Task Confirm() => 
-            Content.Flow.SetContactFilterStatus(Content.Role, Content.FilterStatus, Status!.Value, 
+        async Task Confirm()
+        {
+            Running = true;
+            await Content.Flow.SetContactFilterStatus(Content.Role, Content.FilterStatus, Status!.Value, 
                 queryable => Content.FilterOptions.Apply(queryable));
+            Running = false;
+            await DialogInstance!.CloseAsync(Status);
+        }
 
         /// <summary>
         /// Must be ticked before Confirm is enabled.
