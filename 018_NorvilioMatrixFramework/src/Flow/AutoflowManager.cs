@@ -12,7 +12,8 @@ namespace Norvilio.MatrixFramework.Flow;
 /// The user's flows, read from the flow database at start; the side bar lists them.
 /// </summary>
 [ChangeTracking]
-public partial class AutoflowManager(IDbContextFactory<AutoflowDbContext> dbFactory, BusinessScopeManager businessScopes, ILogger<AutoflowManager> logger)
+public partial class AutoflowManager(IDbContextFactory<AutoflowDbContext> dbFactory, BusinessScopeManager businessScopes, ILogger<AutoflowManager> logger,
+    IServiceProvider services)
 {
     public partial ChangeTrackingList<Autoflow> Flows { get; set; } = [];
 
@@ -22,6 +23,8 @@ public partial class AutoflowManager(IDbContextFactory<AutoflowDbContext> dbFact
     public Autoflow? CurrentFlow { get; set; }
 
     internal IDbContextFactory<AutoflowDbContext> DbFactory => dbFactory;
+
+    internal IServiceProvider Services => services;
 
     /// <summary>
     /// Creates or updates the database and reads the flows of the loaded businesses with their

@@ -2,6 +2,7 @@ using Norvilio.Autorun.Components.Accounts;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Flow;
 using Norvilio.MatrixFramework.Stores;
+using Norvilio.MatrixFramework.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.EntityFrameworkCore;

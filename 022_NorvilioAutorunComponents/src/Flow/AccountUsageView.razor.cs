@@ -1,7 +1,6 @@
 using Norvilio.Identity;
 using Norvilio.MatrixFramework.Flow;
 using Norvilio.SocialSdk;
-using Norvilio.SocialSdk.RateLimits;
 using Microsoft.AspNetCore.Components;
 
 namespace Norvilio.Autorun.Components.Flow;
