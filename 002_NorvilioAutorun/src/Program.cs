@@ -77,6 +77,7 @@ internal class Program
 		});
 
 		app.Services.AddObjectStorageComponent();
+		ThumbnaiUrlHelper.BaseAddress = configuration.CdnAddress;
 
 		app.Services.AddOmniClient(options =>
 		{
