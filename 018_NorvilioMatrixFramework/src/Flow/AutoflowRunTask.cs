@@ -19,7 +19,7 @@ namespace Norvilio.MatrixFramework.Flow;
 /// limits; a step no account may do now waits for one (at most <see cref="MaxAccountWait"/>).
 /// On the virtual platform the steps run on the virtual network's generated users.
 /// </summary>
-public sealed class AutoflowRunTask(Autoflow flow, AutoflowStartParameters parameters, bool isScheduled) : AutoflowTask(flow)
+public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParameters parameters, bool isScheduled) : AutoflowTask(flow)
 {
     /// <summary>How long a step waits for an account before it is given up.</summary>
     public static TimeSpan MaxAccountWait { get; set; } = TimeSpan.FromMinutes(2);
@@ -107,7 +107,7 @@ public sealed class AutoflowRunTask(Autoflow flow, AutoflowStartParameters param
                 for (var page = 0; ; page++)
                 {
                     Cancellation.ThrowIfCancellationRequested();
-                    var users = await UseAccountAsync(operation, _ => Task.FromResult(PlatformSearch(term.Term, page)));
+                    var users = await UseAccountAsync(operation, account => PlatformSearchAsync(account, term.Term, page));
                     if (users is not { Count: > 0 })
                         break;
                     _report.SearchCount += users.Count;
@@ -327,11 +327,6 @@ public sealed class AutoflowRunTask(Autoflow flow, AutoflowStartParameters param
             _pool.Return(account);
         }
     }
-
-    private List<UnofficialUserInfo> PlatformSearch(string term, int page)
-        => Flow.PlatformId == SocialPlatformId.Virtual
-            ? [.. VirtualSocialNetwork.Search(term, page)]
-            : throw new NotSupportedException($"{Flow.Platform.Name} 的搜索暂不支持");
 
     private List<UnofficialUserInfo> PlatformRelated(long userId, ContactInterceptType type)
         => Flow.PlatformId == SocialPlatformId.Virtual
