@@ -40,6 +40,7 @@ namespace StandIn.Server
             ObjectStorageEndpoints.Map(app, api);
             SocialDataEndpoints.Map(api);
             api.MapAI();
+            app.MapFace();
             OmniEndpoints.Map(api);
             app.MapSocial(api);
             api.MapOneSite();
