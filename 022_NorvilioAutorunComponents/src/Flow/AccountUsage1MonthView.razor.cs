@@ -154,7 +154,7 @@ public class AccountUsage1MonthView : ComponentBase, IDisposable
                     LikeCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.Like, accountId)),
                     LikeLimit = quota.TryGetValue(MatrixOperationType.Like, out var value6) && value6 > 0,
 
-                    CollectCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.Collect, accountId)),
+                    CollectCount = accountIdValues.GetValueOrDefault(STORY_IDENTITY(accountId)),
                     CollectLimit = quota.TryGetValue(MatrixOperationType.Collect, out var value7) && value7 > 0,
                 };
 

@@ -47,7 +47,7 @@ public class AutoflowRunTests : BunitContext, IAsyncLifetime
     }
 
     /// <summary>A paid user (in test code only), virtual accounts and a flow of a business on the virtual platform.</summary>
-    internal static async Task<Autoflow> CreateFlowAsync(IServiceProvider services, BusinessType type, int accounts)
+    internal static async Task<Autoflow> CreateFlowAsync(IServiceProvider services, BusinessType type, int accounts, SocialPlatform? platform = null)
     {
         services.GetRequiredService<AuthState>().User = new UserInfo { Subscriptions = [new() { ModuleId = (long)SocialPlatformId.TikTok }] };
         var matrix = services.GetRequiredService<MatrixState>();
@@ -63,7 +63,7 @@ public class AutoflowRunTests : BunitContext, IAsyncLifetime
         await businesses.LoadAsync();
         var flows = services.GetRequiredService<AutoflowManager>();
         await flows.LoadAsync();
-        var flow = await flows.CreateAsync(SocialPlatform.Demo, businesses.BusinessScopes[0]);
+        var flow = await flows.CreateAsync(platform ?? SocialPlatform.Demo, businesses.BusinessScopes[0]);
         await flow.AddSearchTermsAsync(SearchTermType.Keyword, ["camping travel"], "en");
         return flow;
     }
