@@ -17,7 +17,8 @@ namespace Norvilio.Autorun;
 /// from the stored credentials. The other areas' start-up work is added here as they land.
 /// </summary>
 internal class AppInitializer(AuthState authState, HybridConfiguration configuration, MatrixState matrixState,
-    BusinessScopeManager businessScopes, AutoflowManager flows, OmniState omni, ILogger<AppInitializer> logger, PostingScheduleManager postingSchedules) : IHostedService
+    BusinessScopeManager businessScopes, AutoflowManager flows, OmniState omni, ILogger<AppInitializer> logger, PostingScheduleManager postingSchedules,
+    Norvilio.MatrixFramework.Flow.Schedule.AutoflowScheduleManager flowSchedules) : IHostedService
 {
     public async Task StartAsync(CancellationToken cancellationToken)
     {
@@ -26,6 +27,7 @@ internal class AppInitializer(AuthState authState, HybridConfiguration configura
         await flows.LoadAsync(cancellationToken);
         matrixState.SetOmniState(omni);
         await postingSchedules.LoadAsync(cancellationToken);
+        await flowSchedules.LoadAsync(cancellationToken);
         // The sign-in (its refresh token) is kept across restarts; signing out forgets it.
         authState.OnSignedIn += SaveCredentials;
         authState.OnSignedIn += RefreshOmniAccounts;

@@ -25,7 +25,7 @@ public static class MatrixServiceCollectionExtensions
         return services;
     }
 
-    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services.AddSingleton<AutoflowManager>();
+    public static IServiceCollection AddMatrixFlow(this IServiceCollection services) => services.AddSingleton<AutoflowManager>().AddSingleton<Flow.Schedule.AutoflowScheduleManager>();
 
     /// <summary>
     /// The flow database: <c>{systemDataFolder}/flow.db</c>.

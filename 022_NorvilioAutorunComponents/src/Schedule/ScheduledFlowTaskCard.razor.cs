@@ -40,6 +40,8 @@ public partial class ScheduledFlowTaskCard : StateComponentBase
     /// <summary>
     /// Sets up the edit dialog: modal, 850px wide, with Task passed as its Content parameter.
     /// </summary>
+    private Task OpenDialog() => DialogService.ShowDialogAsync<ScheduledFlowTaskDialog>(Open);
+
     private void Open(DialogOptions options)
     {
         options.Header.Title = "修改运营计划";
@@ -52,7 +54,7 @@ public partial class ScheduledFlowTaskCard : StateComponentBase
     {
         builder.OpenComponent<FluentCard>(0);
         builder.AddComponentParameter(1, "Class", "flex flex-col cursor-pointer");
-        builder.AddComponentParameter(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<System.Threading.Tasks.Task>(Open)));
+        builder.AddComponentParameter(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDialog));
         builder.AddAttribute(3, "ChildContent", (RenderFragment)BuildContent);
         builder.CloseComponent();
     }

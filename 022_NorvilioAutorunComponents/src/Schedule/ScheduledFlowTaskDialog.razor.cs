@@ -86,6 +86,75 @@ namespace Norvilio.Autorun.Components.Schedule
         [Inject]
         IStringLocalizer Localizer { get; set; }
 
-        async Task Delete() => await Content.DeleteAsync();
+        [Inject]
+        AutoflowScheduleManager Schedules { get; set; }
+
+        async Task Delete()
+        {
+            await Content.DeleteAsync();
+            await DialogInstance.CloseAsync();
+        }
+
+        async Task Enable()
+        {
+            await Content.Update(x => x.IsDisabled = false);
+            await DialogInstance.CloseAsync(SelectedFlow);
+        }
+
+        async Task Disable()
+        {
+            await Content.Update(x => x.IsDisabled = true);
+            await DialogInstance.CloseAsync(SelectedFlow);
+        }
+
+        /// <summary>
+        /// The flow's start dialog (B2B or B2C) in edit mode sets the parameters.
+        /// </summary>
+        async Task ShowStartParametersDialog()
+        {
+            void Options(DialogOptions options)
+            {
+                options.Header.Title = "设置启动参数";
+                options.Modal = true;
+                options.Width = "1000px";
+                options.Parameters.Add("Content", new Norvilio.Autorun.Components.Flow.AutoflowStartDialogOptions
+                {
+                    Flow = SelectedFlow,
+                    StartParameters = StartParameters,
+                    IsEditMode = true,
+                });
+            }
+
+            var result = SelectedFlow.BusinessScope.BusinessType == MatrixFramework.Business.BusinessType.B2B
+                ? await DialogService.ShowDialogAsync<Norvilio.Autorun.Components.Flow.AutoflowStartB2BDialog>(Options)
+                : await DialogService.ShowDialogAsync<Norvilio.Autorun.Components.Flow.AutoflowStartB2CDialog>(Options);
+            // A cancelled parameter dialog leaves the current parameters unchanged.
+            if (!result.Cancelled)
+                StartParameters = result.GetValue<AutoflowStartParameters>();
+        }
+
+        /// <summary>
+        /// Saves the plan (a new one, or the changes of the one opened) with the trigger as set.
+        /// </summary>
+        async Task Confirm()
+        {
+            var trigger = BaseRef.GetTrigger()!;
+            if (Content == null)
+            {
+                await Schedules.AddAsync(SelectedFlow, StartParameters, trigger, MaxDuration, MaxRandomDelay);
+            }
+            else
+            {
+                await Content.Update(x =>
+                {
+                    x.Flow = SelectedFlow;
+                    x.StartParameters = StartParameters;
+                    x.Trigger = trigger;
+                    x.MaxDuration = MaxDuration;
+                    x.MaxRandomDelay = MaxRandomDelay;
+                });
+            }
+            await DialogInstance.CloseAsync(SelectedFlow);
+        }
     }
 }

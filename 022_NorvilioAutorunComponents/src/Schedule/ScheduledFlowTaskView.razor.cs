@@ -27,6 +27,13 @@ namespace Norvilio.Autorun.Components.Schedule
         [Inject]
         IStringLocalizer Localizer { get; set; }
 
+        System.Threading.Tasks.Task Add() => DialogService.ShowDialogAsync<ScheduledFlowTaskDialog>(options =>
+        {
+            options.Header.Title = "创建运营计划";
+            options.Modal = true;
+            options.Width = "850px";
+        });
+
         protected override void OnInitialized()
         {
             // The list is replaced with a new filtered copy on each change. The page then splits

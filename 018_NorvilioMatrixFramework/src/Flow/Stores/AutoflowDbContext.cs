@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using Norvilio.MatrixFramework.Flow.Schedule;
 using Welrevel.Extensions.EntityFrameworkCore;
 
 namespace Norvilio.MatrixFramework.Flow.Stores;
@@ -14,12 +15,20 @@ public class AutoflowDbContext(DbContextOptions<AutoflowDbContext> options) : Db
 
     public DbSet<RiskRecord> RiskRecords => Set<RiskRecord>();
 
+    public DbSet<AutoflowScheduledTask> ScheduledTasks => Set<AutoflowScheduledTask>();
+
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<Autoflow>(entity =>
         {
             entity.Ignore(x => x.BusinessScope);
             entity.Property(x => x.Options).HasJsonConversion(true);
+        });
+        modelBuilder.Entity<AutoflowScheduledTask>(entity =>
+        {
+            entity.Property(x => x.Trigger).HasJsonConversion();
+            entity.Property(x => x.StartParameters).HasJsonConversion();
+            entity.Ignore(x => x.NextAt);
         });
     }
 }
