@@ -4,3 +4,5 @@ namespace Norvilio.MatrixFramework.Logging.Models { }
 namespace Norvilio.MatrixFramework.Imagination { }
 namespace Norvilio.MatrixFramework.Media { }
 namespace Norvilio.MatrixFramework.Platform { }
+namespace Norvilio.MatrixFramework.Flow.Customers { }
+namespace Norvilio.MatrixFramework.Flow.Groups { }

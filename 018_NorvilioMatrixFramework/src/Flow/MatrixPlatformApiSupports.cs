@@ -61,6 +61,9 @@ public sealed class MatrixPlatformApiSupports
 
     public bool SupportLocationSearch { get; }
 
+    /// <summary>How the platform's users are looked up: by id, by username, or either.</summary>
+    public UserIdentifierType GetUserInfoIdentifierType { get; private init; } = UserIdentifierType.Username;
+
     public OperationAccessLevel GetOperationSupport(MatrixOperationType operation)
         => _operations.Contains(operation) ? OperationAccessLevel.Implemented : OperationAccessLevel.None;
 
@@ -77,7 +80,7 @@ public sealed class MatrixPlatformApiSupports
     {
         // The demo platform has every operation and field, so each screen can be tried on it.
         [SocialPlatformId.Virtual] = new(Enum.GetValues<AutoflowUserFields>().Aggregate((x, y) => x | y),
-            [.. Enum.GetValues<MatrixOperationType>().Where(x => x >= MatrixOperationType.GetPosts)], true, true),
+            [.. Enum.GetValues<MatrixOperationType>().Where(x => x >= MatrixOperationType.GetPosts)], true, true) { GetUserInfoIdentifierType = UserIdentifierType.Any },
         [SocialPlatformId.TikTok] = new(AutoflowUserFields.IsPrivate | AutoflowUserFields.IsVerified | Counts | FromAvatar | Place,
             [MatrixOperationType.UserSearch, MatrixOperationType.PostSearch, MatrixOperationType.GetPosts,
              MatrixOperationType.InterceptFollowerOperation, MatrixOperationType.InterceptFollowingOperation,
@@ -87,7 +90,7 @@ public sealed class MatrixPlatformApiSupports
             [MatrixOperationType.UserSearch, MatrixOperationType.PageSearch, MatrixOperationType.PostSearch, MatrixOperationType.GroupSearch,
              MatrixOperationType.GetPosts, MatrixOperationType.InterceptFriendOperation, MatrixOperationType.InterceptGroupMemberOperation,
              MatrixOperationType.InterceptPostCommentOperation, MatrixOperationType.InterceptPostLikeOperation, .. Touch],
-            supportLocationSearch: true),
+            supportLocationSearch: true) { GetUserInfoIdentifierType = UserIdentifierType.Any },
         [SocialPlatformId.Instagram] = new(AutoflowUserFields.IsPrivate | AutoflowUserFields.IsVerified | AutoflowUserFields.IsBusiness
             | Counts | FromAvatar | Place,
             [MatrixOperationType.UserSearch, MatrixOperationType.TagSearch, MatrixOperationType.GetPosts,

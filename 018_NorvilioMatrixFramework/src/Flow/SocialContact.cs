@@ -86,4 +86,6 @@ public enum AutoflowCustomTaskStatus
 {
     Pending,
     Completed,
+    /// <summary>A target of a custom task that was not found on the platform.</summary>
+    Failed,
 }

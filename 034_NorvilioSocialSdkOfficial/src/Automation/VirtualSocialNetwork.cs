@@ -27,6 +27,27 @@ public static class VirtualSocialNetwork
     public static IReadOnlyList<UnofficialUserInfo> GetRelatedUsers(long userId, string relation, int count = 8)
         => [.. Enumerable.Range(0, count).Select(i => CreateUser(Hash($"{userId}/{relation}/{i}"), null))];
 
+    /// <summary>
+    /// The user with the id (a generated user's, from 1 000 000) or the username (3 to 30 letters,
+    /// digits, '_' or '.'); null when no such user exists.
+    /// </summary>
+    public static UnofficialUserInfo? GetUser(long id, string? username)
+    {
+        if (username != null)
+        {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(username, "^[A-Za-z0-9_.]{3,30}$"))
+                return null;
+            var user = CreateUser(Hash($"@{username.ToLowerInvariant()}"), null);
+            user.Username = username;
+            return user;
+        }
+        if (id < 1_000_000)
+            return null;
+        var byId = CreateUser(Hash($"#{id}"), null);
+        byId.Id = id;
+        return byId;
+    }
+
     private static readonly Dictionary<Guid, Queue<DateTimeOffset>> Touches = [];
 
     /// <summary>How many touches an account may do in an hour before the platform limits it.</summary>

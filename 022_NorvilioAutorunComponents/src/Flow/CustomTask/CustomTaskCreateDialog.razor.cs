@@ -47,7 +47,28 @@ public partial class CustomTaskCreateDialog
     [Inject]
     IStringLocalizer Localizer { get; set; } = null!;
 
+    [Inject]
+    Norvilio.MatrixFramework.Tasks.MatrixTaskScheduler Scheduler { get; set; } = null!;
+
     bool Running;
+
+    /// <summary>
+    /// Reads the targets in the form the platform looks users up by, then runs the import and
+    /// closes with the task's id.
+    /// </summary>
+    async Task Confirm()
+    {
+        var targets = Content.PlatformSupports.GetUserInfoIdentifierType switch
+        {
+            UserIdentifierType.UniqueUserId => Norvilio.SocialSdk.Unofficial.UnofficialUserIdentifier.ParseUserIds(ImportText),
+            UserIdentifierType.Username => Norvilio.SocialSdk.Unofficial.UnofficialUserIdentifier.ParseUsernames(ImportText),
+            _ => Norvilio.SocialSdk.Unofficial.UnofficialUserIdentifier.Parse(ImportText),
+        };
+        Running = true;
+        var taskId = await Content.ImportCustomTaskAsync(Scheduler, Type!.Value, targets, Filtered);
+        await DialogInstance.CloseAsync(taskId);
+    }
+
     /// <summary>
     /// Confirm stays disabled until a list kind is picked and the text holds more than whitespace;
     /// Type starts null, so no kind is preselected.

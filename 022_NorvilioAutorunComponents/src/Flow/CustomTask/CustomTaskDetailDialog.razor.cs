@@ -44,6 +44,12 @@ public partial class CustomTaskDetailDialog
         };
     }
 
+    private async Task Delete()
+    {
+        await Content.Flow.DeleteCustomTaskAsync(Content.Task.Id);
+        await DialogInstance.CloseAsync(true);
+    }
+
     [Inject]
     private IStringLocalizer Localizer { get; set; } = null!;
 

@@ -12,6 +12,7 @@ using Norvilio.Identity.Client;
 using Norvilio.MatrixFramework.Flow.Groups;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Welrevel.Extensions.Blazor;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.Autorun.Components.Flow.CustomTask;
 
@@ -54,17 +55,17 @@ public partial class CustomTaskView : ComponentBase
             CurrentItems = (await Task.Run(async () =>
             {
                 // Each task costs three count queries, so 20 tasks means 60 count calls per load.
-                // The completed column counts TaskStatus.Success targets.
-                var items = await Flow.EnumerateCustomTasks(SelectedTaskStatus).Select(async x => new CustomTaskItem
+                // The completed column counts the Completed targets.
+                var items = await Flow.EnumerateCustomTasks(SelectedTaskStatus).Select(async (AutoflowCustomTaskInfo x, CancellationToken _) => new CustomTaskItem
                 {
                     Id = x.TaskId,
                     Type = x.Type,
                     Status = x.Status,
                     CreatedAt = x.CreationTime,
                     IsFilterAllowed = x.IsFilterAllowed,
-                    TargetPendingCount = await Flow.QueryCustomTaskCount(x.TaskId, TaskStatus.Pending),
-                    TargetCompletedCount = await Flow.QueryCustomTaskCount(x.TaskId, TaskStatus.Success),
-                    TargetFailedCount = await Flow.QueryCustomTaskCount(x.TaskId, TaskStatus.Fail)
+                    TargetPendingCount = await Flow.QueryCustomTaskCount(x.TaskId, AutoflowCustomTaskStatus.Pending),
+                    TargetCompletedCount = await Flow.QueryCustomTaskCount(x.TaskId, AutoflowCustomTaskStatus.Completed),
+                    TargetFailedCount = await Flow.QueryCustomTaskCount(x.TaskId, AutoflowCustomTaskStatus.Failed)
                 }).ToListAsync();
                 // Newest first, regardless of any column sort the grid requests.
                 return items.OrderByDescending(x => x.CreatedAt).ToList();
@@ -72,6 +73,32 @@ public partial class CustomTaskView : ComponentBase
             // Total equals the list length because nothing is paged.
             return GridItemsProviderResult.From(CurrentItems, CurrentItems.Count);
         };
+    }
+
+    private async Task Create()
+    {
+        var result = await DialogService.ShowDialogAsync<CustomTaskCreateDialog>(options =>
+        {
+            options.Header.Title = "创建任务";
+            options.Modal = true;
+            options.Width = "600px";
+            options.Parameters.Add("Content", Flow);
+        });
+        if (!result.Cancelled && DataGrid != null)
+            await DataGrid.RefreshDataAsync(true);
+    }
+
+    private async Task OnRowClick(CustomTaskItem item)
+    {
+        var result = await DialogService.ShowDialogAsync<CustomTaskDetailDialog>(options =>
+        {
+            options.Header.Title = "任务详情";
+            options.Modal = true;
+            options.Width = "600px";
+            options.Parameters.Add("Content", new CustomTaskDetailDialog.CustomTaskDetailDialogOptions { Flow = Flow, Task = item });
+        });
+        if (!result.Cancelled && DataGrid != null)
+            await DataGrid.RefreshDataAsync(true);
     }
 
     private Task StatusIndexChanged(int index)
@@ -220,9 +247,9 @@ public partial class CustomTaskView : ComponentBase
         }
         else if (item.Type == AutoflowCustomTaskType.Users)
         {
-            // Users tasks are labelled as customer imports under a Customer business and as peer
+            // Users tasks are labelled as customer imports under a B2B business and as peer
             // imports otherwise.
-            if (Flow.BusinessScope.BusinessType == BusinessType.Customer)
+            if (Flow.BusinessScope.BusinessType == BusinessType.B2B)
                 builder.AddMarkupContent(4, "<span>导入客户</span>");
             else
                 builder.AddMarkupContent(5, "<span>导入同行</span>");
