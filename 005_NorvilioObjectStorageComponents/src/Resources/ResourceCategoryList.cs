@@ -85,7 +85,7 @@ public class ResourceCategoryList : StateComponentBase
                 Name = Localizer["label.image"],
                 Count = items.Count(x => x.Content.MediaType == OssMediaType.Image)
             });
-            SelectedMediaType = MediaTypes[0];
+            SelectedMediaType = MediaTypes.FirstOrDefault(x => x.Type == SelectedMediaType?.Type) ?? MediaTypes[0];
         }
         Categories.Clear();
         if (!HiddenAllItem)
@@ -113,7 +113,12 @@ public class ResourceCategoryList : StateComponentBase
                 Count = count
             });
         }
-        SelectedCategory = Categories[0];
+        // The selection stays on its category across changes; when that category is gone, the
+        // first item is selected and reported.
+        var selected = Categories.FirstOrDefault(x => x.Id == SelectedCategory?.Id);
+        if (selected is null && SelectedCategory is not null)
+            _ = SelectedCategoryChanged(Categories[0]);
+        SelectedCategory = selected ?? Categories[0];
     }
 
     [Inject]
@@ -177,6 +182,7 @@ public class ResourceCategoryList : StateComponentBase
             builder.AddComponentParameter(12, "Class", "-ml-3");
             builder.AddComponentParameter(13, "Value", SelectedMediaType);
             builder.AddComponentParameter(14, "ValueChanged", EventCallback.Factory.Create<CategoryMediaType>(this, SelectedMediaTypeChanged));
+            builder.AddComponentParameter(14, "OptionValueToString", (Func<CategoryMediaType, string>)(x => x.Type?.ToString() ?? "all"));
             builder.AddAttribute(15, "OptionTemplate", (RenderFragment<CategoryMediaType>)(context =>
                 RenderOption(context.Name, context.Count, SelectedMediaType == context)));
             builder.CloseComponent();
@@ -197,6 +203,7 @@ public class ResourceCategoryList : StateComponentBase
             builder.AddComponentParameter(27, "Value", SelectedCategory);
             builder.AddComponentParameter(28, "Padding", "0");
             builder.AddComponentParameter(29, "ValueChanged", EventCallback.Factory.Create<Category>(this, SelectedCategoryChanged));
+            builder.AddComponentParameter(29, "OptionValueToString", (Func<Category, string>)CategoryValue);
             builder.AddAttribute(30, "OptionTemplate", (RenderFragment<Category>)(context =>
                 RenderOption(context.Name, context.Count, SelectedCategory == context)));
             builder.CloseComponent();
@@ -223,6 +230,7 @@ public class ResourceCategoryList : StateComponentBase
         builder.AddComponentParameter(43, "Items", (IEnumerable<Category>)Categories);
         builder.AddComponentParameter(44, "Value", SelectedCategory);
         builder.AddComponentParameter(45, "ValueChanged", EventCallback.Factory.Create<Category>(this, SelectedCategoryChanged));
+        builder.AddComponentParameter(45, "OptionValueToString", (Func<Category, string>)CategoryValue);
         builder.AddAttribute(46, "OptionTemplate", (RenderFragment<Category>)(context =>
             RenderOption(context.Name, context.Count, SelectedCategory == context)));
         builder.CloseComponent();
@@ -230,10 +238,13 @@ public class ResourceCategoryList : StateComponentBase
         builder.CloseElement();
     }
 
+    static string CategoryValue(Category category) => category.Id?.ToString() ?? "all";
+
     static RenderFragment RenderOption(string name, int count, bool selected) => builder =>
     {
         builder.OpenElement(0, "div");
-        builder.AddAttribute(1, "class", "flex items-center justify-between w-full");
+        // v5's listbox selects an option only when the click lands on the option itself.
+        builder.AddAttribute(1, "class", "flex items-center justify-between w-full pointer-events-none");
         string? cssClass = selected ? "text-accent font-semibold" : null;
         builder.OpenElement(2, "span");
         builder.AddAttribute(3, "class", cssClass);

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Welrevel.Extensions.Blazor;
+using SourceGeneration.ChangeTracking;
 using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace Norvilio.ObjectStorage.Components.Resources;
@@ -58,6 +59,33 @@ public partial class ResourceMoveDialog : StateComponentBase
             Items = list
                 .Where(x => x.CategoryId == currentCategory)
                 .ToList();
+        }
+    }
+
+    protected override void OnInitialized()
+    {
+        CurrentCategory = Content.SelectedCategoryId;
+        // The category list (without 全部) starts on 未分类 and raises nothing for it.
+        TargetCategory = 0;
+        Watch(State, x => x.GetResources(Content.ResourceType), _ => ReloadResources(), ChangeTrackingScope.Always);
+    }
+
+    private async Task Ok()
+    {
+        IsProcessing = true;
+        Error = null;
+        try
+        {
+            await Content.Action([.. SelectedItems], TargetCategory);
+            await DialogInstance.CloseAsync();
+        }
+        catch (Exception ex)
+        {
+            Error = ex.Message;
+        }
+        finally
+        {
+            IsProcessing = false;
         }
     }
 
@@ -115,6 +143,7 @@ public partial class ResourceMoveDialog : StateComponentBase
         builder.AddComponentParameter(25, "SelectedItemsExpression",
             (Expression<Func<IEnumerable<OssResource>>>)(() => SelectedItems));
         builder.AddAttribute(26, "OptionTemplate", (RenderFragment<OssResource>)BuildOption);
+        builder.AddComponentParameter(26, "OptionValueToString", (Func<OssResource, string>)(x => x.Id.ToString()));
         builder.CloseComponent();
         builder.CloseElement();
 
@@ -155,7 +184,7 @@ public partial class ResourceMoveDialog : StateComponentBase
     private RenderFragment BuildOption(OssResource context) => builder =>
     {
         builder.OpenElement(27, "div");
-        builder.AddAttribute(28, "class", "flex flex-row gap-3 pl-1 items-center");
+        builder.AddAttribute(28, "class", "flex flex-row gap-3 pl-1 items-center pointer-events-none");
         builder.OpenElement(29, "img");
         builder.AddAttribute(30, "class", "h-10 w-10 min-w-10 object-cover rounded-lg");
         builder.AddAttribute(31, "src", context.GetThumbnailUrl());
