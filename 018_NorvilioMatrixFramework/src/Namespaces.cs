@@ -6,3 +6,4 @@ namespace Norvilio.MatrixFramework.Media { }
 namespace Norvilio.MatrixFramework.Platform { }
 namespace Norvilio.MatrixFramework.Flow.Customers { }
 namespace Norvilio.MatrixFramework.Flow.Groups { }
+namespace Norvilio.MatrixFramework.Omni { }

@@ -7,7 +7,7 @@ namespace Norvilio.MatrixFramework.Flow;
 /// The flow's counts as the counter strip shows them, read from the flow's database; a run
 /// refreshes them as it goes and <see cref="Updated"/> tells the screens.
 /// </summary>
-public class AutoflowCounter
+public partial class AutoflowCounter
 {
     public event Action? Updated;
 
@@ -50,6 +50,7 @@ public class AutoflowCounter
         TouchFailed = await touches.CountAsync(x => x.TouchStatus == TouchStatus.Failed, cancellationToken);
         var reports = await db.Reports.AsNoTracking().Where(x => x.EndedAt > 0).Select(x => x.EndedAt - x.StartedAt).ToListAsync(cancellationToken);
         Total = new(reports.Count, reports.Sum());
+        await RefreshTotalsAsync(flow, db, cancellationToken);
         Updated?.Invoke();
     }
 

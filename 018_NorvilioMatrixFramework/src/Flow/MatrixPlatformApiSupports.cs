@@ -45,6 +45,7 @@ public enum OperationAccessLevel
 {
     None,
     Unsupported = None,
+    NotSupported = None,
     Implemented,
 }
 

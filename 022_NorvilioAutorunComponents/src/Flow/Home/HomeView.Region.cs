@@ -15,5 +15,6 @@ public partial class HomeView
             Name = x.Region,
             Value = x.Count
         }).OrderByDescending(x => x.Value).Take(5).ToList();
+        await InvokeAsync(StateHasChanged);
     }
 }

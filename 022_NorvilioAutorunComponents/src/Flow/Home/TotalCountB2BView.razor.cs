@@ -20,7 +20,7 @@ public partial class TotalCountB2BView:ComponentBase, IDisposable
     
     protected override void OnInitialized()
     {
-        ToC = Flow.BusinessScope.BusinessType == MatrixFramework.Business.BusinessType.Consumer;
+        ToC = Flow.BusinessScope.BusinessType == MatrixFramework.Business.BusinessType.B2C;
         Counter = Flow.Counter;
         Counter.Updated += SafeStateHasChanged;
     }

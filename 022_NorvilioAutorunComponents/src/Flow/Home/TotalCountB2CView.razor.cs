@@ -28,7 +28,7 @@ public class TotalCountB2CView: ComponentBase, IDisposable
     
     protected override void OnInitialized()
     {
-        ToC = Flow.BusinessScope.BusinessType == BusinessType.ToC;
+        ToC = Flow.BusinessScope.BusinessType == BusinessType.B2C;
         Counter = Flow.Counter;
         Counter.Updated += SafeStateHasChanged;
     }

@@ -35,7 +35,7 @@ namespace Norvilio.Autorun.Components.Flow.StatView
         {
             // Read once, because OnInitialized runs only once per instance. If Flow is later
             // replaced with one of another business type, the descriptions do not follow.
-            _tob = Flow.BusinessScope.BusinessType == BusinessType.B;
+            _tob = Flow.BusinessScope.BusinessType == BusinessType.B2B;
             ItemsProvider = async req =>
             {
                 // The request's sort and paging values are ignored. Every range row is loaded on

@@ -17,6 +17,12 @@ public partial class ContactInterceptSourceStatsView : ComponentBase
     FluentDataGrid<AutoflowInterceptSourceConversionRate> DataGrid = null!;
     GridItemsProvider<AutoflowInterceptSourceConversionRate> ItemsProvider = null!;
 
+    private async Task Disable(AutoflowInterceptSourceConversionRate item)
+    {
+        await Flow.DisableInterceptSourceAsync(item.Source.Id);
+        await DataGrid.RefreshDataAsync();
+    }
+
     protected override void OnInitialized()
     {
         // Flow is read when each request runs, not when the provider is built.

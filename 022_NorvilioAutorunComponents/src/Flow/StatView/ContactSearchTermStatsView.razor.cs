@@ -18,6 +18,13 @@ public partial class ContactSearchTermStatsView
             return GridItemsProviderResult.From(data, data.Count);
         };
     }
+    /// <summary>The term is searched no more; the list shows it disabled.</summary>
+    private async Task Disable(AutoflowSearchTermConversionRate item)
+    {
+        await item.SearchTerm.DisableAsync();
+        await DataGrid.RefreshDataAsync();
+    }
+
     [Inject]
     private IDialogService DialogService { get; set; } = null!;
     [Inject]
