@@ -116,6 +116,7 @@ public partial class Autoflow
             var request = new BusinessExtractRequest
             {
                 TopicDescription = BusinessScope.Description,
+                Languages = [.. BusinessScope.Languages.Select(x => x.Name)],
                 BusinessMode = BusinessScope.BusinessType == BusinessType.B2B ? BusinessMode.B2B : BusinessMode.B2C,
             };
             await foreach (var update in ai.GenerateSearchTermsAsync(request, generating.Token).ConfigureAwait(false))

@@ -7,6 +7,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Norvilio.Autorun.Components.Flow;
 using Norvilio.Autorun.Components.Flow.Settings;
+using Norvilio.Autorun.Components.Shared;
 using Norvilio.Autorun.Tests.AI;
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
@@ -14,6 +15,7 @@ using Norvilio.MatrixFramework.Business;
 using Norvilio.MatrixFramework.Flow;
 using Norvilio.MatrixFramework.Stores;
 using Norvilio.SocialSdk;
+using Welrevel.GeoNames;
 
 namespace Norvilio.Autorun.Tests.Flow;
 
@@ -39,7 +41,7 @@ public class AutoflowTests : BunitContext, IAsyncLifetime
     }
 
     /// <summary>The user (paid for TikTok, in test code only) and a business; the flows loaded.</summary>
-    private async Task<AutoflowManager> LoadAsync(bool paid = true, string description = "LED 显示屏，户外广告")
+    private async Task<AutoflowManager> LoadAsync(bool paid = true, string description = "LED 显示屏，户外广告", BusinessType type = BusinessType.B2B)
     {
         Services.GetRequiredService<AuthState>().User = paid
             ? new UserInfo { Subscriptions = [new() { ModuleId = (long)SocialPlatformId.TikTok }] }
@@ -47,7 +49,7 @@ public class AutoflowTests : BunitContext, IAsyncLifetime
         await Services.GetRequiredService<MatrixState>().LoadAsync();
         await using (var db = await Services.GetRequiredService<IDbContextFactory<MatrixDbContext>>().CreateDbContextAsync())
         {
-            db.BusinessScopes.Add(new BusinessScope { Name = "外贸灯具", Description = description, BusinessType = BusinessType.B2B });
+            db.BusinessScopes.Add(new BusinessScope { Name = "外贸灯具", Description = description, BusinessType = type });
             await db.SaveChangesAsync();
         }
         await Services.GetRequiredService<BusinessScopeManager>().LoadAsync();
@@ -124,6 +126,45 @@ public class AutoflowTests : BunitContext, IAsyncLifetime
         var flow = await flows.CreateAsync(SocialPlatform.TikTok, Services.GetRequiredService<BusinessScopeManager>().BusinessScopes[0]);
         var detail = Render<AutoflowDetailView>(p => p.Add(x => x.Flow, flow));
         Assert.True(detail.FindAll("fluent-button").Single(x => x.TextContent.Contains("启动")).HasAttribute("disabled"));
+    }
+
+    [Fact]
+    public async Task FiltersAndLimitsSetInTheSettingsAreKeptAfterARestart()
+    {
+        var flows = await LoadAsync(type: BusinessType.B2C);
+        var scope = Services.GetRequiredService<BusinessScopeManager>().BusinessScopes[0];
+        await scope.SetRegionsAsync([CountryCodeInfo.Map["FR"]]);
+        var flow = await flows.CreateAsync(SocialPlatform.Demo, scope);
+        var dialogs = Render<FluentDialogProvider>();
+        var view = Render<AutoflowSettingsView>(p => p.Add(x => x.Flow, flow));
+        Task Tab(string id) => view.InvokeAsync(() => view.FindComponent<FluentTabs>().Instance.ActiveTabIdChanged.InvokeAsync(id));
+
+        await Tab("tid-business");
+        Assert.Contains("法国", view.Markup);
+        Click(view.FindComponent<ReviewThresholdFilterButton>(), "总是人工审核");
+        Check(view.FindComponents<FilterModeMenu>()[0], 2);
+        var followers = view.FindComponents<RangeConditionMenu>()[1];
+        await view.InvokeAsync(() => followers.FindComponent<FluentNumberInput<int>>().Instance.ValueChanged.InvokeAsync(1000));
+        followers.FindAll("fluent-button").Last().Click();
+        await Tab("tid-consumer");
+        Check(view.FindComponent<GenderConditionMenu>(), 2);
+        await Tab("tid-concurrent");
+        await view.InvokeAsync(() => view.FindComponents<SetNumberMenu>()[2].Instance.ValueChanged.InvokeAsync(3));
+        view.Find("a.text-accent").Click();
+        dialogs.WaitForAssertion(() => Assert.Contains("矩阵设置", dialogs.Markup));
+
+        var options = (await ReloadAsync()).Flows.Single().Options;
+        Assert.Equal(new IntegerRange(0, 100), options.BusinessFilterOptions.AIMatchThreshold);
+        Assert.Equal(FilterMode.Strict, options.BusinessFilterOptions.Region);
+        Assert.Equal(new RangeCondition(FilterMode.Filter, new(1000, null)), options.BusinessFilterOptions.FollowerCount);
+        Assert.Equal(new GenderCondition(FilterMode.Filter, Gender.Female), options.ConsumerFilterOptions.Gender);
+        Assert.Equal(3, options.ConcurrentOptions.MaxTouchConcurrent);
+    }
+
+    private static void Check<T>(IRenderedComponent<T> menu, int index) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var item = menu.FindAll("fluent-menu-item")[index];
+        item.TriggerEvent("onmenuitemchange", new MenuItemEventArgs { Id = item.Id, Checked = true });
     }
 
     private static void Click<T>(IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
