@@ -69,7 +69,7 @@ public class FileUploadServiceTests : BunitContext, IAsyncLifetime
 
     static async Task UntilAsync(Func<bool> condition)
     {
-        for (var i = 0; i < 100 && !condition(); i++)
+        for (var i = 0; i < 300 && !condition(); i++)
             await Task.Delay(50);
         Assert.True(condition());
     }

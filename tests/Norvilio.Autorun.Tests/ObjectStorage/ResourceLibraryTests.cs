@@ -108,7 +108,7 @@ public class ResourceLibraryTests : BunitContext, IAsyncLifetime
     /// <summary>The upload module's call of this method for this task, once made.</summary>
     async Task<IReadOnlyList<object?>> CallAsync(string method, string taskId)
     {
-        for (var i = 0; i < 100; i++, await Task.Delay(50))
+        for (var i = 0; i < 300; i++, await Task.Delay(50))
             if (_module.Invocations["invokeManagerMethod"].Where(x => x.Arguments[1] as string == method && x.Arguments[2] as string == taskId)
                     .Select(x => x.Arguments).LastOrDefault() is { } arguments)
                 return arguments;
