@@ -21,13 +21,11 @@ using Norvilio.SocialSdk.Automation;
 
 namespace Norvilio.Autorun.Tests.Flow;
 
-/// <summary>
-/// Flow runs on the virtual platform against the stand-in server (AI and face recognition).
-/// </summary>
-public class AutoflowRunTests : BunitContext, IAsyncLifetime
+/// <summary>The flow services of the tests, with the stand-in server for AI and face recognition.</summary>
+public abstract class FlowRunContext(string prefix) : BunitContext, IAsyncLifetime
 {
-    private readonly string _folder = Directory.CreateTempSubdirectory("flowrun").FullName;
-    private WebApplication _server = null!;
+    protected readonly string _folder = Directory.CreateTempSubdirectory(prefix).FullName;
+    protected WebApplication _server = null!;
 
     public async Task InitializeAsync()
     {
@@ -45,7 +43,13 @@ public class AutoflowRunTests : BunitContext, IAsyncLifetime
         await _server.DisposeAsync();
         Directory.Delete(_folder, true);
     }
+}
 
+/// <summary>
+/// Flow runs on the virtual platform against the stand-in server (AI and face recognition).
+/// </summary>
+public class AutoflowRunTests() : FlowRunContext("flowrun")
+{
     /// <summary>A paid user (in test code only), virtual accounts and a flow of a business on the virtual platform.</summary>
     internal static async Task<Autoflow> CreateFlowAsync(IServiceProvider services, BusinessType type, int accounts, SocialPlatform? platform = null)
     {

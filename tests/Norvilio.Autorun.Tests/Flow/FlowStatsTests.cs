@@ -18,27 +18,8 @@ namespace Norvilio.Autorun.Tests.Flow;
 /// <summary>
 /// A flow's stats tab and home charts, from what a run wrote.
 /// </summary>
-public class FlowStatsTests : BunitContext, IAsyncLifetime
+public class FlowStatsTests() : FlowRunContext("flowstats")
 {
-    private readonly string _folder = Directory.CreateTempSubdirectory("flowstats").FullName;
-    private WebApplication _server = null!;
-
-    public async Task InitializeAsync()
-    {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.RemoveAll<IStringLocalizer>();
-        _server = await AIClientTests.AddAIClientAsync(Services);
-        Services.AddFluentUIComponents();
-        Services.AddMatrix(o => o.UserDataDirectory = _folder).AddMatrixDbContext(_folder).AddMatrixFlow().AddMatrixFlowDbContext(_folder, () => _folder);
-    }
-
-    public new async Task DisposeAsync()
-    {
-        await base.DisposeAsync();
-        await _server.DisposeAsync();
-        Directory.Delete(_folder, true);
-    }
-
     [Fact]
     public async Task TheStatsAndHomeChartsShowARunsSearchesAndFilterDecisions()
     {

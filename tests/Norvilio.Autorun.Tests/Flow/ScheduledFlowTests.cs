@@ -19,28 +19,8 @@ namespace Norvilio.Autorun.Tests.Flow;
 /// <summary>
 /// Flow plans on /schedule/flow, fired by the task scheduler.
 /// </summary>
-public class ScheduledFlowTests : BunitContext, IAsyncLifetime
+public class ScheduledFlowTests() : FlowRunContext("flowplan")
 {
-    private readonly string _folder = Directory.CreateTempSubdirectory("flowplan").FullName;
-    private WebApplication _server = null!;
-
-    public async Task InitializeAsync()
-    {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.RemoveAll<IStringLocalizer>();
-        _server = await AIClientTests.AddAIClientAsync(Services);
-        Services.AddFaceRecognitionClient(o => o.BaseAddress = _server.Urls.First() + "/api/v3/");
-        Services.AddFluentUIComponents();
-        Services.AddMatrix(o => o.UserDataDirectory = _folder).AddMatrixDbContext(_folder).AddMatrixFlow().AddMatrixFlowDbContext(_folder, () => _folder);
-    }
-
-    public new async Task DisposeAsync()
-    {
-        await base.DisposeAsync();
-        await _server.DisposeAsync();
-        Directory.Delete(_folder, true);
-    }
-
     [Fact]
     public async Task APlannedFlowRunsOnItsTriggerAndItsCardCountsTheRun()
     {
