@@ -5,6 +5,8 @@ namespace Norvilio;
 
 public static class UnixTimeExtensions
 {
+    public static long ToUnixTimeSeconds(this DateTime time) => new DateTimeOffset(time).ToUnixTimeSeconds();
+
     public static string ToDisplayRecentTime(this long? ts)
     {
         if (!ts.HasValue) return string.Empty;

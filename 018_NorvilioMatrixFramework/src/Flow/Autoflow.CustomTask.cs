@@ -66,8 +66,8 @@ public record AutoflowCustomTaskInfo(long TaskId, AutoflowCustomTaskType Type, A
 
 /// <summary>
 /// Imports the pending targets of a custom task: each is looked up on the platform (a target that
-/// does not exist fails) and kept as a contact of the role the task type names, waiting for the
-/// filter or, when the task says so, allowed. Groups are not kept by flows yet, so they fail.
+/// does not exist fails) and kept as a contact of the role the task type names, or as a group,
+/// waiting for the filter or, when the task says so, allowed.
 /// </summary>
 public sealed class AutoflowImportTask(Autoflow flow) : AutoflowTask(flow)
 {
@@ -79,7 +79,12 @@ public sealed class AutoflowImportTask(Autoflow flow) : AutoflowTask(flow)
         var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         foreach (var target in await db.CustomTaskTargets.Where(x => x.TaskId == Id && x.Status == AutoflowCustomTaskStatus.Pending).ToListAsync(Cancellation))
         {
-            var user = target.Type == AutoflowCustomTaskType.Group ? null : Lookup(target);
+            if (target.Type == AutoflowCustomTaskType.Group)
+            {
+                await ImportGroupAsync(db, target, now);
+                continue;
+            }
+            var user = Lookup(target);
             target.Status = user == null ? AutoflowCustomTaskStatus.Failed : AutoflowCustomTaskStatus.Completed;
             if (user == null)
                 continue;
@@ -105,6 +110,25 @@ public sealed class AutoflowImportTask(Autoflow flow) : AutoflowTask(flow)
         }
         await db.SaveChangesAsync(CancellationToken.None);
         await Flow.Counter.RefreshAsync(Flow, CancellationToken.None);
+    }
+
+    private async Task ImportGroupAsync(AutoflowEventDbContext db, AutoflowCustomTaskTarget target, long now)
+    {
+        var group = Flow.PlatformId == SocialPlatformId.Virtual
+            ? VirtualSocialNetwork.GetGroup(target.TargetId, target.Username)
+            : throw new NotSupportedException($"{Flow.Platform.Name} 的小组查询暂不支持");
+        target.Status = group == null ? AutoflowCustomTaskStatus.Failed : AutoflowCustomTaskStatus.Completed;
+        if (group == null)
+            return;
+        (target.TargetId, target.Username) = (group.Id, group.Username);
+        var state = await db.GroupFilterStates.FindAsync(group.Id);
+        if (state == null)
+        {
+            db.GroupFilterStates.Add(state = new GroupFilterStateEntity { GroupId = group.Id, FlowId = Flow.Id, CreatedAt = now, ImportTaskId = Id });
+            if (target.IsFilterAllowed)
+                (state.FilterStatus, state.FilteredAt) = (FilterStatus.Allow, now);
+        }
+        state.SetProfile(group, now);
     }
 
     private UnofficialUserInfo? Lookup(AutoflowCustomTaskTarget target)

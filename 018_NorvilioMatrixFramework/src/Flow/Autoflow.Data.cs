@@ -8,22 +8,17 @@ namespace Norvilio.MatrixFramework.Flow;
 /// </summary>
 public record AutoflowRiskTriggerEvent(Autoflow Flow);
 
-// The data views' actions: node log export, unlocking risk records.
+// The data views' actions: node log and group exports, unlocking risk records.
 public partial class Autoflow
 {
     /// <summary>
     /// Writes a node's events (of a status, operation and run when given) to a CSV file; returns
     /// the error, or null when the file was written.
     /// </summary>
-    public async Task<string?> ExportEventsAsync(string path, AutoflowNodeKind node, FilterStatus status = FilterStatus.All,
+    public Task<string?> ExportEventsAsync(string path, AutoflowNodeKind node, FilterStatus status = FilterStatus.All,
         MatrixOperationType operation = MatrixOperationType.None, long? taskId = null)
-    {
-        Exporting = true;
-        ExportStarting?.Invoke();
-        string? error = null;
-        try
+        => ExportAsync(path, "Id,Username,Name,Operation,Keyword,FilterStatus,FilterScore,TouchStatus,CreatedAt,ProfileUrl", db =>
         {
-            await using var db = CreateEventDbContext();
             var logs = db.EventLogs.AsNoTracking().Where(x => x.NodeKind == node);
             if (status != FilterStatus.All)
                 logs = logs.Where(x => x.FilterStatus == status);
@@ -31,12 +26,32 @@ public partial class Autoflow
                 logs = logs.Where(x => x.OperationType == operation);
             if (taskId != null)
                 logs = logs.Where(x => x.TaskId == taskId);
+            return logs.OrderByDescending(x => x.Id);
+        }, x => [x.TargetId, x.Username, x.Name, x.OperationType, x.Keyword, x.FilterStatus, x.FilterScore, x.TouchStatus,
+            DateTimeOffset.FromUnixTimeMilliseconds(x.CreatedAt).ToString("u"), x.GetProfileUrl(PlatformId)]);
+
+    /// <summary>Writes the groups of the status to a CSV file; returns the error, or null when the file was written.</summary>
+    public Task<string?> ExportGroupsAsync(string path, FilterStatus status)
+        => ExportAsync(path, "Id,Username,Name,FilterStatus,FilterScore,Members,Bio,ProfileUrl",
+            db => db.GroupFilterStates.AsNoTracking().Where(x => status == FilterStatus.All || x.FilterStatus == status).Select(SocialGroup.SelectExpression),
+            x => [x.Id, x.Username, x.Name, x.FilterStatus, x.FilterScore, x.MemberCount, x.Bio, x.GetProfileUrl(PlatformId)]);
+
+    /// <summary>
+    /// Writes the rows of the query to a CSV file, telling the screens when it starts and ends;
+    /// returns the error, or null when the file was written.
+    /// </summary>
+    private async Task<string?> ExportAsync<T>(string path, string header, Func<AutoflowEventDbContext, IQueryable<T>> query, Func<T, object?[]> row)
+    {
+        Exporting = true;
+        ExportStarting?.Invoke();
+        string? error = null;
+        try
+        {
+            await using var db = CreateEventDbContext();
             await using var writer = new StreamWriter(path, false, new System.Text.UTF8Encoding(true));
-            await writer.WriteLineAsync("Id,Username,Name,Operation,Keyword,FilterStatus,FilterScore,TouchStatus,CreatedAt,ProfileUrl");
-            await foreach (var x in logs.OrderByDescending(x => x.Id).AsAsyncEnumerable())
-                await writer.WriteLineAsync(string.Join(",", new object?[] { x.TargetId, x.Username, x.Name, x.OperationType, x.Keyword, x.FilterStatus,
-                        x.FilterScore, x.TouchStatus, DateTimeOffset.FromUnixTimeMilliseconds(x.CreatedAt).ToString("u"), x.GetProfileUrl(PlatformId) }
-                    .Select(v => $"\"{v?.ToString()?.Replace("\"", "\"\"")}\"")));
+            await writer.WriteLineAsync(header);
+            await foreach (var x in query(db).AsAsyncEnumerable())
+                await writer.WriteLineAsync(string.Join(",", row(x).Select(v => $"\"{v?.ToString()?.Replace("\"", "\"\"")}\"")));
         }
         catch (Exception ex)
         {

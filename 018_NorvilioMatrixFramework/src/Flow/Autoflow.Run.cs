@@ -1,8 +1,10 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.Extensions.Logging.Abstractions;
 using Norvilio.MatrixFramework.Flow.Stores;
 using Norvilio.MatrixFramework.Tasks;
+using Welrevel.Extensions.EntityFrameworkCore;
 
 namespace Norvilio.MatrixFramework.Flow;
 
@@ -26,7 +28,8 @@ public partial class Autoflow
     public event Action<string?>? ExportCompleted;
 
     /// <summary>
-    /// The flow's own database, <c>flow-{Id}.db</c> beside flow.db; created on first use.
+    /// The flow's own database, <c>flow-{Id}.db</c> beside flow.db; created (or given the tables
+    /// and columns it lacks) on first use.
     /// </summary>
     [NotMapped]
     public IDbContextFactory<AutoflowEventDbContext> DataDbFactory
@@ -40,6 +43,13 @@ public partial class Autoflow
 
     public AutoflowEventDbContext CreateEventDbContext() => DataDbFactory.CreateDbContext();
 
+    /// <summary>
+    /// The allowed groups whose members were taken before this time may have them taken again
+    /// (<see cref="AutoflowCollectOptions.InterceptGroupMemberIntervalDays"/>).
+    /// </summary>
+    [NotMapped] public long GroupReinterceptBefore
+        => DateTimeOffset.UtcNow.AddDays(-Options.CollectOptions.InterceptGroupMemberIntervalDays).ToUnixTimeSeconds();
+
     private IDbContextFactory<AutoflowEventDbContext> CreateDataDbFactory()
     {
         string folder;
@@ -48,7 +58,7 @@ public partial class Autoflow
         var options = new DbContextOptionsBuilder<AutoflowEventDbContext>()
             .UseSqlite($"Data Source={Path.Combine(folder, $"flow-{Id}.db")}").Options;
         using (var db = new AutoflowEventDbContext(options))
-            db.Database.EnsureCreated();
+            new DbContextMigratior(db, NullLogger.Instance).MigrateAsync().GetAwaiter().GetResult();
         return new PooledDbContextFactory<AutoflowEventDbContext>(options);
     }
 
@@ -121,30 +131,11 @@ public partial class Autoflow
     }
 
     /// <summary>
-    /// Writes the contacts of the role and status to a CSV file.
+    /// Writes the contacts of the role and status to a CSV file; returns the error, or null when the file was written.
     /// </summary>
-    public async Task ExportContactsAsync(string path, TargetRole role, FilterStatus status)
-    {
-        Exporting = true;
-        ExportStarting?.Invoke();
-        string? error = null;
-        try
-        {
-            await using var db = CreateEventDbContext();
-            var contacts = role == TargetRole.Consumer
+    public Task<string?> ExportContactsAsync(string path, TargetRole role, FilterStatus status)
+        => ExportAsync(path, "Id,Username,Name,FilterStatus,FilterScore,Region,Language,Gender,Followers,ProfileUrl", db => role == TargetRole.Consumer
                 ? db.ConsumerFilterStates.AsNoTracking().Where(x => status == FilterStatus.All || x.FilterStatus == status).Select(SocialContact.ConsumerSelectorExpression)
-                : db.BusinessFilterStates.AsNoTracking().Where(x => status == FilterStatus.All || x.FilterStatus == status).Select(SocialContact.BusinessSelectorExpression);
-            await using var writer = new StreamWriter(path, false, new System.Text.UTF8Encoding(true));
-            await writer.WriteLineAsync("Id,Username,Name,FilterStatus,FilterScore,Region,Language,Gender,Followers,ProfileUrl");
-            await foreach (var x in contacts.AsAsyncEnumerable())
-                await writer.WriteLineAsync(string.Join(",", new object?[] { x.Id, x.Username, x.Name, x.FilterStatus, x.FilterScore, x.Region, x.Language, x.Gender, x.FollowerCount, x.GetProfileUrl(PlatformId) }
-                    .Select(v => $"\"{v?.ToString()?.Replace("\"", "\"\"")}\"")));
-        }
-        catch (Exception ex)
-        {
-            error = ex.Message;
-        }
-        Exporting = false;
-        ExportCompleted?.Invoke(error);
-    }
+                : db.BusinessFilterStates.AsNoTracking().Where(x => status == FilterStatus.All || x.FilterStatus == status).Select(SocialContact.BusinessSelectorExpression),
+            x => [x.Id, x.Username, x.Name, x.FilterStatus, x.FilterScore, x.Region, x.Language, x.Gender, x.FollowerCount, x.GetProfileUrl(PlatformId)]);
 }

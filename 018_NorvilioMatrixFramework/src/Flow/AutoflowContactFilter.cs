@@ -4,8 +4,8 @@ using Norvilio.SocialSdk;
 namespace Norvilio.MatrixFramework.Flow;
 
 /// <summary>
-/// The filter decision on one contact: the rules of the options first (a rule whose value is
-/// unknown passes, unless it is strict), then the AI match score against the review band.
+/// The filter decisions on contacts and groups: the rules of the options first (a rule whose value
+/// is unknown passes, unless it is strict), then the AI match score against the review band.
 /// </summary>
 public static class AutoflowContactFilter
 {
@@ -34,19 +34,27 @@ public static class AutoflowContactFilter
             // The language counts only where no region decided, and English never decides.
             && (options.Region != FilterMode.None && contact.Region != null || languages.Count == 0 || contact.Language == "en"
                 || Check(options.Language, contact.Language is { } language ? languages.Contains(language) : null));
-        if (!rules)
-            return (FilterStatus.Deny, FilterDeniedReason.RuleMismatch);
-        if (!options.NeedsMatchScore())
-            return (FilterStatus.Allow, FilterDeniedReason.None);
-        var band = options.AIMatchThreshold;
-        return score switch
-        {
-            null => (FilterStatus.Review, FilterDeniedReason.None),
-            _ when score >= band.Max => (FilterStatus.Allow, FilterDeniedReason.None),
-            _ when score < band.Min => (FilterStatus.Deny, FilterDeniedReason.LowMatchScore),
-            _ => (FilterStatus.Review, FilterDeniedReason.None),
-        };
+        return rules ? Decide(options.AIMatchThreshold, score) : (FilterStatus.Deny, FilterDeniedReason.RuleMismatch);
     }
+
+    /// <summary>
+    /// The filter decision on one group: its member count, then the AI match score against the review band.
+    /// </summary>
+    public static (FilterStatus Status, FilterDeniedReason Reason) Evaluate(this AutoflowGroupFilterOptions options, int? memberCount, int? score)
+        => Check(options.MemberCount, memberCount) ? Decide(options.FilterScoreReviewThreshold, score) : (FilterStatus.Deny, FilterDeniedReason.RuleMismatch);
+
+    /// <summary>
+    /// A score at or above the band's Max passes, one below its Min fails, any other (or none)
+    /// waits for review; an empty band (or Max 0) passes without a score.
+    /// </summary>
+    private static (FilterStatus Status, FilterDeniedReason Reason) Decide(IntegerRange band, int? score) => score switch
+    {
+        _ when band.IsEmpty || band.Max is 0 => (FilterStatus.Allow, FilterDeniedReason.None),
+        null => (FilterStatus.Review, FilterDeniedReason.None),
+        _ when score >= band.Max => (FilterStatus.Allow, FilterDeniedReason.None),
+        _ when score < band.Min => (FilterStatus.Deny, FilterDeniedReason.LowMatchScore),
+        _ => (FilterStatus.Review, FilterDeniedReason.None),
+    };
 
     private static bool Check(FilterMode mode, bool? passed) => mode == FilterMode.None || (passed ?? mode != FilterMode.Strict);
 

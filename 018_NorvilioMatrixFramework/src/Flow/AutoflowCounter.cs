@@ -35,8 +35,9 @@ public partial class AutoflowCounter
         var logs = db.EventLogs.AsNoTracking();
         ContactSearch = new(await logs.CountAsync(x => x.NodeKind == AutoflowNodeKind.ContactSearch, cancellationToken),
             await db.BusinessFilterStates.CountAsync(x => x.SourceId == null && x.ImportTaskId == null, cancellationToken));
-        Business = await CountAsync(db.BusinessFilterStates, cancellationToken);
-        Consumer = await CountAsync(db.ConsumerFilterStates, cancellationToken);
+        Business = await CountAsync(db.BusinessFilterStates.Select(x => x.FilterStatus), cancellationToken);
+        Group = await CountAsync(db.GroupFilterStates.Select(x => x.FilterStatus), cancellationToken);
+        Consumer = await CountAsync(db.ConsumerFilterStates.Select(x => x.FilterStatus), cancellationToken);
         ContactIntercept = new(await logs.CountAsync(x => x.NodeKind == AutoflowNodeKind.BusinessIntercept, cancellationToken),
             await db.ConsumerFilterStates.CountAsync(x => x.SourceId != null, cancellationToken)
             + await db.BusinessFilterStates.CountAsync(x => x.SourceId != null, cancellationToken));
@@ -54,9 +55,9 @@ public partial class AutoflowCounter
         Updated?.Invoke();
     }
 
-    private static async Task<FilterCount> CountAsync<T>(IQueryable<T> states, CancellationToken cancellationToken) where T : ContactFilterStateEntity
+    private static async Task<FilterCount> CountAsync(IQueryable<FilterStatus> states, CancellationToken cancellationToken)
     {
-        var counts = await states.AsNoTracking().GroupBy(x => x.FilterStatus).Select(x => new { x.Key, Count = x.Count() })
+        var counts = await states.GroupBy(x => x).Select(x => new { x.Key, Count = x.Count() })
             .ToDictionaryAsync(x => x.Key, x => (long)x.Count, cancellationToken);
         return new(counts.GetValueOrDefault(FilterStatus.None), counts.GetValueOrDefault(FilterStatus.Review),
             counts.GetValueOrDefault(FilterStatus.Allow), counts.GetValueOrDefault(FilterStatus.Deny));

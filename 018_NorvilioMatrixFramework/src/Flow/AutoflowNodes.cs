@@ -31,6 +31,7 @@ public enum AutoflowNodeKind
     GroupSearch = 32,
     GroupFilter = 64,
     GroupIntercept = 128,
+    GroupMember = GroupIntercept,
 }
 
 [Flags]

@@ -13,9 +13,9 @@ using Norvilio.SocialSdk.Unofficial;
 namespace Norvilio.MatrixFramework.Flow;
 
 /// <summary>
-/// One run of a flow: the backlog the parameters take in, then the search by the flow's terms;
-/// each page found goes on at once through the active nodes (filter, intercept, filter of the
-/// consumers, touch). Every platform step is done by an account the pool hands out, within its
+/// One run of a flow: the backlog the parameters take in, then the search by the flow's terms
+/// for contacts and for groups; each page found goes on at once through the active nodes (filter,
+/// intercept, filter of the consumers, touch; group filter, group members). Every platform step is done by an account the pool hands out, within its
 /// limits; a step no account may do now waits for one (at most <see cref="MaxAccountWait"/>).
 /// On the virtual platform the steps run on the virtual network's generated users.
 /// </summary>
@@ -59,8 +59,11 @@ public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParamete
                 await db.SaveChangesAsync();
             }
             await RunBacklogAsync();
+            await RunGroupBacklogAsync();
             if (parameters.IsContactSearchActive)
                 await SearchAsync();
+            if (parameters.IsGroupSearchActive)
+                await SearchGroupsAsync();
         }
         finally
         {
@@ -356,7 +359,10 @@ public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParamete
         var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         var added = new List<long>();
         await using var db = Flow.CreateEventDbContext();
-        var source = sourceId is { } sid ? await db.Contacts.FindAsync(sid) : null;
+        // A member's source is its group, any other intercepted contact's the contact it came from.
+        var source = sourceId is not { } sid ? null : operation == MatrixOperationType.InterceptGroupMemberOperation
+            ? await db.GroupFilterStates.Where(x => x.GroupId == sid).Select(x => new SocialTarget { Id = x.GroupId, Name = x.Name, Username = x.Username }).FirstOrDefaultAsync()
+            : await db.Contacts.Where(x => x.Id == sid).Select(x => new SocialTarget { Id = x.Id, Name = x.Name, Username = x.Username }).FirstOrDefaultAsync();
         foreach (var user in users.DistinctBy(x => x.Id))
         {
             var contact = await db.Contacts.FindAsync(user.Id);
@@ -403,6 +409,12 @@ public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParamete
             Name = contact.Name, Username = contact.Username, AvatarUrl = contact.AvatarUrl, CreatedAt = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
         };
         log.SetProfile(contact);
+        Add(log, set);
+    }
+
+    /// <summary>Keeps the event, with what the step sets, until the next flush.</summary>
+    private void Add(AutoflowEventLog log, Action<AutoflowEventLog> set)
+    {
         set(log);
         lock (_events) _events.Add(log);
     }

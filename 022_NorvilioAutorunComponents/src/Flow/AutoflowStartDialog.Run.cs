@@ -7,7 +7,7 @@ using Norvilio.MatrixFramework.Tasks;
 namespace Norvilio.Autorun.Components.Flow;
 
 /// <summary>
-/// The backlog the start dialogs offer, counted in the flow's database.
+/// The backlog the start dialogs offer (contacts and groups), counted in the flow's database.
 /// </summary>
 internal static class AutoflowBacklog
 {
@@ -25,6 +25,17 @@ internal static class AutoflowBacklog
             await consumers.CountAsync(x => x.FilterStatus == FilterStatus.None && x.ImportTaskId != null),
             await touch.CountAsync(x => x.FilterStatus == FilterStatus.Allow && x.TouchExecuteCount == 0));
     }
+
+    public static async Task<(int FilterPending, int Import, int InterceptPending, int InterceptRepeat)> CountGroupsAsync(Autoflow flow)
+    {
+        await using var db = flow.CreateEventDbContext();
+        var groups = db.GroupFilterStates.AsNoTracking();
+        var before = flow.GroupReinterceptBefore;
+        return (await groups.CountAsync(x => x.FilterStatus == FilterStatus.None && x.ImportTaskId == null),
+            await groups.CountAsync(x => x.FilterStatus == FilterStatus.None && x.ImportTaskId != null),
+            await groups.CountAsync(x => x.FilterStatus == FilterStatus.Allow && x.InterceptExecuteCount == 0),
+            await groups.CountAsync(x => x.FilterStatus == FilterStatus.Allow && x.InterceptExecuteCount > 0 && x.InterceptedAt <= before));
+    }
 }
 
 public partial class AutoflowStartB2BDialog
@@ -37,6 +48,7 @@ public partial class AutoflowStartB2BDialog
         StartParameters = Content.StartParameters ?? AutoflowStartParameters.Create(Flow.PlatformSupports);
         var counts = await AutoflowBacklog.CountAsync(Flow);
         (BusinessFilterPendingCount, BusinessImportCount, BusinessInterceptPendingCount, BusinessInterceptRepeatCount, _, _, TouchPendingCount) = counts;
+        (GroupFilterPendingCount, GroupImportCount, GroupInterceptPendingCount, GroupInterceptRepeatCount) = await AutoflowBacklog.CountGroupsAsync(Flow);
         Loading = false;
     }
 
@@ -62,6 +74,7 @@ public partial class AutoflowStartB2CDialog
         StartParameters = Content.StartParameters ?? AutoflowStartParameters.Create(Flow.PlatformSupports);
         var counts = await AutoflowBacklog.CountAsync(Flow);
         (BusinessFilterPendingCount, BusinessImportCount, BusinessInterceptPendingCount, _, ConsumerFilterPendingCount, ConsumerImportCount, ContactTouchPendingCount) = counts;
+        (GroupFilterPendingCount, GroupImportCount, GroupInterceptPendingCount, _) = await AutoflowBacklog.CountGroupsAsync(Flow);
         Loading = false;
     }
 

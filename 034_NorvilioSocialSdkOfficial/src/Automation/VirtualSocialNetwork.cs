@@ -3,9 +3,10 @@ using Norvilio.SocialSdk.Unofficial;
 namespace Norvilio.SocialSdk.Automation;
 
 /// <summary>
-/// The people of the virtual platform, generated on the machine (no request leaves it): a search
-/// term or a user id always gives the same users, whose profiles mix the term with other topics
-/// and whose avatars show their gender (hair length) and age (grey hair).
+/// The people and groups of the virtual platform, generated on the machine (no request leaves it):
+/// a search term, a user id or a group id always gives the same users, groups and members, whose
+/// profiles mix the term with other topics and whose avatars show their gender (hair length) and
+/// age (grey hair).
 /// </summary>
 public static class VirtualSocialNetwork
 {
@@ -31,19 +32,38 @@ public static class VirtualSocialNetwork
     /// The user with the id (a generated user's, from 1 000 000) or the username (3 to 30 letters,
     /// digits, '_' or '.'); null when no such user exists.
     /// </summary>
-    public static UnofficialUserInfo? GetUser(long id, string? username)
+    public static UnofficialUserInfo? GetUser(long id, string? username) => Find(id, username, 1_000_000, "", h => CreateUser(h, null));
+
+    /// <summary>
+    /// One page (0-based) of the groups a search for the term finds; an empty page ends it.
+    /// </summary>
+    public static IReadOnlyList<UnofficialGroupInfo> SearchGroups(string term, int page, int pageSize = 5)
+        => page >= 2 ? [] : [.. Enumerable.Range(page * pageSize, pageSize).Select(i => CreateGroup(Hash($"group:{term}#{i}"), term))];
+
+    /// <summary>The members of a group: the same ones each time.</summary>
+    public static IReadOnlyList<UnofficialUserInfo> GetGroupMembers(long groupId, int count = 8)
+        => [.. Enumerable.Range(0, count).Select(i => CreateUser(Hash($"{groupId}/member/{i}"), null))];
+
+    /// <summary>
+    /// The group with the id (a generated group's, from 1 000 000 000) or the username (as a
+    /// user's); null when no such group exists.
+    /// </summary>
+    public static UnofficialGroupInfo? GetGroup(long id, string? username) => Find(id, username, 1_000_000_000, "group", h => CreateGroup(h, null));
+
+    /// <summary>The user or group (of the hashes prefixed so) with the username or the id from firstId.</summary>
+    private static T? Find<T>(long id, string? username, long firstId, string prefix, Func<uint, T> create) where T : UnofficialIdentifier
     {
         if (username != null)
         {
             if (!System.Text.RegularExpressions.Regex.IsMatch(username, "^[A-Za-z0-9_.]{3,30}$"))
                 return null;
-            var user = CreateUser(Hash($"@{username.ToLowerInvariant()}"), null);
-            user.Username = username;
-            return user;
+            var found = create(Hash($"@{prefix}{username.ToLowerInvariant()}"));
+            found.Username = username;
+            return found;
         }
-        if (id < 1_000_000)
+        if (id < firstId)
             return null;
-        var byId = CreateUser(Hash($"#{id}"), null);
+        var byId = create(Hash($"{prefix}#{id}"));
         byId.Id = id;
         return byId;
     }
@@ -102,6 +122,28 @@ public static class VirtualSocialNetwork
             IsSeller = rnd.Next(6) == 0,
             CanMessage = rnd.Next(10) != 0,
             LastActiveAt = DateTimeOffset.UtcNow.AddDays(-rnd.Next(60)).ToUnixTimeSeconds(),
+        };
+    }
+
+    private static UnofficialGroupInfo CreateGroup(uint h, string? term)
+    {
+        var rnd = new Random((int)h);
+        var topic = term != null && rnd.Next(10) < 7 ? term : Topics[rnd.Next(Topics.Length)];
+        // Groups of traders, of buyers sharing deals, or of both.
+        var (name, bio) = rnd.Next(3) switch
+        {
+            0 => ($"{topic} wholesale suppliers", $"Factory and distributor contacts for {topic}, bulk orders."),
+            1 => ($"{topic} deals and reviews", $"Share your {topic} haul, coupon and recommendation."),
+            _ => ($"{topic} lovers", $"Everything about {topic}: suppliers, deals and reviews."),
+        };
+        return new UnofficialGroupInfo
+        {
+            Id = 1_000_000_000 + h % 900_000_000,
+            Username = $"{name.Replace(' ', '_').ToLowerInvariant()}{h % 1000}",
+            Name = name,
+            Bio = bio,
+            AvatarUrl = Avatar(rnd.Next(360), false, 16),
+            MemberCount = 50 + rnd.Next(50_000),
         };
     }
 

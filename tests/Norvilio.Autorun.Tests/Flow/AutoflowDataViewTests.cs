@@ -51,6 +51,7 @@ public class AutoflowDataViewTests(SocialPlatformFixture social) : BunitContext,
         var parameters = AutoflowStartParameters.Create(flow.PlatformSupports);
         parameters.SetOptions(filter, false, false, false, false, false, false, false);
         parameters.ContactSearch.Types = ContactSearchType.User;
+        parameters.GroupSearch.Types = GroupSearchType.None;
         flow.Start(Services.GetRequiredService<MatrixTaskScheduler>(), parameters);
         while (flow.Status != AutoflowStatus.Off)
             await Task.Delay(50);

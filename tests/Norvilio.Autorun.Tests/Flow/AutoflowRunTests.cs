@@ -119,6 +119,7 @@ public class AutoflowRunTests() : FlowRunContext("flowrun")
             var parameters = AutoflowStartParameters.Create(flow.PlatformSupports);
             parameters.SetOptions(true, false, true, false, false, false, false, false);
             parameters.ContactSearch.Types = ContactSearchType.User;
+            parameters.GroupSearch.Types = GroupSearchType.None;
             parameters.ContactTouch.Types = TouchType.Follow;
             var scheduler = Services.GetRequiredService<MatrixTaskScheduler>();
             var task = flow.Start(scheduler, parameters)!;

@@ -27,6 +27,7 @@ public class FlowStatsTests() : FlowRunContext("flowstats")
         var parameters = AutoflowStartParameters.Create(flow.PlatformSupports);
         parameters.SetOptions(true, false, false, false, false, false, false, false);
         parameters.ContactSearch.Types = ContactSearchType.User;
+        parameters.GroupSearch.Types = GroupSearchType.None;
         flow.Start(Services.GetRequiredService<MatrixTaskScheduler>(), parameters);
         while (flow.Status != AutoflowStatus.Off)
             await Task.Delay(50);

@@ -1,13 +1,14 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using Microsoft.EntityFrameworkCore;
 using Norvilio.SocialSdk;
+using Norvilio.SocialSdk.Unofficial;
 
 namespace Norvilio.MatrixFramework.Flow.Stores;
 
 /// <summary>
 /// A flow's own database (<c>flow-{Id}.db</c> beside flow.db): the contacts it found, where each
-/// stands in the business and consumer filters, the node events, the run reports and the
-/// imported targets of its custom tasks.
+/// stands in the business and consumer filters, the groups it found with where each stands in
+/// the group filter, the node events, the run reports and the imported targets of its custom tasks.
 /// </summary>
 public class AutoflowEventDbContext(DbContextOptions<AutoflowEventDbContext> options) : DbContext(options)
 {
@@ -16,6 +17,8 @@ public class AutoflowEventDbContext(DbContextOptions<AutoflowEventDbContext> opt
     public DbSet<BusinessFilterStateEntity> BusinessFilterStates => Set<BusinessFilterStateEntity>();
 
     public DbSet<ConsumerFilterStateEntity> ConsumerFilterStates => Set<ConsumerFilterStateEntity>();
+
+    public DbSet<GroupFilterStateEntity> GroupFilterStates => Set<GroupFilterStateEntity>();
 
     public DbSet<AutoflowEventLog> EventLogs => Set<AutoflowEventLog>();
 
@@ -30,6 +33,7 @@ public class AutoflowEventDbContext(DbContextOptions<AutoflowEventDbContext> opt
         modelBuilder.Entity<BusinessFilterStateEntity>().HasOne(x => x.Contact).WithMany().HasForeignKey(x => x.ContactId);
         modelBuilder.Entity<ConsumerFilterStateEntity>().HasKey(x => x.ContactId);
         modelBuilder.Entity<ConsumerFilterStateEntity>().HasOne(x => x.Contact).WithMany().HasForeignKey(x => x.ContactId);
+        modelBuilder.Entity<GroupFilterStateEntity>().HasKey(x => x.GroupId);
         modelBuilder.Entity<AutoflowReport>().Property(x => x.Id).ValueGeneratedNever();
         modelBuilder.Entity<AutoflowEventLog>().HasIndex(x => x.TaskId);
     }
@@ -91,6 +95,34 @@ public abstract class ContactFilterStateEntity
 public class BusinessFilterStateEntity : ContactFilterStateEntity;
 
 public class ConsumerFilterStateEntity : ContactFilterStateEntity;
+
+/// <summary>
+/// A group found on the platform (or imported) and where it stands in the group filter.
+/// </summary>
+public class GroupFilterStateEntity
+{
+    public long GroupId { get; set; }
+    public long FlowId { get; set; }
+    public string? Name { get; set; }
+    public string? Username { get; set; }
+    public string? AvatarUrl { get; set; }
+    public string? Bio { get; set; }
+    public int? MemberCount { get; set; }
+    public FilterStatus FilterStatus { get; set; }
+    public int? FilterScore { get; set; }
+    public FilterDeniedReason DeniedReason { get; set; }
+    public long FilteredAt { get; set; }
+    public int InterceptExecuteCount { get; set; }
+    /// <summary>When its members were last taken (Unix seconds).</summary>
+    public long InterceptedAt { get; set; }
+    /// <summary>The custom task that imported the group; null when a run found it.</summary>
+    public long? ImportTaskId { get; set; }
+    public long CreatedAt { get; set; }
+    public long UpdatedAt { get; set; }
+
+    public void SetProfile(UnofficialGroupInfo group, long now)
+        => (Name, Username, AvatarUrl, Bio, MemberCount, UpdatedAt) = (group.Name, group.Username, group.AvatarUrl, group.Bio, group.MemberCount, now);
+}
 
 /// <summary>
 /// One run of a flow; Id is the run task's id.

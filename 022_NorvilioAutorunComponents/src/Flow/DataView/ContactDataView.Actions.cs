@@ -93,27 +93,6 @@ public partial class ContactDataView
     }
 
     /// <summary>Writes the contacts of the open tab to a CSV file in the exports folder.</summary>
-    private async Task Export()
-    {
-        if (Flow.Exporting)
-            return;
-        var folder = Matrix.ExportDirectory;
-        Directory.CreateDirectory(folder);
-        var path = Path.Combine(folder, $"flow-{Flow.Id}-{(ToC ? "consumer" : "business")}-{DateTime.Now:yyyyMMddHHmmss}.csv");
-        string? error = null;
-        void OnCompleted(string? e) => error = e;
-        Flow.ExportCompleted += OnCompleted;
-        try
-        {
-            await Flow.ExportContactsAsync(path, TargetRole, FilterStatus);
-        }
-        finally
-        {
-            Flow.ExportCompleted -= OnCompleted;
-        }
-        if (error == null)
-            await DialogService.ToastSuccessAsync($"已导出到 {path}");
-        else
-            await DialogService.ShowErrorAsync(error);
-    }
+    private Task Export() => DialogService.ExportAsync(Flow, Matrix.ExportDirectory, ToC ? "consumer" : "business",
+        path => Flow.ExportContactsAsync(path, TargetRole, FilterStatus));
 }

@@ -3,7 +3,7 @@ using Norvilio.MatrixFramework.Flow;
 
 namespace Norvilio.Autorun.Components.Flow.DataView;
 
-// Loads the contact with its events and the contacts it was intercepted from; the manual decisions.
+// Loads the contact with its events and the contacts and groups it was intercepted from; the manual decisions.
 public partial class ContactDetailDialog
 {
     protected override async Task OnInitializedAsync()
@@ -19,6 +19,8 @@ public partial class ContactDetailDialog
         var sourceIds = Events.Where(x => x.SourceId != null).Select(x => x.SourceId!.Value).Distinct().ToList();
         SourceContacts = await db.Contacts.AsNoTracking().Where(x => sourceIds.Contains(x.Id))
             .Select(x => new SocialTarget { Id = x.Id, Name = x.Name, Username = x.Username, AvatarUrl = x.AvatarUrl }).ToListAsync();
+        SourceGroups = await db.GroupFilterStates.AsNoTracking().Where(x => sourceIds.Contains(x.GroupId))
+            .Select(x => new SocialTarget { Id = x.GroupId, Name = x.Name, Username = x.Username, AvatarUrl = x.AvatarUrl }).ToListAsync();
     }
 
     private Task Allow() => SetStatusAsync(FilterStatus.Allow);

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Bogus;
 using Norvilio.Components;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Flow;
@@ -156,7 +155,7 @@ public partial class GroupDataView : ComponentBase, IDisposable
 		if (!App.IsActive) return;
 		// The whole batch is ignored if any entry concerns users, group members, or a status other
 		// than the shown tab.
-		if (events.Any(x => x.TargetType == TargetType.User || x.NodeKind == NodeKind.GroupMember 
+		if (events.Any(x => x.TargetType == TargetType.User || x.NodeKind == AutoflowNodeKind.GroupMember 
 		                                                           || x.FilterStatus != FilterStatus)) return;
 		// Refresh data for target
 		if (DataGrid is null) return;

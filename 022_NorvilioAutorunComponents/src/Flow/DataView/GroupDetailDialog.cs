@@ -1,4 +1,3 @@
-using Norvilio.Autorun.Components.View;
 using Norvilio.Components;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Flow;
@@ -52,10 +51,11 @@ public partial class GroupDetailDialog : ComponentBase
         // below carry the same value.
         long ts = DateTime.UtcNow.ToUnixTimeSeconds();
 
-        // ExecuteUpdateAsync runs a set-based update in the database and does not touch tracked
-        // entities. The reason is reset to None so the status row stops showing a denial reason in
-        // parentheses.
-        await Content!.Flow!.State.Groups.ExecuteUpdateAsync(setter => setter
+        // ExecuteUpdateAsync runs a set-based update of this group's row in the database and does
+        // not touch tracked entities. The reason is reset to None so the status row stops showing a
+        // denial reason in parentheses.
+        await using var db = Content!.Flow!.CreateEventDbContext();
+        await db.GroupFilterStates.Where(x => x.GroupId == Group.Id).ExecuteUpdateAsync(setter => setter
             .SetProperty(x => x.FilterStatus, FilterStatus.Allow)
             .SetProperty(x => x.FilteredAt, ts)
             .SetProperty(x => x.DeniedReason, FilterDeniedReason.None));
@@ -77,7 +77,8 @@ public partial class GroupDetailDialog : ComponentBase
     {
         long ts = DateTime.UtcNow.ToUnixTimeSeconds();
 
-        await Content!.Flow!.State.Groups.ExecuteUpdateAsync(setter => setter
+        await using var db = Content!.Flow!.CreateEventDbContext();
+        await db.GroupFilterStates.Where(x => x.GroupId == Group.Id).ExecuteUpdateAsync(setter => setter
             .SetProperty(x => x.FilterStatus, FilterStatus.Deny)
             .SetProperty(x => x.FilteredAt, ts)
             .SetProperty(x => x.DeniedReason, FilterDeniedReason.MarkAsNotTargetGroup));

@@ -7,7 +7,7 @@ using Norvilio.MatrixFramework.Flow.Stores;
 
 namespace Norvilio.Autorun.Components.Flow.DataView;
 
-// The node log's tabs (filter decisions, or the node's operations the platform has), the row detail, export.
+// The node log's tabs (filter decisions, or the node's operations the platform has), the row detail (a contact's or a group's), export.
 public partial class TargetDataView
 {
     private static readonly Dictionary<AutoflowNodeKind, MatrixOperationType[]> NodeOperations = new()
@@ -35,8 +35,17 @@ public partial class TargetDataView
         Categories.AddRange(OperationTypes.Select(x => x == MatrixOperationType.None ? "全部" : x.ToDisplayText()));
     }
 
-    private Task OnRowClick(AutoflowEventLog log)
-        => DialogService.ShowDialogAsync<ContactDetailDialog>(options =>
+    private Task OnRowClick(AutoflowEventLog log) => log.TargetType == TargetType.Channel
+        ? DialogService.ShowDialogAsync<GroupDetailDialog>(options =>
+        {
+            options.Modal = true;
+            options.Width = "640px";
+            options.Parameters.Add(nameof(GroupDetailDialog.Content), new GroupDetailDialog.GroupDetailDialogOptions
+            {
+                Flow = Flow, GroupId = log.TargetId, Group = new SocialGroup { Id = log.TargetId, Name = log.Name, Username = log.Username },
+            });
+        })
+        : DialogService.ShowDialogAsync<ContactDetailDialog>(options =>
         {
             options.Modal = true;
             options.Width = "640px";
@@ -47,17 +56,6 @@ public partial class TargetDataView
         });
 
     /// <summary>Writes the node's events of the open tab to a CSV file in the exports folder.</summary>
-    private async Task Export()
-    {
-        if (Flow.Exporting)
-            return;
-        var folder = State.ExportDirectory;
-        Directory.CreateDirectory(folder);
-        var path = Path.Combine(folder, $"flow-{Flow.Id}-{NodeKind}-{DateTime.Now:yyyyMMddHHmmss}.csv");
-        var error = await Flow.ExportEventsAsync(path, NodeKind, SelectedFilterStatus, SelectedOperationType, SelectedTaskId);
-        if (error == null)
-            await DialogService.ToastSuccessAsync($"已导出到 {path}");
-        else
-            await DialogService.ShowErrorAsync(error);
-    }
+    private Task Export() => DialogService.ExportAsync(Flow, State.ExportDirectory, NodeKind.ToString(),
+        path => Flow.ExportEventsAsync(path, NodeKind, SelectedFilterStatus, SelectedOperationType, SelectedTaskId));
 }
