@@ -68,7 +68,8 @@ public static class LocaleLanguage
 
     /// <summary>
     /// Return supported source locales from the given language codes, falling back to
-    /// parent cultures (e.g. de-DE to de) until a supported Norvilio locale is found.
+    /// parent cultures (e.g. de-DE to de) until a supported Norvilio locale is found; a
+    /// language with no locale of its own takes its first one (e.g. en to en-US).
     /// Codes with no common-language ancestor are ignored.
     /// </summary>
     /// <param name="languageCodes">BCP 47 language tags, e.g. "zh", "en-AU", "zh-Hant"</param>
@@ -102,7 +103,8 @@ public static class LocaleLanguage
                  !Equals(current, CultureInfo.InvariantCulture);
                  current = current.Parent)
             {
-                if (CommonLanguagesDict.TryGetValue(current.Name, out var match))
+                if (CommonLanguagesDict.TryGetValue(current.Name, out var match)
+                    || (match = CommonLanguages.FirstOrDefault(c => Equals(c.Parent, current))) != null)
                 {
                     matchedLocaleNames.Add(match.Name);
                     break;

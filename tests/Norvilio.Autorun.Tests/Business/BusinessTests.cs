@@ -194,6 +194,22 @@ public class BusinessTests : BunitContext, IAsyncLifetime
     }
 
     [Fact]
+    public async Task PickedCountriesBringTheirOfficialLanguages()
+    {
+        var scope = await Scopes.CreateAsync("LED", BusinessType.B2B, "LED");
+        var dialogs = (IRenderedComponent<IComponent>)Render<FluentDialogProvider>();
+        var detail = (IRenderedComponent<IComponent>)Render<BusinessScopeDetailView>(p => p.Add(x => x.Id, scope.Id));
+        Open<RegionSelectDialog>(detail, "设置", dialogs);
+        foreach (var country in new[] { "德国", "美国" })
+        {
+            var box = dialogs.FindComponents<FluentCheckbox>().Single(x => x.Instance.Label == country);
+            await box.InvokeAsync(() => box.Instance.ValueChanged.InvokeAsync(true));
+        }
+        await Click(dialogs, "确定");
+        detail.WaitForAssertion(() => Assert.Equal(["en-US", "de"], scope.Languages.Select(x => x.Name)));
+    }
+
+    [Fact]
     public async Task MediaFolderCountsFirstLevelMediaOfAllowedSizes()
     {
         var scope = await Scopes.CreateAsync("LED", BusinessType.B2B, "LED");
