@@ -250,6 +250,9 @@ public partial class TextTemplateDetailDialog : ComponentBase, IDisposable
         builder.AddAttribute(66, "class", "flex items-center w-full gap-3");
 
         builder.OpenComponent<FluentSelect<CultureInfo, string>>(67);
+        // The select is made anew when the translations change: its options take their selection
+        // only when made, so the old select would go on showing another language than Lang.
+        builder.SetKey(Content.Translations.Count);
         builder.AddComponentParameter(68, "Appearance", (ListAppearance?)ListAppearance.Outline);
         builder.AddComponentParameter(69, "Height", "400px");
         builder.AddComponentParameter(70, "OptionValue", (Func<CultureInfo, string>)(c => c.Name));

@@ -179,6 +179,15 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         Assert.Equal(["en-US", "en-GB"], template.Translations.Select(x => x.Language.Name));
         await Click(dialogs, "设为默认");
         Assert.Equal("Hello there", template.GetDefaultText());
+        // Once the picked language is added, the picker is made anew and shows what is translated into.
+        var picker = dialogs.FindComponent<FluentSelect<System.Globalization.CultureInfo, string>>().Instance;
+        await dialogs.InvokeAsync(() => picker.ValueChanged.InvokeAsync("ja"));
+        await Type<FluentTextArea>(dialogs, "测试");
+        await Click(dialogs, "添加");
+        Assert.NotSame(picker, dialogs.FindComponent<FluentSelect<System.Globalization.CultureInfo, string>>().Instance);
+        await Type<FluentTextArea>(dialogs, "测试");
+        await Click(dialogs, "翻译");
+        Assert.Contains($"[{dialogs.Find("fluent-option[selected]").GetAttribute("value")}] 测试", dialogs.Markup);
         var detail = dialogs.FindComponent<TextTemplateDetailDialog>();
         await detail.InvokeAsync(() => detail.Instance.DialogInstance!.CancelAsync());
 
