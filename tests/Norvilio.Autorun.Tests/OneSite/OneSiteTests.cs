@@ -176,8 +176,16 @@ public class OneSiteTests : BunitContext, IAsyncLifetime
         Assert.Equal(["https://my-site.sites.example"], restarted.Sites.Where(x => x.Live).Select(x => x.GetUrl()));
     }
 
+    /// <summary>
+    /// Chooses a card's menu item as the browser does: its click goes up from the item, where nothing
+    /// may take it (the card would open the designer), then the item acts.
+    /// </summary>
     static Task MenuItemAsync(IRenderedComponent<SiteCard> card, string text)
-        => card.InvokeAsync(() => card.FindComponents<FluentMenuItem>().Single(x => x.Markup.Contains(text)).Instance.OnClick.InvokeAsync());
+    {
+        var item = card.FindComponents<FluentMenuItem>().Single(x => x.Markup.Contains(text));
+        Assert.Throws<MissingEventHandlerException>(() => card.Find($"[id='{item.Instance.Id}']").Click());
+        return card.InvokeAsync(() => item.Instance.OnClick.InvokeAsync());
+    }
 
     [Fact]
     public async Task ThePreviewShowsTheSavedPageWithoutTheDesignTools()
