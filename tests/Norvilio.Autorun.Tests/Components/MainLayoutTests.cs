@@ -1,6 +1,8 @@
 using System.Reflection;
 using Bunit;
 using Lantern;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.FluentUI.AspNetCore.Components;
@@ -74,7 +76,8 @@ public class MainLayoutTests : BunitContext, IAsyncLifetime
 
     /// <summary>
     /// The side bar counts the accounts and the enabled, unexpired plans of each kind, and lists the
-    /// saved flows by business with their type; a finished run of a flow toasts its report.
+    /// saved flows by business with their type; a finished run of a flow toasts its report; 常用工具
+    /// opens its page in the layout.
     /// </summary>
     [Fact]
     public async Task SideBarCountsAndListsFlowsAndAFinishedRunToastsItsReport()
@@ -112,5 +115,10 @@ public class MainLayoutTests : BunitContext, IAsyncLifetime
         var toast = _toasts.Shown[0];
         Assert.Equal("外贸灯具 (TikTok)", toast.Title);
         Assert.StartsWith($"/flow/{flow.Id}/report/", toast.Argument);
+
+        Services.GetRequiredService<NavigationManager>().NavigateTo(layout.FindAll("a.fluent-navitem").Single(x => x.TextContent.Trim() == "常用工具").GetAttribute("href")!);
+        var app = Render<Router>(p => p.Add(x => x.AppAssembly, typeof(MainLayout).Assembly)
+            .Add(x => x.Found, route => b => { b.OpenComponent<RouteView>(0); b.AddComponentParameter(1, nameof(RouteView.RouteData), route); b.CloseComponent(); }));
+        app.WaitForAssertion(() => Assert.Contains("该功能尚在开发中", app.Find(".main").TextContent));
     }
 }
