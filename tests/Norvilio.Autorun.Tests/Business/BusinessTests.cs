@@ -179,6 +179,15 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         Assert.Equal(["en-US", "en-GB"], template.Translations.Select(x => x.Language.Name));
         await Click(dialogs, "设为默认");
         Assert.Equal("Hello there", template.GetDefaultText());
+        // Once the picked language is added, the picker is made anew and shows what is translated into.
+        var picker = dialogs.FindComponent<FluentSelect<System.Globalization.CultureInfo, string>>().Instance;
+        await dialogs.InvokeAsync(() => picker.ValueChanged.InvokeAsync("ja"));
+        await Type<FluentTextArea>(dialogs, "测试");
+        await Click(dialogs, "添加");
+        Assert.NotSame(picker, dialogs.FindComponent<FluentSelect<System.Globalization.CultureInfo, string>>().Instance);
+        await Type<FluentTextArea>(dialogs, "测试");
+        await Click(dialogs, "翻译");
+        Assert.Contains($"[{dialogs.Find("fluent-option[selected]").GetAttribute("value")}] 测试", dialogs.Markup);
         var detail = dialogs.FindComponent<TextTemplateDetailDialog>();
         await detail.InvokeAsync(() => detail.Instance.DialogInstance!.CancelAsync());
 
@@ -191,6 +200,22 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         var reloaded = new BusinessScopeManager(_matrix.GetRequiredService<IDbContextFactory<Norvilio.MatrixFramework.Stores.MatrixDbContext>>());
         await reloaded.LoadAsync();
         Assert.Equal("Hello there", reloaded.BusinessScopes[0].TextTemplates[0].GetDefaultText());
+    }
+
+    [Fact]
+    public async Task PickedCountriesBringTheirOfficialLanguages()
+    {
+        var scope = await Scopes.CreateAsync("LED", BusinessType.B2B, "LED");
+        var dialogs = (IRenderedComponent<IComponent>)Render<FluentDialogProvider>();
+        var detail = (IRenderedComponent<IComponent>)Render<BusinessScopeDetailView>(p => p.Add(x => x.Id, scope.Id));
+        Open<RegionSelectDialog>(detail, "设置", dialogs);
+        foreach (var country in new[] { "德国", "美国" })
+        {
+            var box = dialogs.FindComponents<FluentCheckbox>().Single(x => x.Instance.Label == country);
+            await box.InvokeAsync(() => box.Instance.ValueChanged.InvokeAsync(true));
+        }
+        await Click(dialogs, "确定");
+        detail.WaitForAssertion(() => Assert.Equal(["en-US", "de"], scope.Languages.Select(x => x.Name)));
     }
 
     [Fact]
