@@ -5,7 +5,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Norvilio.Autorun.Components.Accounts;
 using Norvilio.Autorun.Components.Flow;
+using Norvilio.Autorun.Components.Flow.DataView;
 using Norvilio.Autorun.Tests.AI;
 using Norvilio.Identity;
 using Norvilio.MatrixFramework;
@@ -109,6 +111,7 @@ public class AutoflowRunTests() : FlowRunContext("flowrun")
     [Fact]
     public async Task ATouchThePlatformRateLimitsLocksTheAccountOutAndRecordsTheRisk()
     {
+        Services.AddSingleton(System.Reflection.DispatchProxy.Create<Lantern.ILanternApp, Components.MainLayoutTests.NoApp>());
         var flow = await CreateFlowAsync(Services, BusinessType.B2B, 1);
         await flow.UpdateAsync(x => x.BusinessFilterOptions.AIMatchThreshold = default);
         var (limit, wait) = (VirtualSocialNetwork.HourlyTouchLimit, AutoflowRunTask.MaxAccountWait);
@@ -140,6 +143,11 @@ public class AutoflowRunTests() : FlowRunContext("flowrun")
         // Only the two touches within the limit were done; the search went on without the touches.
         Assert.Equal((2, 1, 30), (report.TouchSuccessCount, report.RiskCount, report.SearchCount));
         Assert.Equal(AutoflowStatus.Off, flow.Status);
+
+        // The touch node's log shows the account that touched.
+        Render<FluentTooltipProvider>();
+        var logs = Render<TargetDataView>(p => p.Add(x => x.Flow, flow).Add(x => x.NodeKind, AutoflowNodeKind.Touch));
+        logs.WaitForAssertion(() => Assert.Contains(logs.FindComponents<AccountHeader>(), x => x.Instance.Account == account));
     }
 
     [Fact]
