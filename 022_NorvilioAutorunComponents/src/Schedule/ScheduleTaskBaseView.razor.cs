@@ -123,6 +123,18 @@ public partial class ScheduleTaskBaseView
         _available = IsAvailabled();
         AvailableChanged.InvokeAsync(_available);
     }
+    protected override Task OnAfterRenderAsync(bool firstRender)
+    {
+        // Each change of the form renders this view again; the parent is told when it changes
+        // whether the trigger is available.
+        var available = IsAvailabled();
+        if (available == _available)
+        {
+            return Task.CompletedTask;
+        }
+        _available = available;
+        return AvailableChanged.InvokeAsync(_available);
+    }
     public bool IsAvailabled()
     {
         if (StartDate == null)

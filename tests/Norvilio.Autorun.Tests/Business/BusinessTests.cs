@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Localization;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Norvilio.Autorun.Components.Accounts;
 using Norvilio.Autorun.Components.Business;
 using Norvilio.Autorun.Components.Publish;
 using Norvilio.Autorun.Components.Schedule;
@@ -249,11 +250,27 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         var accounts = await AddAccountsAsync(SocialPlatform.Demo);
         var scope = await Scopes.CreateAsync("LED", BusinessType.B2B, "LED");
         await scope.AddTextTemplateAsync(TextTemplateType.Post, "Bright lights", System.Globalization.CultureInfo.GetCultureInfo("en"));
-        var trigger = new IntervalTrigger { StartAt = DateTimeOffset.Now.AddMinutes(-1), Interval = TimeSpan.FromMinutes(5) };
-        var plan = await _matrix.GetRequiredService<PostingScheduleManager>().AddAsync(scope,
-            new PostPublishParameters { Accounts = [accounts[0].Id] }, trigger, null, null);
+        var dialogs = (IRenderedComponent<IComponent>)Render<FluentDialogProvider>();
+        Render<FluentTooltipProvider>();
         var view = Render<ScheduledPublishTaskView>();
-        Assert.Contains("每隔 5 分钟", view.Markup);
+
+        // A user creates the plan: the business picked in the dialog, its account, every 5 minutes.
+        Open<ScheduledPublishTaskDialog>((IRenderedComponent<IComponent>)view, "创建计划", dialogs);
+        var business = dialogs.FindComponents<FluentMenuItem>().Single(x => x.Markup.Contains("LED"));
+        await business.InvokeAsync(() => business.Instance.OnClick.InvokeAsync());
+        Open<BusinessPublishDialog>(dialogs, "设置发布参数", dialogs);
+        Open<AccountMultipleSelectDialog>(dialogs, "添加", dialogs);
+        var picker = dialogs.FindComponent<AccountSelectView>();
+        await picker.InvokeAsync(() => picker.Instance.SelectedItemsChanged.InvokeAsync([accounts[0]]));
+        await Click((IRenderedComponent<IComponent>)dialogs.FindComponent<AccountMultipleSelectDialog>(), "确定");
+        await Click((IRenderedComponent<IComponent>)dialogs.FindComponent<BusinessPublishDialog>(), "确定");
+        var trigger = dialogs.FindComponent<ScheduleTaskBaseView>();
+        await trigger.InvokeAsync(() => trigger.FindComponent<FluentRadioGroup<ScheduleTaskBaseView.ScheduleTriggerType>>().Instance.ValueChanged.InvokeAsync(ScheduleTaskBaseView.ScheduleTriggerType.Interval));
+        await trigger.InvokeAsync(() => trigger.FindComponent<FluentNumberInput<int>>().Instance.ValueChanged.InvokeAsync(5));
+        Assert.False(dialogs.FindComponents<FluentButton>().Single(x => x.Markup.Contains("确定")).Instance.Disabled);
+        await Click(dialogs, "确定");
+        var plan = Assert.IsType<PostingScheduledTask>(Assert.Single(State.TaskState.ScheduledTasks));
+        view.WaitForAssertion(() => Assert.Contains("每隔 5 分钟", view.Markup));
 
         var scheduler = State.TaskState;
         scheduler.Tick(plan.NextAt!.Value);
@@ -262,13 +279,14 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         Assert.True(record.Success, record.ErrorMessage);
         Assert.Equal((plan.Id, "Bright lights"), (record.ScheduleTaskId, record.TextContent));
 
-        var dialogs = (IRenderedComponent<IComponent>)Render<FluentDialogProvider>();
         var card = view.FindComponent<FluentCard>();
         _ = card.InvokeAsync(() => card.Instance.OnClick.InvokeAsync());
         dialogs.WaitForState(() => dialogs.FindComponents<ScheduledPublishTaskDialog>().Count > 0);
         await Click(dialogs, "暂停计划");
         Assert.True(plan.IsDisabled);
         view.WaitForState(() => view.Markup.Contains("已禁用或过期"));
+        await Click((IRenderedComponent<IComponent>)view, "发布历史");
+        view.WaitForAssertion(() => Assert.Contains("发布成功", view.FindComponent<PostView>().Markup));
 
         var restarted = new ServiceCollection().AddLogging().AddActionDispatcher()
             .AddMatrix(o => o.UserDataDirectory = Path.Combine(_folder, "userdata"))
