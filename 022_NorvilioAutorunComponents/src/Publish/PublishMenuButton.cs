@@ -35,6 +35,9 @@ public partial class PublishMenuButton : ComponentBase
             menu.AddComponentParameter(3, "Appearance", (ButtonAppearance?)ButtonAppearance.Transparent);
             menu.AddComponentParameter(4, "Color", "var(--color-accent)");
             menu.AddComponentParameter(5, "IconStart", (Icon)new Icons.Regular.Size20.Send());
+            // The click that opens the menu renders this again, so it lists the business scopes
+            // as they are now.
+            menu.AddComponentParameter(26, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { }));
             menu.AddAttribute(6, "ChildContent", (RenderFragment)(button => button.AddMarkupContent(7, "内容发布")));
             menu.CloseComponent();
 

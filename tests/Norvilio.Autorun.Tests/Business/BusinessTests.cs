@@ -299,6 +299,15 @@ public class BusinessTests : BunitContext, IAsyncLifetime
         Assert.Equal([accounts[0].Id], again.StartParameters.Accounts);
     }
 
+    [Fact]
+    public async Task ThePublishMenuListsABusinessCreatedAfterItRenderedWhenItOpens()
+    {
+        var menu = Render<PublishMenuButton>();
+        await Scopes.CreateAsync("LED", BusinessType.B2B, "LED");
+        menu.Find("fluent-menu-button").Click();
+        Assert.Contains("LED", menu.FindComponent<FluentMenuItem>().Markup);
+    }
+
     /// <summary>
     /// A platform counts as a target once one of its accounts is picked and it has a mode; virtual
     /// accounts count without one.
