@@ -87,7 +87,8 @@ public sealed partial class AutoflowRunTask
 
     /// <summary>
     /// Takes the members of the groups as contacts of the flow's role, then filters them when the
-    /// member step's next step says so.
+    /// member step's next step says so (in B2B, while the business filter is active, as the start
+    /// dialog shows it).
     /// </summary>
     private async Task InterceptGroupsAsync(List<long> ids)
     {
@@ -108,7 +109,7 @@ public sealed partial class AutoflowRunTask
             {
                 if (B2C)
                     await HandleConsumersAsync(added);
-                else
+                else if (parameters.IsBusinessFilterActive)
                     await FilterAsync(TargetRole.Business, added, Flow.Options.BusinessFilterOptions);
             }
             await FlushAsync();

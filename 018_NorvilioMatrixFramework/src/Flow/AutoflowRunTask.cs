@@ -15,8 +15,9 @@ namespace Norvilio.MatrixFramework.Flow;
 /// <summary>
 /// One run of a flow: the backlog the parameters take in, then the search by the flow's terms
 /// for contacts and for groups; each page found goes on at once through the active nodes (filter,
-/// intercept, filter of the consumers, touch; group filter, group members). Every platform step is done by an account the pool hands out, within its
-/// limits; a step no account may do now waits for one (at most <see cref="MaxAccountWait"/>).
+/// intercept, filter of the consumers, touch; group filter, group members). Every platform step
+/// is done by an account the pool hands out, within its limits; a step no account may do now
+/// waits for one (at most <see cref="MaxAccountWait"/>).
 /// On the virtual platform the steps run on the virtual network's generated users.
 /// </summary>
 public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParameters parameters, bool isScheduled) : AutoflowTask(flow)
