@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -44,11 +45,15 @@ public partial class Autoflow
     public AutoflowEventDbContext CreateEventDbContext() => DataDbFactory.CreateDbContext();
 
     /// <summary>
-    /// The allowed groups whose members were taken before this time may have them taken again
-    /// (<see cref="AutoflowCollectOptions.InterceptGroupMemberIntervalDays"/>).
+    /// The allowed groups whose members are due to be taken: never taken (pending), or taken longer
+    /// ago than <see cref="AutoflowCollectOptions.InterceptGroupMemberIntervalDays"/> (repeat).
     /// </summary>
-    [NotMapped] public long GroupReinterceptBefore
-        => DateTimeOffset.UtcNow.AddDays(-Options.CollectOptions.InterceptGroupMemberIntervalDays).ToUnixTimeSeconds();
+    public Expression<Func<GroupFilterStateEntity, bool>> GroupInterceptDue(bool pending, bool repeat)
+    {
+        var before = DateTimeOffset.UtcNow.AddDays(-Options.CollectOptions.InterceptGroupMemberIntervalDays).ToUnixTimeSeconds();
+        return x => x.FilterStatus == FilterStatus.Allow
+            && (pending && x.InterceptExecuteCount == 0 || repeat && x.InterceptExecuteCount > 0 && x.InterceptedAt <= before);
+    }
 
     private IDbContextFactory<AutoflowEventDbContext> CreateDataDbFactory()
     {

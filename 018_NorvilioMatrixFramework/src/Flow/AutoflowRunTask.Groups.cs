@@ -18,11 +18,7 @@ public sealed partial class AutoflowRunTask
             await HandleGroupsAsync(await SelectGroupsAsync(x => x.FilterStatus == FilterStatus.None
                 && (p.GroupFilter.IncludePending && x.ImportTaskId == null || p.GroupFilter.IncludeImport && x.ImportTaskId != null)));
         if (p.IsGroupInterceptActive && (p.GroupIntercept.IncludePending || p.GroupIntercept.AllowRepeatIntercept))
-        {
-            var before = Flow.GroupReinterceptBefore;
-            await InterceptGroupsAsync(await SelectGroupsAsync(x => x.FilterStatus == FilterStatus.Allow
-                && (p.GroupIntercept.IncludePending && x.InterceptExecuteCount == 0 || p.GroupIntercept.AllowRepeatIntercept && x.InterceptExecuteCount > 0 && x.InterceptedAt <= before)));
-        }
+            await InterceptGroupsAsync(await SelectGroupsAsync(Flow.GroupInterceptDue(p.GroupIntercept.IncludePending, p.GroupIntercept.AllowRepeatIntercept)));
     }
 
     private async Task SearchGroupsAsync()
@@ -87,8 +83,7 @@ public sealed partial class AutoflowRunTask
 
     /// <summary>
     /// Takes the members of the groups as contacts of the flow's role, then filters them when the
-    /// member step's next step says so (in B2B, while the business filter is active, as the start
-    /// dialog shows it).
+    /// member step's next step says so.
     /// </summary>
     private async Task InterceptGroupsAsync(List<long> ids)
     {
@@ -106,12 +101,7 @@ public sealed partial class AutoflowRunTask
                 await db.GroupFilterStates.Where(x => x.GroupId == id).ExecuteUpdateAsync(x => x
                     .SetProperty(s => s.InterceptExecuteCount, s => s.InterceptExecuteCount + 1).SetProperty(s => s.InterceptedAt, now));
             if (parameters.GroupIntercept.AfterDoFilter)
-            {
-                if (B2C)
-                    await HandleConsumersAsync(added);
-                else if (parameters.IsBusinessFilterActive)
-                    await FilterAsync(TargetRole.Business, added, Flow.Options.BusinessFilterOptions);
-            }
+                await FilterInterceptedAsync(added);
             await FlushAsync();
         }
     }

@@ -237,16 +237,19 @@ public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParamete
                 await using (var db = Flow.CreateEventDbContext())
                     await db.BusinessFilterStates.Where(x => x.ContactId == id).ExecuteUpdateAsync(x => x.SetProperty(s => s.InterceptExecuteCount, s => s.InterceptExecuteCount + 1));
                 if (parameters.BusinessIntercept.AfterDoFilter)
-                {
-                    if (B2C)
-                        await HandleConsumersAsync(added);
-                    else if (parameters.IsBusinessFilterActive)
-                        await FilterAsync(TargetRole.Business, added, Flow.Options.BusinessFilterOptions);
-                }
+                    await FilterInterceptedAsync(added);
                 await FlushAsync();
             }
         }
     }
+
+    /// <summary>
+    /// Filters contacts just intercepted (from a contact or a group): consumers in B2C, business
+    /// contacts in B2B while the business filter is active, as the start dialogs show it.
+    /// </summary>
+    private Task FilterInterceptedAsync(List<long> added)
+        => B2C ? HandleConsumersAsync(added)
+            : parameters.IsBusinessFilterActive ? FilterAsync(TargetRole.Business, added, Flow.Options.BusinessFilterOptions) : Task.CompletedTask;
 
     private async Task TouchAsync(List<long> ids)
     {

@@ -30,11 +30,10 @@ internal static class AutoflowBacklog
     {
         await using var db = flow.CreateEventDbContext();
         var groups = db.GroupFilterStates.AsNoTracking();
-        var before = flow.GroupReinterceptBefore;
         return (await groups.CountAsync(x => x.FilterStatus == FilterStatus.None && x.ImportTaskId == null),
             await groups.CountAsync(x => x.FilterStatus == FilterStatus.None && x.ImportTaskId != null),
-            await groups.CountAsync(x => x.FilterStatus == FilterStatus.Allow && x.InterceptExecuteCount == 0),
-            await groups.CountAsync(x => x.FilterStatus == FilterStatus.Allow && x.InterceptExecuteCount > 0 && x.InterceptedAt <= before));
+            await groups.CountAsync(flow.GroupInterceptDue(true, false)),
+            await groups.CountAsync(flow.GroupInterceptDue(false, true)));
     }
 }
 
