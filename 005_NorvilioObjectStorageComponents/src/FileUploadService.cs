@@ -117,8 +117,16 @@ public sealed partial class FileUploadService(IStringLocalizer localizer, IOssUp
             _tasks.Remove(task);
         TaskChanged?.Invoke(task.ProviderId, task);
         ReleaseAndNextTask(task);
-        await provider.RemoveTaskAsync(task.Id);
+        await ForgetTaskAsync(provider, task);
     }
+
+    /// <summary>
+    /// Tells the provider's JS to forget the task, unless the provider is gone (its view closed while
+    /// the task was under way); a call on its disposed module would end the process from these
+    /// async void callbacks.
+    /// </summary>
+    Task ForgetTaskAsync(FileUploadProvider provider, FileUploadTask task)
+        => _providerPool.ContainsKey(task.ProviderId) ? provider.RemoveTaskAsync(task.Id) : Task.CompletedTask;
 
 
     // 释放当前任务槽位并尝试恢复更多任务
@@ -196,7 +204,7 @@ public sealed partial class FileUploadService(IStringLocalizer localizer, IOssUp
             task.ResourceExists = true;
             task.Status = FileUploadTaskStatus.RanToComplation;
             TaskChanged?.Invoke(task.ProviderId, task);
-            await provider.RemoveTaskAsync(task.Id);
+            await ForgetTaskAsync(provider, task);
             _tasks.Remove(task);
             ReleaseAndNextTask(task);
             return;
