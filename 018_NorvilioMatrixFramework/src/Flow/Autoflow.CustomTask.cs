@@ -67,10 +67,12 @@ public record AutoflowCustomTaskInfo(long TaskId, AutoflowCustomTaskType Type, A
 /// <summary>
 /// Imports the pending targets of a custom task: each is looked up on the platform (a target that
 /// does not exist fails) and kept as a contact of the role the task type names, or as a group,
-/// waiting for the filter or, when the task says so, allowed.
+/// waiting for the filter or, when the task says so, allowed. It is no run of the flow and has no report.
 /// </summary>
-public sealed class AutoflowImportTask(Autoflow flow) : AutoflowTask(flow)
+public sealed class AutoflowImportTask(Autoflow flow) : MatrixTask
 {
+    public Autoflow Flow { get; } = flow;
+
     public override string Name => $"导入 {Flow.BusinessScope.Name} ({Flow.Platform.Name})";
 
     protected override async Task ExecuteAsync()

@@ -110,11 +110,14 @@ public class MainLayoutTests : BunitContext, IAsyncLifetime
         Assert.Contains("外贸灯具B2B", items);
         Assert.DoesNotContain("创建运营流程", items);
 
-        await scheduler.ExecuteAsync(new Run(flows.Flows.Single()));
+        // A custom task's import is no run: it toasts no report.
+        await flows.Flows.Single().ImportCustomTaskAsync(scheduler, AutoflowCustomTaskType.Customer, [], false);
+        var run = new Run(flows.Flows.Single());
+        await scheduler.ExecuteAsync(run);
         layout.WaitForAssertion(() => Assert.Single(_toasts.Shown));
         var toast = _toasts.Shown[0];
         Assert.Equal("外贸灯具 (TikTok)", toast.Title);
-        Assert.StartsWith($"/flow/{flow.Id}/report/", toast.Argument);
+        Assert.Equal($"/flow/{flow.Id}/report/{run.Id}", toast.Argument);
 
         Services.GetRequiredService<NavigationManager>().NavigateTo(layout.FindAll("a.fluent-navitem").Single(x => x.TextContent.Trim() == "常用工具").GetAttribute("href")!);
         var app = Render<Router>(p => p.Add(x => x.AppAssembly, typeof(MainLayout).Assembly)

@@ -43,6 +43,9 @@ public class GroupFlowTests : FlowRunContext
         Assert.All(members, x => Assert.Contains(x.SourceId!.Value, allowed));
         Assert.DoesNotContain(members, x => x.FilterStatus == FilterStatus.None);
         Assert.Equal(groups.Count, await db.EventLogs.CountAsync(x => x.OperationType == MatrixFramework.MatrixOperationType.GroupSearch));
+        // The report counts the group filter's decisions with the member filter's.
+        var report = await db.Reports.SingleAsync();
+        Assert.Equal(groups.Count + members.Count, report.AllowedCount + report.ReviewCount + report.DeniedCount);
 
         // The counter's 小组 opens the group library; a member's detail names its group.
         var dialogs = Render<FluentDialogProvider>();
