@@ -30,6 +30,7 @@ using SourceGeneration.ActionDispatcher;
 
 namespace Norvilio.Autorun.Tests.Business;
 
+[Collection("browser")]
 public class BusinessTests : BunitContext, IAsyncLifetime
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("biz").FullName;

@@ -22,6 +22,7 @@ namespace Norvilio.Autorun.Tests.Flow;
 /// What a finished run leaves for the user: the contact library, the accounts' usage; and a TikTok
 /// flow's search against the social sites' stand-in.
 /// </summary>
+[Collection("browser")]
 public class AutoflowDataViewTests(SocialPlatformFixture social) : BunitContext, IAsyncLifetime, IClassFixture<SocialPlatformFixture>
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("flowdata").FullName;

@@ -10,6 +10,7 @@ using SourceGeneration.ActionDispatcher;
 
 namespace Norvilio.Autorun.Tests.Matrix;
 
+[Collection("browser")]
 public class VirtualAccountTaskTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("tasks").FullName;

@@ -8,6 +8,7 @@ using Norvilio.Tracer;
 
 namespace Norvilio.Autorun.Tests.Matrix;
 
+[Collection("browser")]
 public class VirtualSocialSimulatorTests
 {
     private sealed class Context(BrowserSimulator browser, SimulationAccountCredential credential) : ISimulationContext

@@ -5,6 +5,7 @@ using Lantern;
 
 namespace Norvilio.Autorun.Tests.Shell;
 
+[Collection("browser")]
 public class ShellTests
 {
     /// <summary>

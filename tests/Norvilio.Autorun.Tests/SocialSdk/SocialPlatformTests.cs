@@ -58,6 +58,9 @@ public sealed class SocialPlatformFixture : IAsyncLifetime
     }
 }
 
+// The browsers take their flags from one process-wide variable (WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS),
+// so the classes that start browsers run one at a time.
+[Collection("browser")]
 public class SocialPlatformTests(SocialPlatformFixture fixture) : IClassFixture<SocialPlatformFixture>
 {
     IServiceProvider Services { get; } = fixture.AddClients(new ServiceCollection()).BuildServiceProvider();
