@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
 using Norvilio.Identity;
 using Norvilio.ObjectStorage;
 using Norvilio.ObjectStorage.Components;
@@ -39,7 +40,7 @@ public class FileUploadServiceTests : BunitContext, IAsyncLifetime
         Services.AddApiErrorHandler();
         Services.AddIdentityClient(options => options.BaseAddress = address, state => state.AccessToken = token);
         Services.AddObjectStorageClient(options => options.BaseAddress = address);
-        Services.AddObjectStorageComponent();
+        Services.AddObjectStorageComponent().AddSingleton<IJSRuntime>(new SerialJSRuntime(JSInterop.JSRuntime));
         _module = JSInterop.SetupModule(FileUploadProvider.ModulePath);
         _module.SetupVoid("createManager", _ => true).SetVoidResult();
         _module.SetupVoid("invokeManagerMethod", _ => true).SetVoidResult();
@@ -64,8 +65,11 @@ public class FileUploadServiceTests : BunitContext, IAsyncLifetime
         return tasks;
     }
 
-    IEnumerable<object?[]> Calls(string method) =>
-        _module.Invocations["invokeManagerMethod"].Where(x => x.Arguments[1] as string == method).Select(x => x.Arguments.Skip(2).ToArray());
+    IEnumerable<object?[]> Calls(string method)
+    {
+        lock (SerialJSRuntime.Gate)
+            return [.. _module.Invocations["invokeManagerMethod"].Where(x => x.Arguments[1] as string == method).Select(x => x.Arguments.Skip(2).ToArray())];
+    }
 
     static async Task UntilAsync(Func<bool> condition)
     {

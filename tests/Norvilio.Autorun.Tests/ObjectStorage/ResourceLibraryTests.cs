@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Norvilio.Identity;
 using Norvilio.ObjectStorage;
@@ -38,7 +39,7 @@ public class ResourceLibraryTests : BunitContext, IAsyncLifetime
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.RemoveAll<IStringLocalizer>();
         AddServices(Services, "amy@example.com", new UserInfo());
-        Services.AddFluentUIComponents();
+        Services.AddFluentUIComponents().AddSingleton<IJSRuntime>(new SerialJSRuntime(JSInterop.JSRuntime));
         _module = JSInterop.SetupModule(FileUploadProvider.ModulePath);
         _module.SetupVoid("invokeManagerMethod", _ => true).SetVoidResult();
         Services.GetRequiredService<IActionSubscriber>().Subscribe<ActionEventMessage>(x => _errors.Add(x.Message));
@@ -109,9 +110,10 @@ public class ResourceLibraryTests : BunitContext, IAsyncLifetime
     async Task<IReadOnlyList<object?>> CallAsync(string method, string taskId)
     {
         for (var i = 0; i < 300; i++, await Task.Delay(50))
-            if (_module.Invocations["invokeManagerMethod"].Where(x => x.Arguments[1] as string == method && x.Arguments[2] as string == taskId)
-                    .Select(x => x.Arguments).LastOrDefault() is { } arguments)
-                return arguments;
+            lock (SerialJSRuntime.Gate)
+                if (_module.Invocations["invokeManagerMethod"].Where(x => x.Arguments[1] as string == method && x.Arguments[2] as string == taskId)
+                        .Select(x => x.Arguments).LastOrDefault() is { } arguments)
+                    return arguments;
         throw new TimeoutException(method);
     }
 
