@@ -73,12 +73,7 @@ public sealed partial class AutoflowRunTask
             var (status, reason) = options.Evaluate(group.MemberCount, score);
             (group.FilterStatus, group.FilterScore, group.DeniedReason, group.FilteredAt) = (status, score, reason, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             await db.SaveChangesAsync();
-            _ = status switch
-            {
-                FilterStatus.Allow => _report.AllowedCount++,
-                FilterStatus.Deny => _report.DeniedCount++,
-                _ => _report.ReviewCount++,
-            };
+            CountDecision(status);
             if (status == FilterStatus.Allow)
                 allowed.Add(id);
             Log(AutoflowNodeKind.GroupFilter, group, MatrixOperationType.None, x => { x.FilterStatus = status; x.FilterScore = score; x.FilterDeniedReason = reason; });

@@ -192,12 +192,7 @@ public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParamete
             state.FilterDeniedReason = reason;
             state.FilteredAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             await db.SaveChangesAsync();
-            _ = status switch
-            {
-                FilterStatus.Allow => _report.AllowedCount++,
-                FilterStatus.Deny => _report.DeniedCount++,
-                _ => _report.ReviewCount++,
-            };
+            CountDecision(status);
             if (status == FilterStatus.Allow)
                 allowed.Add(id);
             Log(role == TargetRole.Consumer ? AutoflowNodeKind.ConsumerFilter : AutoflowNodeKind.BusinessFilter, role, contact, MatrixOperationType.None,
@@ -242,6 +237,15 @@ public sealed partial class AutoflowRunTask(Autoflow flow, AutoflowStartParamete
             }
         }
     }
+
+    /// <summary>Counts a filter's decision (a contact's or a group's) in the run's report.</summary>
+    private void CountDecision(FilterStatus status)
+        => _ = status switch
+        {
+            FilterStatus.Allow => _report.AllowedCount++,
+            FilterStatus.Deny => _report.DeniedCount++,
+            _ => _report.ReviewCount++,
+        };
 
     /// <summary>
     /// Filters contacts just intercepted (from a contact or a group): consumers in B2C, business
