@@ -1,21 +1,15 @@
 namespace Norvilio.Autorun.Components.Pages;
 
-using System.Reflection.Metadata;
 using Norvilio.Autorun.Components.Layouts;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.Web;
-using Microsoft.Extensions.Localization;
 
 [Route("/tools")]
 [Layout(typeof(MainLayout))]
 [Authorize]
 public class Tools : ComponentBase
 {
-	[Inject]
-	private IStringLocalizer Localizer { get; set; } = null!;
-
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		// This is a static notice with fixed text. The tools are marked as in development, so the
