@@ -21,7 +21,7 @@ namespace Norvilio.Autorun
         {
             try
             {
-                var edgeKey = Registry.CurrentUser.CreateSubKey(@"Software\Policies\Microsoft\Edge\WebView2");
+                using var edgeKey = Registry.CurrentUser.CreateSubKey(@"Software\Policies\Microsoft\Edge\WebView2");
                 edgeKey.SetValue("WebRtcLocalhostIpHandling", "disable_non_proxied_udp");
             }
             catch { }
