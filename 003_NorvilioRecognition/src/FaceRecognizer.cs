@@ -24,10 +24,12 @@ namespace Norvilio.Recognition
         public async Task<FaceRecognizeResult> RecognizeAsync(string faceUrl, CancellationToken cancellationToken = default)
         {
             using var http = CreateHttpClient();
+            using var download = IsSameOrigin(http, faceUrl) ? null : httpClientFactory.CreateClient("face-recognition");
+            var source = download ?? http;
             using var stream = await Policy
                 .Handle<HttpRequestException>(x => x.HttpRequestError is HttpRequestError.ConnectionError || x.HttpRequestError is HttpRequestError.SecureConnectionError || x.HttpRequestError is HttpRequestError.NameResolutionError || x.HttpRequestError is HttpRequestError.ResponseEnded)
                 .WaitAndRetryAsync(2, _ => TimeSpan.FromSeconds(1))
-                .ExecuteAsync(() => http.GetStreamAsync(faceUrl, cancellationToken), cancellationToken)
+                .ExecuteAsync(() => source.GetStreamAsync(faceUrl, cancellationToken), cancellationToken)
                 .ConfigureAwait(false);
             using var ms = new MemoryStream();
             await stream.CopyToAsync(ms, cancellationToken).ConfigureAwait(false);
@@ -45,6 +47,16 @@ namespace Norvilio.Recognition
             await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
             var result = await response.ReadFromApiResultAsync<FaceRecognizeResult>(cancellationToken).ConfigureAwait(false);
             return result;
+        }
+
+        private static bool IsSameOrigin(HttpClient http, string url)
+        {
+            if (http.BaseAddress is null)
+            {
+                return false;
+            }
+            var target = new Uri(http.BaseAddress, url);
+            return Uri.Compare(target, http.BaseAddress, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0;
         }
 
         protected HttpClient CreateHttpClient()
