@@ -19,7 +19,7 @@ class HybridAppDeviceInfoProviderProvider : IDeviceInfoProvider
     {
         if (!Guid.TryParse(MachineCode, out var guid))
         {
-            guid = new Guid(MD5.HashData(System.Text.Encoding.UTF8.GetBytes(MachineCode!)));
+            guid = new Guid(MD5.HashData(System.Text.Encoding.UTF8.GetBytes(MachineCode ?? Environment.MachineName)));
         }
 
         return new DeviceInfo
