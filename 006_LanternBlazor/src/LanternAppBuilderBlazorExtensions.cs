@@ -27,8 +27,9 @@ namespace Lantern.Blazor
                 // Additional asset locations
                 foreach (var assetPath in assetPaths)
                 {
-                    Directory.CreateDirectory(assetPath); // Ensure the directory exists
-                    providers.Add(new PhysicalFileProvider(assetPath));
+                    var fullAssetPath = Path.GetFullPath(assetPath);
+                    Directory.CreateDirectory(fullAssetPath); // Ensure the directory exists
+                    providers.Add(new PhysicalFileProvider(fullAssetPath));
                 }
 
                 builder.Services.TryAddSingleton<IFileProvider>(new CompositeFileProvider(providers));
