@@ -13,6 +13,6 @@ namespace Norvilio.SocialSdk.Unofficial.TikTok.Live.Messages
         [ProtoMember(1)]
         public List<WebcastMessage> MessagesList { get; set; }
         [ProtoMember(9)]
-        public bool NeedsAck { get; }
+        public bool NeedsAck { get; private set; }
     }
 }
