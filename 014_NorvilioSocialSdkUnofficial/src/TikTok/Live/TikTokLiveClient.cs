@@ -48,7 +48,7 @@ namespace Norvilio.SocialSdk.Unofficial.TikTok.Live
             // The token goes to both ListenAsync and the enumerator, and the loop also checks it
             // before each advance. Cancellation can therefore stop the stream at any of those
             // points.
-            var enumerator = client.ListenAsync(cancellationToken).GetAsyncEnumerator(cancellationToken);
+            await using var enumerator = client.ListenAsync(cancellationToken).GetAsyncEnumerator(cancellationToken);
             while (!cancellationToken.IsCancellationRequested)
             {
                 bool hasNext;
@@ -87,6 +87,7 @@ namespace Norvilio.SocialSdk.Unofficial.TikTok.Live
             {
                 try
                 {
+                    response?.Dispose();
                     response = await httpClient.GetAsync(reqUrl, cancellationToken).ConfigureAwait(false);
                 }
                 catch (Exception ex)
@@ -105,6 +106,7 @@ namespace Norvilio.SocialSdk.Unofficial.TikTok.Live
             }
             // Non-null here: every path that reaches this line has received a response, because an
             // exception on the last attempt throws.
+            using var finalResponse = response!;
             if (!response!.IsSuccessStatusCode)
             {
                 if (response.StatusCode == HttpStatusCode.TooManyRequests)
