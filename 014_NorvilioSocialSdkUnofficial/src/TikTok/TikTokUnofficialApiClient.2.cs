@@ -415,7 +415,7 @@ internal partial class TikTokUnofficialApiClient
             }
 
             // A page where every entry was skipped yields nothing, but paging still goes on while
-            // has_more is 1.
+            // has_more is 1 and the cursor advances.
             if (items.Count > 0)
             {
                 // A batch claims more pages only when the reply both says so and supplies a
@@ -425,7 +425,7 @@ internal partial class TikTokUnofficialApiClient
                 yield return result;
             }
 
-            if (p.has_more != 1)
+            if (p.has_more != 1 || p.cursor is null || p.cursor.ToString() == queryParameter.cursor)
                 yield break;
 
             // Cursor and offset both take the returned cursor. A reply with cursor 20 sets both to
@@ -583,7 +583,7 @@ internal partial class TikTokUnofficialApiClient
                 }
             }
 
-            if (p.has_more != 1)
+            if (p.has_more != 1 || p.cursor is null || p.cursor.ToString() == queryParameter.cursor)
                 yield break;
 
             queryParameter.cursor = p.cursor.ToString()!;
