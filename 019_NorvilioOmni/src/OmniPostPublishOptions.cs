@@ -14,8 +14,8 @@ public class OmniPostPublishOptions
     public required OmniPostPublishContent Content { get; set; }
 
     /// <summary>
-    /// Validate fills this list and nothing here clears it, so each later call adds to what is
-    /// already there, and those earlier entries still count toward HasError.
+    /// Validate clears this list at the start of each call and then fills it, so only entries
+    /// from the latest call count toward HasError.
     /// </summary>
     public List<PlatformPostContentValidationFailure> ValidateMessages { get; } = [];
 
@@ -23,6 +23,7 @@ public class OmniPostPublishOptions
 
     public void Validate(IStringLocalizer localizer)
     {
+        ValidateMessages.Clear();
         var platform = Account.Platform;
         var constraint = platform.PostLimit;
         // A platform with no post limits gets no checks at all: no messages are added and HasError
@@ -56,7 +57,7 @@ public class OmniPostPublishOptions
             }
             // The title is checked only when the text is non-blank, so a title on a post with
             // blank text is never length-checked.
-            if (!string.IsNullOrWhiteSpace(Content.Title) && constraint.MaxTextLength > 0)
+            if (!string.IsNullOrWhiteSpace(Content.Title) && constraint.MaxTitleLength > 0)
             {
                 if (Content.Title.Length > constraint.MaxTitleLength)
                 {
