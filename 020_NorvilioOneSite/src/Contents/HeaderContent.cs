@@ -31,6 +31,7 @@ public partial class HeaderContent : SectionContent
 		{
 			Title = Title?.Clone(),
 			Subtitle = Subtitle?.Clone(),
-			Description = Description?.Clone()
+			Description = Description?.Clone(),
+			Buttons = [.. Buttons]
 		};
 }
