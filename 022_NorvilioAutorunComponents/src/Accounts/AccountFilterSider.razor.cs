@@ -84,6 +84,8 @@ public partial class AccountFilterSider : StateComponentBase
         PlatformId = Condition.PlatformId;
         LoginStatus = Condition.LoginStatus;
         WeightLevel = Condition.WeightLevel;
+        Running = Condition.Running;
+        Tag = Condition.Tag;
 
         // Only the user's subscribed platforms get buttons, and the keys stay fixed after this.
         // Accounts on any other platform are never counted.
