@@ -71,7 +71,7 @@ public partial class BrowserMultipleSelectDialog : ComponentBase
         }
         else if (selectAll == false && SelectedItems.Count > 0)
         {
-            SelectedItems.Clear();
+            SelectedItems.RemoveAll(item => FilterItems.Contains(item));
             return SelectedItemsChanged.InvokeAsync(SelectedItems);
         }
         return Task.CompletedTask;
