@@ -27,11 +27,12 @@ public partial class AutoflowListView : StateComponentBase
             // selection that is still present survives list changes.
             if (SelectedItem == null || !State.Flows.Contains(SelectedItem))
             {
+                var previous = SelectedItem;
                 SelectedItem = State.Flows.FirstOrDefault();
-                if (SelectedItem != null)
+                if (SelectedItem != previous)
                 {
-                    // An emptied list clears the selection here but raises no event, so the parent
-                    // keeps its old value.
+                    // Any change of selection raises the event, including an emptied list clearing it,
+                    // so the parent stays in step.
                     SelectedItemChanged.InvokeAsync(SelectedItem);
                 }
             }
