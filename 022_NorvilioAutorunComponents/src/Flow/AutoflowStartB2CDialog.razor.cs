@@ -250,7 +250,7 @@ public partial class AutoflowStartB2CDialog : ComponentBase {
         builder.AddAttribute(67, "class", NodeItemsClass);
         if (businessInterceptActive)
         {
-            if (StartParameters.BusinessFilter.AfterDoIntercept)
+            if (StartParameters.BusinessFilter.AfterDoIntercept && StartParameters.IsBusinessFilterActive)
                 RenderCheckedItem(builder, 68, "本次筛选的");
             if (StartParameters.BusinessIntercept.IncludePending)
                 RenderCheckedItem(builder, 69, "库中未截流的");
@@ -446,13 +446,13 @@ public partial class AutoflowStartB2CDialog : ComponentBase {
                 builder.CloseComponent();
             }
 
-            if (Loading || BusinessImportCount > 0 || GroupImportCount > 0 || ConsumerImportCount > 0)
+            if (Loading || BusinessImportCount > 0 || (StartParameters.SupportSearchGroup && GroupImportCount > 0) || ConsumerImportCount > 0)
             {
                 if (Loading || BusinessImportCount > 0)
                     RenderCheckbox(builder, 136, "自定任务：导入同行 (" + FormatCount(BusinessImportCount) + ")", StartParameters.BusinessFilter.IncludeImport,
                         value => StartParameters.BusinessFilter.IncludeImport = value, null,
                         () => StartParameters.BusinessFilter.IncludeImport);
-                if (Loading || GroupImportCount > 0)
+                if (StartParameters.SupportSearchGroup && (Loading || GroupImportCount > 0))
                     RenderCheckbox(builder, 137, "自定任务：导入小组 (" + FormatCount(GroupImportCount) + ")", StartParameters.GroupFilter.IncludeImport,
                         value => StartParameters.GroupFilter.IncludeImport = value, null,
                         () => StartParameters.GroupFilter.IncludeImport);
