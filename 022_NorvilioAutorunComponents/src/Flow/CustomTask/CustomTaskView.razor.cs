@@ -42,8 +42,8 @@ public partial class CustomTaskView : ComponentBase
     private AutoflowCustomTaskStatus SelectedTaskStatus = AutoflowCustomTaskStatus.Pending;
 
     /// <summary>
-    /// Loads every matching task on each grid request; the request's paging and sort fields are not
-    /// read, so the whole list comes back in one result.
+    /// Loads every matching task on each grid request; the request's paging fields are not read, so
+    /// the whole list comes back in one result.
     /// </summary>
     protected override void OnInitialized()
     {
@@ -67,8 +67,8 @@ public partial class CustomTaskView : ComponentBase
                     TargetCompletedCount = await Flow.QueryCustomTaskCount(x.TaskId, AutoflowCustomTaskStatus.Completed),
                     TargetFailedCount = await Flow.QueryCustomTaskCount(x.TaskId, AutoflowCustomTaskStatus.Failed)
                 }).ToListAsync();
-                // Newest first, regardless of any column sort the grid requests.
-                return items.OrderByDescending(x => x.CreatedAt).ToList();
+                // Newest first unless the grid requests a column sort.
+                return request.ApplySorting(items.OrderByDescending(x => x.CreatedAt).AsQueryable()).ToList();
             }))!;
             // Total equals the list length because nothing is paged.
             return GridItemsProviderResult.From(CurrentItems, CurrentItems.Count);
