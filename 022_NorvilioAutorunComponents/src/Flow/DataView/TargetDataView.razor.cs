@@ -182,11 +182,11 @@ public partial class TargetDataView:ComponentBase, IDisposable
         {
             // A batch counts only if every event in it matches this view; one foreign event drops
             // the whole batch.
-            if (events.Any(x => x.NodeKind != NodeKind || x.TaskId != SelectedTaskId.Value)) return;
+            if (events.Any(x => (SelectedFilterStatus == FilterStatus.Pending ? x.NodeKind == AutoflowNodeKind.Touch : x.NodeKind != NodeKind) || x.TaskId != SelectedTaskId.Value)) return;
         }
         else
         {
-            if (events.Any(x => x.NodeKind != NodeKind)) return;
+            if (events.Any(x => SelectedFilterStatus == FilterStatus.Pending ? x.NodeKind == AutoflowNodeKind.Touch : x.NodeKind != NodeKind)) return;
         }
         if (SelectedOperationType != MatrixOperationType.None && events.Any(x => x.OperationType != SelectedOperationType)) return;
         if (SelectedFilterStatus != FilterStatus.All && events.Any(x => x.FilterStatus != SelectedFilterStatus)) return;
