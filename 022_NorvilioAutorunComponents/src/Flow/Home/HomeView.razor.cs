@@ -37,10 +37,25 @@ public partial class HomeView : IDisposable
     protected override void OnInitialized()
     {
         var ct = _cts.Token;
-        _ = Task.Run(() => GetSearchStatsAsync(ct));
-        _ = Task.Run(() => GetFilterDenyStatsAsync(ct));
-        _ = Task.Run(() => GetFilterScoreStatsAsync(ct));
-        _ = Task.Run(() => GetFilterReasonStatsAsync(ct));
+        _ = LoadAsync(() => Task.Run(() => GetSearchStatsAsync(ct)));
+        _ = LoadAsync(() => Task.Run(() => GetFilterDenyStatsAsync(ct)));
+        _ = LoadAsync(() => Task.Run(() => GetFilterScoreStatsAsync(ct)));
+        _ = LoadAsync(() => Task.Run(() => GetFilterReasonStatsAsync(ct)));
+    }
+
+    private async Task LoadAsync(Func<Task> loader)
+    {
+        try
+        {
+            await loader();
+        }
+        catch (OperationCanceledException)
+        {
+        }
+        catch (Exception ex)
+        {
+            await DispatchExceptionAsync(ex);
+        }
     }
 
     public void Dispose()
