@@ -18,9 +18,9 @@ namespace Norvilio.Autorun.Components.Flow.Settings
 
         private MatrixPlatformApiSupports PlatformSupports;
 
-        protected override void OnInitialized()
+        protected override void OnParametersSet()
         {
-            // Captured once, so the markup's field checks follow the Flow given at first render.
+            // Set on each parameter change, so the markup's field checks follow the current Flow.
             PlatformSupports = Flow.PlatformSupports;
         }
 
