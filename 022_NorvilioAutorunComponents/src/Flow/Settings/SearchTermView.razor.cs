@@ -181,7 +181,7 @@ public partial class SearchTermView : StateComponentBase
         builder.CloseElement();
         builder.CloseElement();
 
-        if (Flow.SearchTerms.Count == 0)
+        if (Count == 0)
         {
             builder.AddMarkupContent(45, "<div class=\"text-muted\">尚未有启用的关键词</div>");
         }
