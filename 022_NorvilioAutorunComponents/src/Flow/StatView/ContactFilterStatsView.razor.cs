@@ -29,7 +29,7 @@ namespace Norvilio.Autorun.Components.Flow.StatView
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "div");
-            builder.AddAttribute(1, "class", "flex flex-col w-full h-full");
+            builder.AddAttribute(1, "class", $"flex flex-col w-full h-full {Class}");
             builder.AddAttribute(2, "style", Style);
 
             builder.OpenElement(3, "div");
