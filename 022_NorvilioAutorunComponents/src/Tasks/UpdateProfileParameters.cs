@@ -46,8 +46,8 @@ internal class UpdateProfileParameters
     /// <returns></returns>
     public MatrixTask? CreateTask()
     {
-        // 只有当 Name 和 Bio 都为 null 时才返回 null（表示不修改）
-        if (Name == null && Bio == null)
+        // 只有当 Name、FirstName、LastName 和 Bio 都为 null 时才返回 null（表示不修改）
+        if (Name == null && FirstName == null && LastName == null && Bio == null)
         {
             return null;
         }

@@ -79,5 +79,9 @@ public class AccountTaskJobsTests : BunitContext
         Assert.NotEqual(state.Accounts[0].Name, state.Accounts[1].Name);
         Assert.All(accounts, x => Assert.StartsWith("data:image/png;base64,", x.AvatarUrl));
         Assert.Equal(2, (await MatrixStateTests.LoadAsync(_folder)).Accounts.Count(x => x.Name!.StartsWith("Amy")));
+
+        // A name given only as first and last name, as Facebook takes it, is a change too.
+        await state.TaskState.ExecuteAsync(new UpdateProfileParameters { Accounts = accounts, FirstName = "Ada", LastName = "Lovelace" }.CreateTask()!);
+        Assert.All(accounts, x => Assert.Equal("Ada Lovelace", x.Name));
     }
 }
