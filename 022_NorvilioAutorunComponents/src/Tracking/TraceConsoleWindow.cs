@@ -87,23 +87,26 @@ public partial class TraceConsoleWindow : ComponentBase, IDisposable
 
 
     /// <summary>
-    /// This can be raised by the console outside the renderer's context, so the final render goes
+    /// This can be raised by the console outside the renderer's context, so the whole update goes
     /// through InvokeAsync to run on the component's dispatcher. New entries go to the front of the
     /// list and are selected at once.
     /// </summary>
     private async void EntryAdded(TraceBlock entry)
     {
-        Blocks.Insert(0, entry);
-        CurrentBlock = entry;
-
-        // Only a collapsed window opens to Normal. A Normal or FullScreen window keeps its state
-        // when a new run arrives.
-        if (State == WindowState.Min)
+        await InvokeAsync(async () =>
         {
-            await SetState(WindowState.Normal);
-        }
+            Blocks.Insert(0, entry);
+            CurrentBlock = entry;
 
-        await InvokeAsync(StateHasChanged);
+            // Only a collapsed window opens to Normal. A Normal or FullScreen window keeps its state
+            // when a new run arrives.
+            if (State == WindowState.Min)
+            {
+                await SetState(WindowState.Normal);
+            }
+
+            StateHasChanged();
+        });
     }
 
     /// <summary>
