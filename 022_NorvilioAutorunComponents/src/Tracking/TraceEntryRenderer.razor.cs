@@ -62,12 +62,12 @@ public partial class TraceEntryRenderer : ComponentBase, IDisposable
         {
             return;
         }
-        // Any failure while opening the link is swallowed, so a click never throws into rendering.
+        // Any failure while opening the link is passed to OpenExcetion, so a click never throws into rendering.
         try
         {
             Lantern.Shell.Open(url);
         }
-        catch { }
+        catch (Exception ex) { _ = OpenExcetion.InvokeAsync(ex); }
     }
 
     [Parameter]
