@@ -27,7 +27,7 @@ public interface IRegionScope
         {
             return countries.Cast<IRegionScope>().ToHashSet();
         }
-        if (countries.Count == 0)
+        if (countries.Count == 0 && regions.All(x => x.ParentCode == null))
         {
             return regions.Cast<IRegionScope>().ToHashSet();
         }
