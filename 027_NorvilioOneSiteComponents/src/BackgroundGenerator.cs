@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 public class BackgroundGenerator
 {
-    private static readonly Random _random = new Random();
+    private static readonly Random _random = Random.Shared;
 
     public static string ToGridSvgBackgroundStyle(int cellSize = 32, string strokeColor = "rgb(15 23 42 / 0.04)")
     {
@@ -21,7 +21,7 @@ public class BackgroundGenerator
     private static string GenerateGridSvg(int cellWidth = 32, int cellHeight = 32, string strokeColor = "rgb(15 23 42 / 0.04)")
     {
         float offset = cellWidth - 0.5f; // to align the lines with the edges of the cells
-        return $"<svg xmlns='http://www.w3.org/2000/svg' width='{cellWidth}' height='{cellHeight}' viewBox='0 0 {cellWidth} {cellHeight}' fill='none' stroke='{strokeColor}'><path d='M0 .5H{offset:F1}V{cellHeight}'/></svg>";
+        return FormattableString.Invariant($"<svg xmlns='http://www.w3.org/2000/svg' width='{cellWidth}' height='{cellHeight}' viewBox='0 0 {cellWidth} {cellHeight}' fill='none' stroke='{strokeColor}'><path d='M0 .5H{offset:F1}V{cellHeight}'/></svg>");
     }
 
     public static string ToRandomClipPathStyle(
@@ -50,7 +50,7 @@ public class BackgroundGenerator
 
         // Генеруємо рядок polygon(...)
         var polygons = offsetPoints
-        .Select(v => $"{Math.Clamp(v.X, 0, 100):F1}% {Math.Clamp(v.Y, 0, 100):F1}%")
+        .Select(v => FormattableString.Invariant($"{Math.Clamp(v.X, 0, 100):F1}% {Math.Clamp(v.Y, 0, 100):F1}%"))
         .ToList();
         return $"clip-path:polygon({string.Join(", ", polygons)});";
     }
