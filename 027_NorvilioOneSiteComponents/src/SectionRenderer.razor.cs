@@ -92,6 +92,7 @@ public class SectionRenderer : ComponentBase
             }
             builder.OpenElement(22, "button");
             builder.AddAttribute(23, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RenderState.RemoveComponent(Section)));
+            builder.AddEventStopPropagationAttribute(65, "onclick", true);
             builder.AddContent(24, new MarkupString(RemoveIcon));
             builder.CloseElement();
             builder.CloseElement();
