@@ -14,9 +14,9 @@ partial class GridContentEditView
 			return;
 	
 		ChosenAnchorType = anchorType;
-		if((Content.Anchor & anchorType) != Content.Anchor)
+		if((Content.Anchor & anchorType) != anchorType)
 		{
-			Content.Anchor = (AnchorTypes)anchorType;
+			Content.Anchor = Content.Anchor | anchorType.Value;
 			DialogForm.Invalidate();
 		}
 		else
