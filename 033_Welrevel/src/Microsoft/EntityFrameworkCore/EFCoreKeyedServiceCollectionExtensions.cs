@@ -41,7 +41,7 @@ public static class EFCoreKeyedServiceCollectionExtensions
             new ServiceDescriptor(
                 typeof(TContext),
                 key,
-                typeof(TContext),
+                (p, _) => ActivatorUtilities.CreateInstance<TContext>(p, p.GetRequiredKeyedService<DbContextOptions<TContext>>(key)),
                 lifetime == ServiceLifetime.Transient ? ServiceLifetime.Transient : ServiceLifetime.Scoped));
 
         return serviceCollection;
