@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 using Microsoft.EntityFrameworkCore;
@@ -114,7 +115,8 @@ public class DbContextMigratior
             var members = type.GetFlattenedProperties();
             foreach (var member in members)
             {
-                if (member.ValueGenerated == ValueGenerated.OnAdd && member.ClrType.IsIntegerType() && member.IsPrimaryKey()) continue;
+                if (member.ValueGenerated == ValueGenerated.OnAdd && member.ClrType.IsIntegerType() && member.IsPrimaryKey()
+                    && !mapping.Columns.Any(x => string.Equals(x.Name, member.GetMappedColumnName(), StringComparison.OrdinalIgnoreCase))) continue;
                 var tgtMember = member.GetMappedColumnName();
                 if (selectValue)
                 {
@@ -125,7 +127,7 @@ public class DbContextMigratior
                         {
                             if (column.IsNullable && !member.IsNullable)
                             {
-                                var defaultValue = GetLiteralValue(member.GetDefaultValue());
+                                var defaultValue = GetRequiredDefaultLiteralValue(member);
                                 items.Add($"CASE WHEN \"{tgtMember}\" IS NULL THEN {defaultValue} ELSE \"{tgtMember}\" END");
                             }
                             else
@@ -179,6 +181,7 @@ public class DbContextMigratior
             try
             {
                 await database.ExecuteSqlRawAsync($"PRAGMA foreign_keys = 0;", cancellationToken).ConfigureAwait(false);
+                await using var transaction = await database.BeginTransactionAsync(cancellationToken).ConfigureAwait(false);
                 await database.ExecuteSqlRawAsync(CreateTemp, cancellationToken).ConfigureAwait(false);
                 await database.ExecuteSqlRawAsync(DropOldTable, cancellationToken).ConfigureAwait(false);
                 await database.ExecuteSqlRawAsync(CreateNewTable, cancellationToken).ConfigureAwait(false);
@@ -190,7 +193,9 @@ public class DbContextMigratior
                 catch (Exception ex)
                 {
                     logger.LogWarning(ex, "迁移数据时发生异常");
+                    throw;
                 }
+                await transaction.CommitAsync(cancellationToken).ConfigureAwait(false);
             }
             finally
             {
@@ -316,7 +321,8 @@ public class DbContextMigratior
 
         if (property.ClrType == typeof(string)) return "''";
         if (property.ClrType == typeof(Guid)) return $"'{Guid.Empty}'";
-        if (property.ClrType == typeof(DateTime) || property.ClrType == typeof(DateTimeOffset) || property.ClrType == typeof(DateOnly)) return "'0000-1-1'";
+        if (property.ClrType == typeof(DateTimeOffset)) return "'0001-01-01 00:00:00+00:00'";
+        if (property.ClrType == typeof(DateTime) || property.ClrType == typeof(DateOnly)) return "'0001-01-01'";
         if (property.ClrType == typeof(TimeOnly)) return "'00:00:00'";
         return "0";
     }
@@ -352,7 +358,12 @@ public class DbContextMigratior
             return $"'{timeOnly:HH:mm:ss}'";
         }
 
-        return defaultValue.ToString()!;
+        if (defaultValue is Enum enumValue)
+        {
+            return Convert.ToString(Convert.ChangeType(enumValue, Enum.GetUnderlyingType(enumValue.GetType()), CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)!;
+        }
+
+        return Convert.ToString(defaultValue, CultureInfo.InvariantCulture)!;
     }
 
     #endregion
