@@ -39,7 +39,7 @@ public class DbContextMigrator
             yield return property;
         }
 
-        foreach (var item in entityType.GetDerivedTypes())
+        foreach (var item in entityType.GetDirectlyDerivedTypes())
         {
             foreach (var item1 in GetAllProperties(item))
             {
@@ -110,7 +110,8 @@ public class DbContextMigrator
 
             foreach (var property in properties)
             {
-                if (property.ValueGenerated == ValueGenerated.OnAdd && property.ClrType.IsIntegerType() && property.IsPrimaryKey())
+                if (property.ValueGenerated == ValueGenerated.OnAdd && property.ClrType.IsIntegerType() && property.IsPrimaryKey()
+                    && table.Columns.All(x => !string.Equals(x.Name, property.GetMappedColumnName(), StringComparison.OrdinalIgnoreCase)))
                 {
                     continue;
                 }
@@ -365,11 +366,19 @@ public class DbContextMigrator
             return $"'{Guid.Empty}'";
         }
 
-        if (property.ClrType == typeof(DateTime)
-            || property.ClrType == typeof(DateTimeOffset)
-            || property.ClrType == typeof(DateOnly))
+        if (property.ClrType == typeof(DateOnly))
         {
-            return "'0000-1-1'";
+            return "'0001-01-01'";
+        }
+
+        if (property.ClrType == typeof(DateTimeOffset))
+        {
+            return "'0001-01-01 00:00:00+00:00'";
+        }
+
+        if (property.ClrType == typeof(DateTime))
+        {
+            return "'0001-01-01 00:00:00'";
         }
 
         if (property.ClrType == typeof(TimeOnly))
@@ -421,6 +430,6 @@ public class DbContextMigrator
         {
             return $"'{defaultValueTimeOnly:HH:mm:ss}'";
         }
-        return defaultValue.ToString()!;
+        return System.Convert.ToString(defaultValue, System.Globalization.CultureInfo.InvariantCulture)!;
     }
 }
