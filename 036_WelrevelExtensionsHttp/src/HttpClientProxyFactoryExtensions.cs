@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http;
 
@@ -11,6 +12,8 @@ namespace Welrevel.Extensions.Http;
 /// </summary>
 public static class HttpClientProxyFactoryExtensions
 {
+    private static readonly ConcurrentDictionary<string, string> s_passwordIds = new();
+    private static readonly ConcurrentDictionary<string, string> s_passwords = new();
     /// <summary>
     /// 添加可自定义代理地址的HttpClientFactory
     /// </summary>
@@ -53,7 +56,13 @@ public static class HttpClientProxyFactoryExtensions
     /// <param name="password"></param>
     public static HttpClient CreateClient(this IHttpClientFactory factory, string address, string? username = null, string? password = null)
     {
-        return factory.CreateClient($"::\n{address}\n{username}\n{password}");
+        var passwordId = password is null ? null : s_passwordIds.GetOrAdd(password, p =>
+        {
+            var id = Guid.NewGuid().ToString("N");
+            s_passwords[id] = p;
+            return id;
+        });
+        return factory.CreateClient($"::\n{address}\n{username}\n{passwordId}");
     }
 
     // 解析 WebProxy
@@ -86,17 +95,17 @@ public static class HttpClientProxyFactoryExtensions
                 proxy = new WebProxy
                 {
                     Address = new Uri(parts[1]),
-                    Credentials = new NetworkCredential(parts[2], parts[3])
+                    Credentials = new NetworkCredential(parts[2], s_passwords.TryGetValue(parts[3], out var storedPassword) ? storedPassword : parts[3])
                 };
                 return true;
             }
             proxy = default;
             return false;
         }
-        catch
+        catch (Exception ex)
         {
             proxy = default;
-            return false;
+            throw new ArgumentException("Invalid proxy address.", nameof(clientName), ex);
         }
     }
 }
