@@ -42,7 +42,8 @@ public sealed class AvatarProvider(IHttpClientFactory httpClientFactory, AuthSta
 		{
 			try
 			{
-				return await http.GetStreamAsync(url, cancellationToken).ConfigureAwait(false);
+				// The raw address may lie on another host, so it is fetched without the user's token.
+				return await httpClientFactory.CreateClient(AssetServiceCollectionExtensions.HttpClientName).GetStreamAsync(url, cancellationToken).ConfigureAwait(false);
             }
             catch (OperationCanceledException)
             {
