@@ -1,4 +1,4 @@
-// Stands in for the option classes of the Blazor-ApexCharts package (not served): only the members part 022 sets.
+// Stands in for the option classes of the Blazor-ApexCharts package (not served): only the members the flow home (Norvilio.Autorun.Components) sets.
 namespace ApexCharts;
 
 public class ApexChartOptions<TItem> where TItem : class

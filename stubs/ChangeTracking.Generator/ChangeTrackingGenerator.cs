@@ -1,6 +1,6 @@
 // Stands in for the source generator of SourceGeneration.ChangeTracking: for each partial class marked
 // [ChangeTracking] it writes the implementing part of every partial property (backed by the C# 14 `field`, so
-// declarations may keep initializers) and the tracking members, in the shape 016's AuthState shows by hand.
+// declarations may keep initializers) and the tracking members, in the shape Norvilio.Identity's AuthState shows by hand.
 // Classes that implement the tracking interfaces themselves are left alone.
 using System.Collections.Generic;
 using System.Linq;

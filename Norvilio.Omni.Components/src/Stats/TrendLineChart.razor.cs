@@ -34,7 +34,7 @@ namespace Norvilio.Omni.Components.Stats
                 // Load the component's JS module, served beside it (one app, so under its path in the
                 // project rather than under _content/)
                 trendLineModule = await JSRuntime.InvokeAsync<IJSObjectReference>(
-                    "import", "/037_NorvilioOmniComponents/src/Stats/TrendLineChart.razor.js"
+                    "import", "/Norvilio.Omni.Components/src/Stats/TrendLineChart.razor.js"
                 );
 
                 // Call draw function
