@@ -26,10 +26,6 @@ public class AutoflowReportList : StateComponentBase
 
     private FluentDataGrid<ReportItem> DataGrid = null!;
     private GridItemsProvider<ReportItem> ItemsProvider = null!;
-    /// <summary>
-    /// Page size is 20, and LoadItemsAsync takes 20 rows per request. Change both together, or
-    /// pages will overlap or skip rows.
-    /// </summary>
     private PaginationState Pagination = new PaginationState() { ItemsPerPage = 20 };
 
     protected override void OnInitialized()
@@ -250,7 +246,7 @@ public class AutoflowReportList : StateComponentBase
             query = req.ApplySorting(query);
         }
 
-        var items = await query.Skip(req.StartIndex).Take(20).ToListAsync(req.CancellationToken);
+        var items = await query.Skip(req.StartIndex).Take(Pagination.ItemsPerPage).ToListAsync(req.CancellationToken);
 
         return new GridItemsProviderResult<ReportItem>
         {

@@ -174,7 +174,7 @@ public partial class ContactDataView : ComponentBase, IDisposable
 
             var items = await query
                 .Skip(req.StartIndex)
-                .Take(20)
+                .Take(Pagination.ItemsPerPage)
                 .ToListAsync(req.CancellationToken)
                 .ConfigureAwait(false);
 

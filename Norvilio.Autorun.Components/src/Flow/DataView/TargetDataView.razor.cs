@@ -94,9 +94,7 @@ public partial class TargetDataView:ComponentBase, IDisposable
             {
                 tempItems= req.ApplySorting(tempItems);
             }
-            // The page size of 20 must match ItemsPerPage on the Pagination field; change both
-            // together or pages will skip or repeat rows.
-            var items = await tempItems.Skip(req.StartIndex).Take(20).ToListAsync(req.CancellationToken).ConfigureAwait(false);
+            var items = await tempItems.Skip(req.StartIndex).Take(Pagination.ItemsPerPage).ToListAsync(req.CancellationToken).ConfigureAwait(false);
             CurrentItems?.Clear();
             CurrentItems = items;
             return GridItemsProviderResult.From(items: CurrentItems, totalItemCount: totalCount);
