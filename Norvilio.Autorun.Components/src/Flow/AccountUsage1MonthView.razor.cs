@@ -140,22 +140,22 @@ public class AccountUsage1MonthView : ComponentBase, IDisposable
 
                     MessageSuccessCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.PersonalLetter_Success, accountId)),
                     MessageFailureCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.PersonalLetter_Failure, accountId)),
-                    MessageSuccessLimit = quota.TryGetValue(MatrixOperationType.PersonalLetter_Success, out var value1) && value1 > 0,
-                    MessageFailureLimit = quota.TryGetValue(MatrixOperationType.PersonalLetter_Failure, out var value2) && value2 > 0,
+                    MessageSuccessLimit = quota.TryGetValue(MatrixOperationType.PersonalLetter_Success, out var messageSuccessQuota) && messageSuccessQuota > 0,
+                    MessageFailureLimit = quota.TryGetValue(MatrixOperationType.PersonalLetter_Failure, out var messageFailureQuota) && messageFailureQuota > 0,
 
                     CommentSuccessCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.Comment_Success, accountId)),
                     CommentFailureCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.Comment_Failure, accountId)),
-                    CommentSuccessLimit = quota.TryGetValue(MatrixOperationType.Comment_Success, out var value3) && value3 > 0,
-                    CommentFailureLimit = quota.TryGetValue(MatrixOperationType.Comment_Failure, out var value4) && value4 > 0,
+                    CommentSuccessLimit = quota.TryGetValue(MatrixOperationType.Comment_Success, out var commentSuccessQuota) && commentSuccessQuota > 0,
+                    CommentFailureLimit = quota.TryGetValue(MatrixOperationType.Comment_Failure, out var commentFailureQuota) && commentFailureQuota > 0,
 
                     FollowCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.Follow, accountId)),
-                    FollowLimit = quota.TryGetValue(MatrixOperationType.Follow, out var value5) && value5 > 0,
+                    FollowLimit = quota.TryGetValue(MatrixOperationType.Follow, out var followQuota) && followQuota > 0,
 
                     LikeCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.Like, accountId)),
-                    LikeLimit = quota.TryGetValue(MatrixOperationType.Like, out var value6) && value6 > 0,
+                    LikeLimit = quota.TryGetValue(MatrixOperationType.Like, out var likeQuota) && likeQuota > 0,
 
                     CollectCount = accountIdValues.GetValueOrDefault(STORY_IDENTITY(accountId)),
-                    CollectLimit = quota.TryGetValue(MatrixOperationType.Collect, out var value7) && value7 > 0,
+                    CollectLimit = quota.TryGetValue(MatrixOperationType.Collect, out var collectQuota) && collectQuota > 0,
                 };
 
                 return viewModel;

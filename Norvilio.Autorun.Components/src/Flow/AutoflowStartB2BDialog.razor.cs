@@ -114,9 +114,9 @@ public partial class AutoflowStartB2BDialog : ComponentBase
 
         var businessFilterActive = StartParameters.IsBusinessFilterActive;
         // Drives the search-to-filter arrow and the "this search" source in the filter step.
-        var businessInterceptActive = StartParameters.ContactSearch.AfterDoFilter && StartParameters.IsContactSearchActive;
+        var contactSearchToFilter = StartParameters.ContactSearch.AfterDoFilter && StartParameters.IsContactSearchActive;
 
-        RenderArrowLine(builder, 17, "col-start-3 h-8", businessInterceptActive, vertical: true, arrowEnd: true);
+        RenderArrowLine(builder, 17, "col-start-3 h-8", contactSearchToFilter, vertical: true, arrowEnd: true);
         builder.OpenElement(18, "div");
         builder.AddAttribute(19, "class", $"col-start-3 row-start-3 flex flex-col gap-3 p-3 rounded-lg {GetNodeBorderColorClass(businessFilterActive)}");
         builder.OpenElement(20, "div");
@@ -128,7 +128,7 @@ public partial class AutoflowStartB2BDialog : ComponentBase
         builder.AddAttribute(25, "class", "flex item-center flex-wrap gap-2 text-sm");
         if (businessFilterActive)
         {
-            if (businessInterceptActive)
+            if (contactSearchToFilter)
             {
                 RenderCheckedItem(builder, 26, "本次搜索的");
             }
@@ -178,21 +178,21 @@ public partial class AutoflowStartB2BDialog : ComponentBase
         RenderArrowLine(builder, 40, "w-8", StartParameters.BusinessIntercept.AfterDoFilter && StartParameters.IsBusinessInterceptActive, arrowEnd: true);
         builder.CloseElement();
 
-        var businessInterceptActive1 = StartParameters.IsBusinessInterceptActive;
+        var businessInterceptActive = StartParameters.IsBusinessInterceptActive;
         // && binds tighter than ||, so this reads (AfterDoIntercept && IsBusinessFilterActive) ||
         // IncludePending || AllowRepeatIntercept. Any one source unlocks the intercept type
         // checkboxes below. With only AllowRepeatIntercept ticked, the result is still true.
         var bussinessTouchActive = StartParameters.BusinessFilter.AfterDoIntercept && StartParameters.IsBusinessFilterActive || StartParameters.BusinessIntercept.IncludePending || StartParameters.BusinessIntercept.AllowRepeatIntercept;
 
         builder.OpenElement(41, "div");
-        builder.AddAttribute(42, "class", $"col-start-1 row-start-3 flex flex-col gap-3 p-3 rounded-lg {GetNodeBorderColorClass(businessInterceptActive1)}");
+        builder.AddAttribute(42, "class", $"col-start-1 row-start-3 flex flex-col gap-3 p-3 rounded-lg {GetNodeBorderColorClass(businessInterceptActive)}");
         builder.AddMarkupContent(43, "<div class=\"text-sm font-semibold\">3. 截流客户</div>");
         builder.OpenElement(44, "div");
         builder.AddAttribute(45, "class", "flex item-center flex-wrap gap-2 text-sm");
         // There are three messages. When the node is active it lists the chosen sources. When a
         // source is set but the node is not active, it asks for a method. When there is no source
         // at all, it asks for a source.
-        if (businessInterceptActive1)
+        if (businessInterceptActive)
         {
             if (StartParameters.BusinessFilter.AfterDoIntercept)
             {
@@ -247,7 +247,7 @@ public partial class AutoflowStartB2BDialog : ComponentBase
         builder.CloseElement();
         builder.AddMarkupContent(60, DividerMarkup);
         RenderCheckbox(builder, 61, "下一步：筛选", StartParameters.BusinessIntercept.AfterDoFilter, x => StartParameters.BusinessIntercept.AfterDoFilter = x,
-            !businessInterceptActive1, () => StartParameters.BusinessIntercept.AfterDoFilter);
+            !businessInterceptActive, () => StartParameters.BusinessIntercept.AfterDoFilter);
         builder.CloseElement();
 
         var touchActive = StartParameters.IsContactTouchActive;
@@ -317,7 +317,7 @@ public partial class AutoflowStartB2BDialog : ComponentBase
             var groupFilterActive = groupSearchToFilter || StartParameters.GroupFilter.IncludeImport || StartParameters.GroupFilter.IncludePending;
             var groupInterceptActive = StartParameters.IsGroupInterceptActive;
             // Drives both the arrow into the member step and its "this filter" source item.
-            var groupFilterActive2 = StartParameters.GroupFilter.AfterDoIntercept && groupFilterActive;
+            var groupFilterToIntercept = StartParameters.GroupFilter.AfterDoIntercept && groupFilterActive;
 
             builder.OpenElement(79, "div");
             builder.AddAttribute(80, "class", $"col-start-5 row-start-1 flex flex-col gap-3 p-3 rounded-lg {GetNodeBorderColorClass(groupSearchActive)}");
@@ -369,7 +369,7 @@ public partial class AutoflowStartB2BDialog : ComponentBase
             builder.CloseElement();
             builder.CloseElement();
 
-            RenderArrowLine(builder, 104, "col-start-5 row-start-4 h-8", groupFilterActive2, vertical: true, arrowEnd: true);
+            RenderArrowLine(builder, 104, "col-start-5 row-start-4 h-8", groupFilterToIntercept, vertical: true, arrowEnd: true);
 
             builder.OpenElement(105, "div");
             builder.AddAttribute(106, "class", $"col-start-5 row-start-5 flex flex-col gap-3 p-3 rounded-lg {GetNodeBorderColorClass(groupInterceptActive)}");
@@ -378,7 +378,7 @@ public partial class AutoflowStartB2BDialog : ComponentBase
             builder.AddAttribute(109, "class", "flex item-center flex-wrap gap-2 text-sm");
             if (groupInterceptActive)
             {
-                if (groupFilterActive2)
+                if (groupFilterToIntercept)
                 {
                     RenderCheckedItem(builder, 110, "本次筛选的");
                 }

@@ -39,11 +39,11 @@ public class DbContextMigrator
             yield return property;
         }
 
-        foreach (var item in entityType.GetDirectlyDerivedTypes())
+        foreach (var derivedType in entityType.GetDirectlyDerivedTypes())
         {
-            foreach (var item1 in GetAllProperties(item))
+            foreach (var derivedProperty in GetAllProperties(derivedType))
             {
-                yield return item1;
+                yield return derivedProperty;
             }
         }
     }
