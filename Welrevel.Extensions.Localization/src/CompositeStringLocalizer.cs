@@ -35,11 +35,9 @@ partial class CompositeStringLocalizer : IStringLocalizer
                 }
                 else
                 {
-                    var found = localizer.GetString(name[(separatorIndex + 1)..]);
-                    localizedString = found;
+                    localizedString = localizer.GetString(name[(separatorIndex + 1)..]);
                 }
-                var localizedString1 = localizedString ?? new LocalizedString(name, name);
-                return localizedString1;
+                return localizedString ?? new LocalizedString(name, name);
             }
             else
             {
@@ -51,11 +49,9 @@ partial class CompositeStringLocalizer : IStringLocalizer
                 }
                 else
                 {
-                    var found = localizer.GetString(name[(separatorIndex + 1)..]);
-                    localizedString = found;
+                    localizedString = localizer.GetString(name[(separatorIndex + 1)..]);
                 }
-                var localizedString1 = localizedString ?? new LocalizedString(name, name);
-                return localizedString1;
+                return localizedString ?? new LocalizedString(name, name);
             }
         }
     }
@@ -75,11 +71,9 @@ partial class CompositeStringLocalizer : IStringLocalizer
                 }
                 else
                 {
-                    var found = localizer.GetString(name[(separatorIndex + 1)..], arguments);
-                    localizedString = found;
+                    localizedString = localizer.GetString(name[(separatorIndex + 1)..], arguments);
                 }
-                var localizedString1 = localizedString ?? new LocalizedString(name, name);
-                return localizedString1;
+                return localizedString ?? new LocalizedString(name, name);
             }
             else
             {
@@ -91,11 +85,9 @@ partial class CompositeStringLocalizer : IStringLocalizer
                 }
                 else
                 {
-                    var found = localizer.GetString(name[(separatorIndex + 1)..], arguments);
-                    localizedString = found;
+                    localizedString = localizer.GetString(name[(separatorIndex + 1)..], arguments);
                 }
-                var localizedString1 = localizedString ?? new LocalizedString(name, name);
-                return localizedString1;
+                return localizedString ?? new LocalizedString(name, name);
             }
         }
     }
