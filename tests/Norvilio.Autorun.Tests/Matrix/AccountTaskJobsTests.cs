@@ -12,6 +12,7 @@ using Norvilio.Tracer;
 
 namespace Norvilio.Autorun.Tests.Matrix;
 
+[Collection("browser")]
 public class AccountTaskJobsTests : BunitContext
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("jobs").FullName;
