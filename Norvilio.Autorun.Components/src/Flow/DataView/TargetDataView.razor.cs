@@ -176,15 +176,17 @@ public partial class TargetDataView:ComponentBase, IDisposable
     private void OnEvent(IReadOnlyList<AutoflowEventLog> events)
     {
         if (!App.IsActive) return;
+        // The nodes the grid's query lists: every non-Touch node for Pending, else this view's.
+        bool OtherNode(AutoflowEventLog x) => SelectedFilterStatus == FilterStatus.Pending ? x.NodeKind == AutoflowNodeKind.Touch : x.NodeKind != NodeKind;
         if (SelectedTaskId is not null)
         {
             // A batch counts only if every event in it matches this view; one foreign event drops
             // the whole batch.
-            if (events.Any(x => (SelectedFilterStatus == FilterStatus.Pending ? x.NodeKind == AutoflowNodeKind.Touch : x.NodeKind != NodeKind) || x.TaskId != SelectedTaskId.Value)) return;
+            if (events.Any(x => OtherNode(x) || x.TaskId != SelectedTaskId.Value)) return;
         }
         else
         {
-            if (events.Any(x => SelectedFilterStatus == FilterStatus.Pending ? x.NodeKind == AutoflowNodeKind.Touch : x.NodeKind != NodeKind)) return;
+            if (events.Any(OtherNode)) return;
         }
         if (SelectedOperationType != MatrixOperationType.None && events.Any(x => x.OperationType != SelectedOperationType)) return;
         if (SelectedFilterStatus != FilterStatus.All && events.Any(x => x.FilterStatus != SelectedFilterStatus)) return;
