@@ -81,9 +81,18 @@ public class AutoflowDataViewTests(SocialPlatformFixture social) : BunitContext,
         Button(view, "已通过").Click();
         view.WaitForAssertion(() => Assert.Contains($"共 {total} 条", view.Markup));
 
-        // The local filter: not private (the fourth yes/no condition, after phone, e-mail and region).
+        // A condition set and then closed without OK is dropped: the filter opens again with none.
         Button(view, "条件查询").Click();
         dialogs.WaitForAssertion(() => Assert.Contains("私密用户", dialogs.Markup));
+        var phoneItem = dialogs.FindComponents<BoolearnConditionMenu>()[0].FindAll("fluent-menu-item")[2];
+        phoneItem.TriggerEvent("onmenuitemchange", new MenuItemEventArgs { Id = phoneItem.Id, Checked = true });
+        dialogs.WaitForAssertion(() => Assert.Contains("电话: ", dialogs.Markup));
+        dialogs.FindAll("fluent-button").Last(x => x.TextContent.Contains("action.close")).Click();
+        dialogs.WaitForAssertion(() => Assert.DoesNotContain("私密用户", dialogs.Markup));
+
+        // The local filter: not private (the fourth yes/no condition, after phone, e-mail and region).
+        Button(view, "条件查询").Click();
+        dialogs.WaitForAssertion(() => Assert.Contains("未设置任何筛选条件", dialogs.Markup));
         var privateMenu = dialogs.FindComponents<BoolearnConditionMenu>()[3];
         var item = privateMenu.FindAll("fluent-menu-item")[2];
         item.TriggerEvent("onmenuitemchange", new MenuItemEventArgs { Id = item.Id, Checked = true });

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Norvilio.Autorun.Components.Shared;
 using Norvilio.MatrixFramework;
 using Norvilio.MatrixFramework.Flow;
@@ -28,9 +29,11 @@ public partial class ContactFilterDialog
     protected override void OnInitialized()
     {
         PlatformSupports = Content.Flow.PlatformSupports;
-        // With no incoming filter, start from an empty one so the menus always have something to
-        // bind to.
-        Filter = Content.FilterOptions ?? new ContactFilterOptions();
+        // A copy of the incoming filter is edited, so closing without OK leaves the caller's as it
+        // was. With no incoming filter, start from an empty one so the menus always have something
+        // to bind to.
+        Filter = Content.FilterOptions is { } options ? JsonSerializer.Deserialize<ContactFilterOptions>(JsonSerializer.Serialize(options))! : new ContactFilterOptions();
+        Filter.UpdateFilterProperties();
         // Business targets show the AI match row and hide gender and age.
         IsBusiness = Content.TargetRole == TargetRole.Business;
     }
