@@ -137,6 +137,7 @@ public class AccountUsage1MonthView : ComponentBase, IDisposable
                 var viewModel = new AccountStatsViewModel
                 {
                     AccountId = accountId,
+                    Account = (await Matrix.GetAccountAsync(accountId))!,
 
                     MessageSuccessCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.PersonalLetter_Success, accountId)),
                     MessageFailureCount = accountIdValues.GetValueOrDefault(AMOUNT_IDENTITY(MatrixOperationType.PersonalLetter_Failure, accountId)),
@@ -162,10 +163,8 @@ public class AccountUsage1MonthView : ComponentBase, IDisposable
             }
 
             var (items, totalItemCount) = await accountIds.GetPageAsync(query, x => ToViewModel(x.accountId))!;
-            foreach (var item in items)
-                item.Account = (await Matrix.GetAccountAsync(item.AccountId))!;
             // Accounts that Matrix cannot resolve are dropped, while TotalItemCount still includes
-            // them. Sorting by WeightLevel relies on Account being set.
+            // them. Sorting by WeightLevel relies on Account being set, so ToViewModel sets it.
             var rows = items.Where(x => x.Account != null).ToList();
             return new GridItemsProviderResult<AccountStatsViewModel>
             {

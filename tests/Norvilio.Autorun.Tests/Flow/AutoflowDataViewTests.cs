@@ -131,6 +131,9 @@ public class AutoflowDataViewTests(SocialPlatformFixture social) : BunitContext,
         Assert.Equal(used.Order(), view.FindAll("tbody tr").Select(x => int.Parse(x.QuerySelectorAll("td").Last().TextContent.Trim())).Order());
         view.FindAll("fluent-button").Single(x => x.TextContent.Contains("全部数据")).Click();
         view.WaitForAssertion(() => Assert.Equal(used.Order(), view.FindAll("tbody tr").Select(x => int.Parse(x.QuerySelectorAll("td").Last().TextContent.Trim())).Order()));
+        // Sorted by level (the second column), the rows stay.
+        view.FindAll("th[col-index='2'] fluent-button").Last().Click();
+        view.WaitForAssertion(() => Assert.Equal(used.Order(), view.FindAll("tbody tr").Select(x => int.Parse(x.QuerySelectorAll("td").Last().TextContent.Trim())).Order()));
     }
 
     [Fact]
