@@ -105,5 +105,17 @@ public class GroupFlowTests : FlowRunContext
         var exports = Path.Combine(_folder, "exports");
         view.WaitForAssertion(() => Assert.Single(Directory.GetFiles(exports, "*.csv")));
         Assert.Equal(2, File.ReadAllLines(Directory.GetFiles(exports).Single()).Length);
+
+        // Opened with a group's id alone, the dialog allows that group too.
+        long pending;
+        await using (var db = flow.CreateEventDbContext())
+            pending = (await db.GroupFilterStates.SingleAsync(x => x.FilterStatus != FilterStatus.Allow)).GroupId;
+        _ = dialogs.InvokeAsync(() => Services.GetRequiredService<IDialogService>().ShowDialogAsync<GroupDetailDialog>(o =>
+            o.Parameters.Add(nameof(GroupDetailDialog.Content), new GroupDetailDialog.GroupDetailDialogOptions { Flow = flow, GroupId = pending })));
+        dialogs.WaitForAssertion(() => Assert.Contains("这是我的目标群组", dialogs.Markup));
+        dialogs.FindAll("fluent-button").Single(x => x.TextContent.Contains("这是我的目标群组")).Click();
+        dialogs.WaitForAssertion(() => Assert.DoesNotContain("这是我的目标群组", dialogs.Markup));
+        await using (var db = flow.CreateEventDbContext())
+            Assert.Equal(2, await db.GroupFilterStates.CountAsync(x => x.FilterStatus == FilterStatus.Allow));
     }
 }

@@ -62,7 +62,7 @@ public partial class GroupDetailDialog : ComponentBase
 
         // The update above does not change loaded objects, so the displayed group's filter state
         // is set here to match the stored one.
-        Group.SetFilterState(Content.Group!.States.With(
+        Group.SetFilterState(Group.States.With(
             filterStatus: FilterStatus.Allow,
             filteredAt: ts));
 
