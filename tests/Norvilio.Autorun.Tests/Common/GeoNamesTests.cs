@@ -29,4 +29,12 @@ public class GeoNamesTests
         Assert.Equal(3, cities.GetCities("FR").Count);
         Assert.Empty(cities.GetCities("DE"));
     }
+
+    [Fact]
+    public void RegionScopesReadBackAsWrittenTheGlobalOneIncluded()
+    {
+        IRegionScope[] scopes = [RegionCodeInfo.Global, RegionCodeInfo.GetOrDefault("155")!, CountryCodeInfo.Map["DE"]];
+        var read = System.Text.Json.JsonSerializer.Deserialize<IRegionScope[]>(System.Text.Json.JsonSerializer.Serialize(scopes))!;
+        Assert.Equal(scopes, read);
+    }
 }
