@@ -98,6 +98,9 @@ public class OmniPostPublishViewModel
     // 生成交叉发送模式的发布选项
     private static List<OmniPostPublishOptions> CreateCrossPosts(OmniPostPublishViewModel context)
     {
+        // With no file to deal, such as a text-only post, every account gets the post as in
+        // normal mode.
+        if (context.Medias.Count == 0) return CreateNormalPosts(context);
         // Cross mode: only the first Accounts.Count files are used. For example, 3 accounts and 5
         // files leave the last 2 files unused.
         var medias = context.Medias.Take(context.Accounts.Count).ToList();
@@ -120,7 +123,6 @@ public class OmniPostPublishViewModel
         // 将媒体内容交叉分配给账号
         var posts = new List<OmniPostPublishOptions>(context.Accounts.Count);
         // Files are dealt round-robin. For example, 5 accounts and 2 files give files 0,1,0,1,0.
-        // This needs at least one file whenever there is at least one account.
         var index = 0;
         foreach (var item in context.Accounts)
         {
