@@ -34,7 +34,7 @@ public partial class AccountRuleList : ComponentBase
 	/// </summary>
 	HashSet<MatrixAccount> Accounts => UsageOptions.GetRuleAccounts(Type, Rule);
 	/// <summary>
-	/// Starts false, so a new panel opens in allow-list mode with Rule set to Allow.
+	/// Read from the stored setting in OnInitialized, with Rule to match.
 	/// </summary>
 	bool UseAllAccount = false;
 	RuleType Rule;
