@@ -91,7 +91,7 @@ internal sealed class RegionScopeJsonConverter : JsonConverter<IRegionScope>
         if (code.StartsWith("r-"))
         {
             code = code[2..];
-            return code == RegionCodeInfo.Global.Code ? RegionCodeInfo.Global : RegionCodeInfo.All.FirstOrDefault(x => x.Code == code)!;
+            return RegionCodeInfo.GetOrDefault(code)!;
         }
         else
         {

@@ -99,5 +99,5 @@ public sealed class RegionCodeInfo : IRegionScope
         new RegionCodeInfo { Code = "010", CnName = "南极洲", EnName = "Antarctica", ParentCode = "010" }
     ];
 
-    public static RegionCodeInfo? GetOrDefault(string code) => All.FirstOrDefault(x => x.Code == code);
+    public static RegionCodeInfo? GetOrDefault(string code) => code == Global.Code ? Global : All.FirstOrDefault(x => x.Code == code);
 }
